@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using System.Linq;
+using System.Threading;
+using System.Drawing;
+using System.Drawing.Imaging;
+using ElnorioScan;
+
+namespace Scan2Docx{
+	/// <summary>
+	/// Provides methods to export image file types.
+	/// </summary>
+	public static class DocumentExport{
+		/// <summary>
+		/// Path to the temporary folder that stores the scanned images.
+		/// </summary>
+		public static string TempPath { get; set; }
+		
+		/// <summary>
+		/// Opens FolderDialog to select a path to save the exported documents.
+		/// </summary>
+		/// <param name="parent">Parent control.</param>
+		/// <returns>DialogResult.</returns>
+		public static DialogResult SelectFolder(Control parent){
+			_dlg2 = new FolderBrowserDialog();
+			
+			_dlg2.Description = _saveInfo1;
+			_dlg2.SelectedPath = _rootFolder;
+			
+			return _dlg2.ShowDialog(parent);
+		}
+		
+		/// <summary>
+		/// Path of the folder, that will be used to save all exported documents.
+		/// </summary>
+		public static string SelectedPath{
+			// Valid only after SelectFolder has created the dialog.
+			get{ return _dlg2.SelectedPath; }
+		}
+		
+		/// <summary>
+		/// Opens SaveFileDialog to select a path and file to save.
+		/// </summary>
+		/// <param name="t">Save dialog type (default: IMAGE).</param>
+		/// <returns>DialogResult.</returns>
+		public static DialogResult SelectFilePath(eDocumentType t = eDocumentType.IMAGE){
+			_dlg1 = new SaveFileDialog();
+			
+			if(t == eDocumentType.IMAGE){
+				_dlg1.DefaultExt = "jpg";
+				_dlg1.Filter = "Jpeg (*.jpg)|*.jpg| Bmp (*.bmp)|*.bmp | Png (*.png)|*.png | Tiff (*.tiff)|*.tiff";
+			}
+			else if(t == eDocumentType.RTF){
+				_dlg1.DefaultExt = "rtf";
+				_dlg1.Filter = "rtf (*.rtf) |*.rtf";
+			}
+			else if(t == eDocumentType.PDF){
+				_dlg1.DefaultExt = "pdf";
+				_dlg1.Filter = "pdf (*.pdf)|*.pdf";
+			}
+			_dlg1.AddExtension = true;
+			_dlg1.RestoreDirectory = true;
+			_dlg1.Title = _saveInfo2;
+			_dlg1.InitialDirectory = @"C:/";
+			return _dlg1.ShowDialog();
+		}
+		
+		/// <summary>
+		/// Path and name of the selected document.
+		/// </summary>
+		public static string FileName{
+			// Valid only after SelectFilePath has created the dialog.
+			get{ return _dlg1.FileName; }
+		}
+
+		/// <summary>
+		/// Saves items to a foldder.
+		/// </summary>
+		/// <param name="parent">Parent control.</param>
+		/// <param name="items">Images to be saved.</param>
+		/// <param name="folder">Folder path, images will be saved to.</param>
+		/// <param name="format">Image format.</param>
+		/// <param name="quality">Image quality.</param>
+		/// <param name="useCustomFilename">Use custom filename instead of the default one.</param>
+		/// <param name="imgPrefix">Image filename prefix.</param>
+		/// <param name="imgIndex">Image filename index length.</param>
+		public static void SaveItems(Control parent, List<VerticalImageStrip2.ImageItem> items, string folder, eImageFormat format, long quality, bool useCustomFilename, string imgPrefix, int imgIndex){
+			ProgressWindow win = new ProgressWindow(items.Count);
+			win.TopLevel = true;
+			
+			new Thread(delegate() {
+				// While true, every existing target prompts the user. Ignore sets it false, and
+				// later existing files are overwritten without asking.
+				bool ignoreAllFiles = true;
+				bool overWriteAll = false;
+				int count = 0;
+				
+				foreach(ElnorioScan.VerticalImageStrip2.ImageItem item in items){
+					// The progress window belongs to the UI thread, so it is updated only through
+					// Invoke.
+					parent.Invoke(new Action(delegate() { win.Info = item.Name; }));
+					
+					//Jpeg, Png, etc.
+					if(item.Extension == ".jpg" || item.Extension == ".png" || item.Extension == ".bmp" || item.Extension == ".tiff"){
+						string path = Path.Combine(TempPath, item.Name + item.Extension);
+						
+						// A missing temp file is skipped without advancing the progress count or
+						// the file index.
+						if(!File.Exists(path)) continue;
+						
+						// The bitmap holds the source file open until it is disposed in the
+						// finally block.
+						Bitmap bmp = new Bitmap(path);
+						try{
+							string newFile;
+							// The extension comes from the enum name, for example prefix "scan",
+							// index 3 and JPEG give "scan_3.jpeg".
+							if(useCustomFilename) newFile = Path.Combine(folder, imgPrefix+"_"+imgIndex+ "."+format.ToString().ToLower());
+							else newFile = Path.Combine(folder, item.Name + "." + format.ToString().ToLower());
+							// This is remembered as the starting folder for the next SelectFolder
+							// call.
+							_rootFolder = Path.GetDirectoryName(newFile);
+							
+							if( ignoreAllFiles && File.Exists(newFile) ){
+								SaveWarning warningDlg = new SaveWarning(path,newFile);
+								parent.Invoke(new Action(delegate() {
+								                         	warningDlg.ShowDialog(parent);
+								                         }));
+								// Cancel leaves the loop, and the finally block still disposes the
+								// bitmap. No skips this item without advancing count or imgIndex,
+								// so the next custom filename reuses the same index.
+								if(warningDlg.Result == DialogResult.Cancel) break;
+								else if(warningDlg.Result == DialogResult.Ignore) ignoreAllFiles = false;
+								else if(warningDlg.Result == DialogResult.No) continue;
+							}
+							
+							SaveImage(bmp, newFile, quality);
+						}
+						finally {
+							if (bmp != null){
+								((IDisposable)bmp).Dispose();
+							}
+						}
+					}
+					else{
+						string path = Path.Combine(TempPath, item.Name + item.Extension);
+						string newFile;
+						
+						if(useCustomFilename) newFile = Path.Combine(folder, imgPrefix+"_"+imgIndex+ item.Extension);
+						else newFile = Path.Combine(folder, item.Name + item.Extension);
+						if(File.Exists(path)){
+							// With overwrite false, File.Copy throws IOException when the target
+							// exists, which raises the prompt. After Ignore, overWriteAll is true
+							// and later copies replace files silently.
+							try{ File.Copy(path, newFile, overWriteAll); }
+							catch(IOException){
+								SaveWarning warningDlg = new SaveWarning(path, newFile, item.Icon);
+								parent.Invoke(new Action(delegate() {
+								                         	warningDlg.ShowDialog(parent);
+								                         }));
+								if(warningDlg.Result == DialogResult.Cancel) break;
+								else if(warningDlg.Result == DialogResult.Ignore) overWriteAll = true;
+								else if(warningDlg.Result == DialogResult.No) continue;
+							}
+							catch{
+								MessageBox.Show("Failed to save " + item.Name + item.Extension +".");
+							}
+						}
+					}
+					count++;
+					imgIndex++;
+					parent.Invoke(new Action(delegate() { win.Value = count; }));
+					
+					// Cancellation is checked only between items, so the current item always
+					// finishes first.
+					if(win.isCanceled){
+						parent.Invoke(new Action(delegate() { win.Close(); }));
+						return;
+					}
+				}
+				parent.Invoke(new Action(delegate() { win.Close(); }));
+			}).Start();
+			// ShowDialog blocks here but keeps pumping messages, so the worker thread's
+			// parent.Invoke calls still run on the UI thread; the worker closes the window, which
+			// returns control.
+			win.ShowDialog(parent);
+			
+		}
+
+		/// <summary>
+		/// Saves a image file.
+		/// </summary>
+		/// <param name="image">Image to be saved.</param>
+		/// <param name="filename">Path of the image file.</param>
+		/// <param name="quality">Image quality.</param>
+		public static void SaveImage(Image image, string filename, long quality){
+			string ext = Path.GetExtension(filename);
+			// Any extension other than .bmp, .png or .tiff, including ".jpeg" and ".jpg", is saved
+			// as JPEG with the given quality.
+			eImageFormat format = eImageFormat.JPEG;
+			
+			if(ext == ".bmp") format = eImageFormat.BMP;
+			else if(ext == ".png") format = eImageFormat.PNG;
+			else if(ext == ".tiff") format = eImageFormat.TIFF;
+				
+			try{
+				switch(format){
+					case eImageFormat.PNG:
+						image.Save(filename, System.Drawing.Imaging.ImageFormat.Png);
+						break;
+						
+					case eImageFormat.JPEG:
+						EncoderParameter encoderParameter = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
+        				ImageCodecInfo[] codecsInfo = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();
+        
+				        EncoderParameters codecParameters = new System.Drawing.Imaging.EncoderParameters(1);
+				        
+				        codecParameters.Param[0] = encoderParameter;
+
+				        // Single throws if there is not exactly one JPEG encoder. The catch below
+				        // reports that as a save error.
+				        image.Save(filename, codecsInfo.Single(i => i.MimeType == "image/jpeg"), codecParameters);
+						break;
+						
+					case eImageFormat.BMP:
+						image.Save(filename, System.Drawing.Imaging.ImageFormat.Bmp);
+						break;
+						
+					case eImageFormat.TIFF:
+						image.Save(filename, System.Drawing.Imaging.ImageFormat.Tiff);
+						break;
+				}
+			}
+			catch(Exception){
+				MessageBox.Show(_saveError);
+			}
+		}
+		
+		/// <summary>
+		/// Used to set rootfolder.
+		/// </summary>
+		static string _rootFolder;
+		
+		static SaveFileDialog _dlg1;
+		
+		static FolderBrowserDialog _dlg2;
+		
+		private static string _saveInfo1 = LocalizationManager.GetString("Strings_SaveImageDirDialog");
+		private static string _saveInfo2 = LocalizationManager.GetString("Strings_SaveImageFileDialog");
+		private static string _saveError = LocalizationManager.GetString("PDFDocument_saveError");
+		
+		/// <summary>
+		/// Types that can be exported
+		/// </summary>
+		public enum eDocumentType{
+			IMAGE, RTF, PDF
+		}
+		
+		/// <summary>
+		/// Image formats that are supported.
+		/// </summary>
+		public enum eImageFormat{
+			PNG,JPEG,TIFF,BMP
+		}
+	}
+}
