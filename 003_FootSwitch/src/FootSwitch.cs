@@ -237,4 +237,53 @@ namespace FootSwitch
         public int wZpos;
         public int wButtons;
     }
+
+    /// <summary>
+    /// The native JOYCAPSW that joyGetDevCapsW fills; the manufacturer and product ids are
+    /// unsigned 16-bit values.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct DEVCAPSW
+    {
+        public ushort wMid;
+        public ushort wPid;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string szPname;
+        public uint wXmin;
+        public uint wXmax;
+        public uint wYmin;
+        public uint wYmax;
+        public uint wZmin;
+        public uint wZmax;
+        public uint wNumButtons;
+        public uint wPeriodMin;
+        public uint wPeriodMax;
+        public uint wRmin;
+        public uint wRmax;
+        public uint wUmin;
+        public uint wUmax;
+        public uint wVmin;
+        public uint wVmax;
+        public uint wCaps;
+        public uint wMaxAxes;
+        public uint wNumAxes;
+        public uint wMaxButtons;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string szRegKey;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+        public string szOEMVxD;
+    }
+
+    /// <summary>
+    /// The native DEV_BROADCAST_DEVICEINTERFACE_W filter of RegisterDeviceNotificationW.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct DEV_BROADCAST_DEVICEINTERFACE
+    {
+        public int dbcc_size;
+        public int dbcc_devicetype;
+        public int dbcc_reserved;
+        public Guid dbcc_classguid;
+        public char dbcc_name;
+    }
 }

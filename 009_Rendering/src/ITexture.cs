@@ -16,7 +16,11 @@ namespace Rendering
         /// </summary>
         Rendertarget = 0,
         Dynamic = 1,
-        Static = 2
+        Static = 2,
+        /// <summary>
+        /// A texture whose content is replaced for every frame.
+        /// </summary>
+        Update = 3
     }
 
     /// <summary>

@@ -102,7 +102,7 @@ namespace Scan2Docx
 		private volatile bool _ended = false;
 
 		//Foot Switch
-		private FootSwitch.TISFootSwitch _TISFootSwitch;
+		private FootSwitch.BRARERIXFootSwitch _TISFootSwitch;
 		private PlugInAPIContext _pluginContext = null;
 		private bool _onMaximize = false;
 
@@ -238,7 +238,7 @@ namespace Scan2Docx
             }
 
             // add foot switch control
-            _TISFootSwitch = new FootSwitch.TISFootSwitch();
+            _TISFootSwitch = new FootSwitch.BRARERIXFootSwitch();
             // As a child control it is disposed together with the form.
             Controls.Add(_TISFootSwitch);
             _TISFootSwitch.ButtonDown += _TISFootSwitch_ButtonDown;
