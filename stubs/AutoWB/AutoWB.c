@@ -123,52 +123,35 @@ void contrastFilter2(void *dest, void *src, int width, int height, int stride, i
 }
 
 /*
- * Sharpening: out = src + amount * (src - blurred) with amount 1 and a 5x5 box blur (edges
- * clamped), on B, G and R; alpha is copied.
+ * Sharpening: out = src + amount * (src - blurred) with amount 1 and a 5x5 box blur (the box cut
+ * at the frame's edges), on B, G and R; alpha is copied.
  */
 void unsharpmaskfilter(void *dest, void *src, int width, int height, int stride)
 {
-    const int r = 2;
     const unsigned char *s = src;
     unsigned char *d = dest;
-    int *rows = malloc((size_t)width * height * 3 * sizeof(int));
-    unsigned char *blur = malloc((size_t)width * height * 3);
+    size_t w1 = (size_t)width + 1;
+    long *sum = calloc(w1 * (height + 1) * 3, sizeof(long));
     for (int y = 0; y < height; y++)
         for (int x = 0; x < width; x++)
             for (int c = 0; c < 3; c++)
-            {
-                int sum = 0;
-                for (int k = -r; k <= r; k++)
-                {
-                    int xx = x + k < 0 ? 0 : x + k >= width ? width - 1 : x + k;
-                    sum += s[(size_t)y * stride + xx * 4 + c];
-                }
-                rows[((size_t)y * width + x) * 3 + c] = sum;
-            }
-    for (int y = 0; y < height; y++)
-        for (int x = 0; x < width; x++)
-            for (int c = 0; c < 3; c++)
-            {
-                int sum = 0;
-                for (int k = -r; k <= r; k++)
-                {
-                    int yy = y + k < 0 ? 0 : y + k >= height ? height - 1 : y + k;
-                    sum += rows[((size_t)yy * width + x) * 3 + c];
-                }
-                blur[((size_t)y * width + x) * 3 + c] = (unsigned char)((sum + 12) / 25);
-            }
+                sum[((y + 1) * w1 + x + 1) * 3 + c] = s[(size_t)y * stride + x * 4 + c] + sum[(y * w1 + x + 1) * 3 + c]
+                    + sum[((y + 1) * w1 + x) * 3 + c] - sum[(y * w1 + x) * 3 + c];
     for (int y = 0; y < height; y++)
         for (int x = 0; x < width; x++)
         {
+            int xa = x < 2 ? 0 : x - 2, xb = x + 3 > width ? width : x + 3;
+            int ya = y < 2 ? 0 : y - 2, yb = y + 3 > height ? height : y + 3;
             const unsigned char *p = s + (size_t)y * stride + x * 4;
             unsigned char *q = d + (size_t)y * stride + x * 4;
-            const unsigned char *b = blur + ((size_t)y * width + x) * 3;
             for (int c = 0; c < 3; c++)
-                q[c] = clampByte(2.0 * p[c] - b[c]);
+            {
+                long box = sum[(yb * w1 + xb) * 3 + c] - sum[(ya * w1 + xb) * 3 + c] - sum[(yb * w1 + xa) * 3 + c] + sum[(ya * w1 + xa) * 3 + c];
+                q[c] = clampByte(2.0 * p[c] - (double)box / ((xb - xa) * (yb - ya)));
+            }
             q[3] = p[3];
         }
-    free(rows);
-    free(blur);
+    free(sum);
 }
 
 /* Gray: B, G and R all set to the pixel's luminance (0.299 R + 0.587 G + 0.114 B). */
