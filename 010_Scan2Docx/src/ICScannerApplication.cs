@@ -379,7 +379,7 @@ namespace Scan2Docx
 
 			switch(item.Type)
 			{
-				case GlassBarItemType.Button:
+				case GlassBarItemType.Main:
 				{
 					if(_scanner == null || !_scanner.DeviceValid)
 					{
@@ -389,7 +389,7 @@ namespace Scan2Docx
 					StartScanThread();
 					break;
 				}
-				case GlassBarItemType.Item:
+				case GlassBarItemType.Normal:
 				{
 					if(item == glassBarItem_zoom)
 					{
