@@ -1,5 +1,5 @@
 using System;
-using ScrollZoomWindow.Rendering;
+using Rendering;
 using System.Drawing;
 using System.Drawing.Imaging;
 namespace ScrollZoomWindow

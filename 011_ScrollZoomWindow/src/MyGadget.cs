@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ScrollZoomWindow.Rendering;
+using Rendering;
 using System.Drawing;
 
 namespace ScrollZoomWindow

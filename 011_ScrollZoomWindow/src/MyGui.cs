@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ScrollZoomWindow.Rendering;
+using Rendering;
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -1,4 +1,4 @@
-using ScrollZoomWindow.Rendering;
+using Rendering;
 using System.Drawing;
 
 namespace ScrollZoomWindow

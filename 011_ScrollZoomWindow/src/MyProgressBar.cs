@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using ScrollZoomWindow.Rendering;
+using Rendering;
 using System.Drawing;
 
 namespace ScrollZoomWindow

@@ -708,7 +708,7 @@ namespace ScrollZoomWindow
             {
                 // While waiting, or when no image has arrived, only the loading overlay is drawn
                 // and the zoom and region labels are hidden.
-                if (State == ViewState.Wait || (State == ViewState.None && _newImage == null))
+                if (State == ViewState.WAITING_FOR_IMAGE || _newImage == null)
                 {
                     _lblZoomInfo.Visible = false;
                     _lblRegionInfo.Visible = false;
@@ -717,7 +717,7 @@ namespace ScrollZoomWindow
 
                     MyGui.Render();
                 }
-                else if (State == ViewState.None && _newImage != null)
+                else
                 {
                     _loadingInfo.Visible = false;
                     PointF center = new PointF(Size.Width / 2.0f, Size.Height / 2.0f);
@@ -1037,7 +1037,7 @@ namespace ScrollZoomWindow
             _newImage = null;
             _loadingInfo.Location = new Point(Size.Width / 2, Size.Height / 2);
             _loadingInfo.Visible = true;
-            this.State = ViewState.Wait;
+            this.State = ViewState.WAITING_FOR_IMAGE;
         }
         public void Start()
         {

@@ -1,12 +1,14 @@
 namespace ScrollZoomWindow
 {
     /// <summary>
-    /// View states; no use of them appears among these files.
+    /// What the preview shows: the spinner while waiting for an image, else the latest frame
+    /// (live, or while a property is being configured).
     /// </summary>
     public enum ViewState
     {
         Live,
-        Wait,
-        None
+        WAITING_FOR_IMAGE,
+        None,
+        CONFIGURATION
     }
 }
