@@ -35,7 +35,11 @@ namespace IScanner
         DPI,
         VideoFormat,
         PerspectiveCorrection,
-        Hdr
+        Hdr,
+        Iris,
+        CrossFocus,
+        Destination,
+        FirmwareVersion
     }
 
     /// <summary>

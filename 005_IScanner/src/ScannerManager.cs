@@ -28,9 +28,8 @@ using Util;
  				_factoryList = new List<IScannerFactory>();					
  				_factoryDict = new Dictionary<string, IScannerFactory>();
                 string path = Application.StartupPath;                                      
-                // The pattern is matched without regard to case on Windows, so files ending in
-                // ".dll" are found as well.
-                string[] files = Directory.GetFiles(path,"*.Dll");
+                // The files end in ".dll"; hosts with case-sensitive names match only that spelling.
+                string[] files = Directory.GetFiles(path,"*.dll");
                 foreach(string file in files)
                 {
                     try
@@ -124,7 +123,7 @@ using Util;
 			string managerLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
 			// Loads from the folder of this assembly, not from the path that was scanned, so both
 			// folders must be the same.
-			string file = Path.Combine(Path.GetDirectoryName(managerLocation), name + ".Dll");
+			string file = Path.Combine(Path.GetDirectoryName(managerLocation), name + ".dll");
 			Assembly asm = Assembly.LoadFile(file);
             if(asm != null)
             {

@@ -129,7 +129,7 @@ namespace PluginInterface
             {
                 // The cast throws if FindProperty returns a property that is not an
                 // ISwitchProperty; a missing property reads as false.
-                var switchProperty = (ISwitchProperty)_scanner.FindProperty(PropertyID.VerticalFlip);
+                var switchProperty = (ISwitchProperty)_scanner.FindProperty(PropertyID.VFlip);
                 return switchProperty != null && switchProperty.Switch;
             }
         }
@@ -138,7 +138,7 @@ namespace PluginInterface
         {
             get
             {
-                var switchProperty = (ISwitchProperty)_scanner.FindProperty(PropertyID.HorizontalFlip);
+                var switchProperty = (ISwitchProperty)_scanner.FindProperty(PropertyID.HFlip);
                 return switchProperty != null && switchProperty.Switch;
             }
         }

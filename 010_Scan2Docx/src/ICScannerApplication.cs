@@ -308,7 +308,7 @@ namespace Scan2Docx
 
             if (e.Control && e.KeyCode == Keys.F)
             {
-                IOnePushProperty p = (IOnePushProperty)_scanner.FindProperty(PropertyID.Autofocus);
+                IOnePushProperty p = (IOnePushProperty)_scanner.FindProperty(PropertyID.FocusOnePush);
                 if (p != null)
                 {
                     p.Push();
@@ -538,7 +538,7 @@ namespace Scan2Docx
 					}
 					else if (item == glassBarItem_focus)
 					{
-						IOnePushProperty prop = (IOnePushProperty)_scanner.FindProperty(PropertyID.Autofocus);
+						IOnePushProperty prop = (IOnePushProperty)_scanner.FindProperty(PropertyID.FocusOnePush);
 						if (prop != null && prop.Available)
 						{
 							prop.Push();
@@ -761,9 +761,9 @@ namespace Scan2Docx
 
         void _scanner_OnPropertyPreChanged(object sender, PropertyUpdateEventArgs e)
         {
-            if (e.ID == PropertyID.Focus || e.ID == PropertyID.CrossFocus
-                || e.ID == PropertyID.Iris || e.ID == PropertyID.ScanArea
-                || e.ID == PropertyID.FeedPaperFormat)
+            if (e.ID == PropertyID.FocusRange || e.ID == PropertyID.CrossFocus
+                || e.ID == PropertyID.Iris || e.ID == PropertyID.PaperFormat
+                || e.ID == PropertyID.PaperFormat)
             {
                 // While these properties change, the preview switches to configuration state. The
                 // state is only assigned when it differs.
@@ -774,7 +774,7 @@ namespace Scan2Docx
                     scrollZoomWindow1.State = ViewState.CONFIGURATION;
                 }
             }
-            else if (e.ID == PropertyID.Autofocus)
+            else if (e.ID == PropertyID.FocusOnePush)
             {
                 // At autofocus start, frames are dropped and a waiting state is shown. The
                 // Autofocus case in Scanner_OnPropertyChanged clears both.
@@ -803,22 +803,22 @@ namespace Scan2Docx
                         settingsDlg.UpdatePropertyControls();
                     }
                     break;
-                case PropertyID.AutoCrop:
-                    ICPerspectiveCorrection autocorrection = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.AutoCrop);
+                case PropertyID.PerspectiveCorrection:
+                    ICPerspectiveCorrection autocorrection = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.PerspectiveCorrection);
                     if (autocorrection != null)
                     {
                         scrollZoomWindow1.PerspectiveRoiEnabled = autocorrection.Switch;
                     }
                     break;
-				case PropertyID.Autofocus:
+				case PropertyID.FocusOnePush:
 					// Ends the autofocus pause begun in _scanner_OnPropertyPreChanged.
 					_ended = false; 
 					scrollZoomWindow1.IsWaiting = false;
                     break;
-                case PropertyID.FeedPaperFormat:
+                case PropertyID.PaperFormat:
 					UpdatePaperformat();
                     break;
-                case PropertyID.VirtFlip:
+                case PropertyID.VFlip:
                     scrollZoomWindow1.VFlip = ((ISwitchProperty)_scanner.Properties.Find(p => p.ID == e.ID)).Switch;
                     RectangleF flippedRect = scrollZoomWindow1.CropRectangle;
                     
@@ -838,7 +838,7 @@ namespace Scan2Docx
                     }
 					scrollZoomWindow1.Redraw(false);
 					break;
-                case PropertyID.HirtFlip:
+                case PropertyID.HFlip:
 					scrollZoomWindow1.HFlip = ((ISwitchProperty)_scanner.Properties.Find(p => p.ID == e.ID)).Switch;
 					RectangleF mirroredRect = scrollZoomWindow1.CropRectangle;
 					// A horizontal flip mirrors the opposite axis to the vertical flip: Y when
@@ -1131,7 +1131,7 @@ namespace Scan2Docx
 				_scanner.OnNoImagesInLiveMode += new EventHandler(_scanner_OnNoImagesInLiveMode);
 
                 // default paperformat
-                IListProperty paperFormatList = (IListProperty)_scanner.FindProperty(PropertyID.ScanArea);
+                IListProperty paperFormatList = (IListProperty)_scanner.FindProperty(PropertyID.PaperFormat);
                 if (paperFormatList != null)
                 {
                     // Every device starts with its default scan area.
@@ -1139,7 +1139,7 @@ namespace Scan2Docx
                 }
 
                 // perespective correction ROI
-                ICPerspectiveCorrection autocorrection = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.AutoCrop);
+                ICPerspectiveCorrection autocorrection = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.PerspectiveCorrection);
                 if (autocorrection != null)
                 {
                     scrollZoomWindow1.PerspectiveRoiEnabled = autocorrection.Switch;
@@ -1546,7 +1546,7 @@ namespace Scan2Docx
 				{
 					Bitmap image = input;
 					// correcting perspective
-					ICPerspectiveCorrection correction = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.AutoCrop);
+					ICPerspectiveCorrection correction = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.PerspectiveCorrection);
 					if(correction != null && correction.Switch)
 					{
 						Bitmap transformed = correction.TransformImage(image);
@@ -1659,7 +1659,7 @@ namespace Scan2Docx
 			IOnePushProperty prop = null;
 			if(enableByScanner)
 			{
-				prop = (IOnePushProperty)_scanner.FindProperty(PropertyID.Autofocus);
+				prop = (IOnePushProperty)_scanner.FindProperty(PropertyID.FocusOnePush);
 			} 
 
 			bool enablePushProperties = enableByScanner && prop != null && prop.Available;
@@ -1830,8 +1830,8 @@ namespace Scan2Docx
 			ICScanner.ICScanner icscanner = (ICScanner.ICScanner)_scanner;
 			if (icscanner != null && icscanner.IsUSB3Cam)
 			{
-				IProperty prop3 = _scanner.FindProperty(IScanner.PropertyID.FeedPaperFormat);
-				IListProperty prop26 = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.ScanArea);
+				IProperty prop3 = _scanner.FindProperty(IScanner.PropertyID.PaperFormat);
+				IListProperty prop26 = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.PaperFormat);
 
 				// For USB3 cameras, the feed paper format's metadata names a scan area. It is
 				// applied only when the scan area list contains that name.
@@ -1935,7 +1935,7 @@ namespace Scan2Docx
 
 		private void UpdateOverlayPerspectiveRoi()
 		{
-			ICPerspectiveCorrection autocorrection = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.AutoCrop);
+			ICPerspectiveCorrection autocorrection = (ICPerspectiveCorrection)_scanner.FindProperty(PropertyID.PerspectiveCorrection);
 			if(autocorrection != null && autocorrection.CornersAvailable)
 			{
 				scrollZoomWindow1.PerspectiveRoi = autocorrection.Corners;
