@@ -121,7 +121,9 @@ namespace VerticalImageStrip2
 
         public void Clear()
         {
-            FireItemsRomevedEvent(this.ToList()); // ToList: Copy 
+            var items = this.ToList(); // ToList: Copy 
+            base.Clear();
+            FireItemsRomevedEvent(items);
             AlertChanged();
         }
         /// <summary>

@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using OSIcon;
-using Log;
-using Log.LogOperate;
 
 namespace VerticalImageStrip2
 {
@@ -77,6 +75,7 @@ namespace VerticalImageStrip2
             SetListViewSpacing(this.listView1, 128, 105);
             this.listView1.LargeImageList = this.imageList1;
             this.listView1.SmallImageList = this.imageList1;
+            this.listView1.BeforeLabelEdit += (s, e) => IsRenaming = true;
             this.SizeChanged += new EventHandler(VImageStrip_SizeChanged);
         }
 
@@ -366,6 +365,7 @@ namespace VerticalImageStrip2
 
         private void listView1_AfterLabelEdit(object sender, LabelEditEventArgs e)
         {
+            IsRenaming = false;
             // A null label means the edit was cancelled or left unchanged. In that case no rename
             // is reported.
             if (e.Label == null)
