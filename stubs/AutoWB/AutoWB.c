@@ -131,7 +131,7 @@ void unsharpmaskfilter(void *dest, void *src, int width, int height, int stride)
     const unsigned char *s = src;
     unsigned char *d = dest;
     size_t w1 = (size_t)width + 1;
-    long *sum = calloc(w1 * (height + 1) * 3, sizeof(long));
+    unsigned int *sum = calloc(w1 * (height + 1) * 3, sizeof(unsigned int));
     for (int y = 0; y < height; y++)
         for (int x = 0; x < width; x++)
             for (int c = 0; c < 3; c++)
@@ -144,10 +144,12 @@ void unsharpmaskfilter(void *dest, void *src, int width, int height, int stride)
             int ya = y < 2 ? 0 : y - 2, yb = y + 3 > height ? height : y + 3;
             const unsigned char *p = s + (size_t)y * stride + x * 4;
             unsigned char *q = d + (size_t)y * stride + x * 4;
+            unsigned int area = (xb - xa) * (yb - ya);
             for (int c = 0; c < 3; c++)
             {
-                long box = sum[(yb * w1 + xb) * 3 + c] - sum[(ya * w1 + xb) * 3 + c] - sum[(yb * w1 + xa) * 3 + c] + sum[(ya * w1 + xa) * 3 + c];
-                q[c] = clampByte(2.0 * p[c] - (double)box / ((xb - xa) * (yb - ya)));
+                unsigned int box = sum[(yb * w1 + xb) * 3 + c] - sum[(ya * w1 + xb) * 3 + c] - sum[(yb * w1 + xa) * 3 + c] + sum[(ya * w1 + xa) * 3 + c];
+                int v = 2 * p[c] - (int)((box + area / 2) / area);
+                q[c] = v < 0 ? 0 : v > 255 ? 255 : v;
             }
             q[3] = p[3];
         }
