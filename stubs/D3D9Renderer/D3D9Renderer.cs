@@ -226,13 +226,8 @@ namespace Rendering
             g.RotateTransform(rotation);
             g.ScaleTransform(sx, sy);
             g.TranslateTransform(-texture.Handle.X, -texture.Handle.Y);
-            using (ImageAttributes attributes = new ImageAttributes())
-            {
-                // Edge pixels repeat outward, so neighbouring tiles meet without seams.
-                attributes.SetWrapMode(WrapMode.TileFlipXY);
-                Rectangle part = new Rectangle(Point.Empty, texture.Used);
-                g.DrawImage(texture.Bitmap, part, 0, 0, part.Width, part.Height, GraphicsUnit.Pixel, attributes);
-            }
+            Rectangle part = new Rectangle(Point.Empty, texture.Used);
+            g.DrawImage(texture.Bitmap, part, part, GraphicsUnit.Pixel);
         }
 
         /// <summary>

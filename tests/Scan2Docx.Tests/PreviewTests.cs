@@ -1,0 +1,97 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using ScrollZoomWindow;
+using Xunit;
+
+namespace Scan2Docx.Tests
+{
+    public class PreviewTests
+    {
+        /// <summary>
+        /// Hands mouse events to the preview's own handlers, as the window would.
+        /// </summary>
+        private class MouseTarget : ScrollZoomWindow.ScrollZoomWindow
+        {
+            public void Down(int x, int y) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            public void Drag(int x, int y) => OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x, y, 0));
+            public void DoubleClick(int x, int y) => OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, x, y, 0));
+        }
+
+        private static void AssertNear(PointF expected, PointF actual)
+        {
+            Assert.Equal(expected.X, actual.X, 3);
+            Assert.Equal(expected.Y, actual.Y, 3);
+        }
+
+        [Fact]
+        public void ControllerMapsWindowAndDataPointsAtZeroAndNinetyDegrees()
+        {
+            ScrollZoomController controller = new ScrollZoomController(new Control { ClientSize = new Size(800, 600) });
+            controller.ImageSize = new Size(1280, 960);
+            controller.ZoomFactor = 1e-07f;
+
+            Assert.Equal(0.625f, controller.ZoomFactor, 5);
+            AssertNear(new PointF(640, 480), controller.DataPointFromWindowPoint(new PointF(400, 300)));
+            AssertNear(new PointF(100, 50), controller.WindowPointFromDataPoint(new PointF(160, 80)));
+
+            controller.Angle = 90;
+            Assert.Equal(new Size(960, 1280), controller.DataSize);
+            // Fit at 90 degrees: 600 / 1280, the turned image centred 175 px from the left.
+            AssertNear(new PointF(175, 0), controller.WindowPointFromDataPoint(PointF.Empty));
+            AssertNear(new PointF(320, 640), controller.DataPointFromWindowPoint(controller.WindowPointFromDataPoint(new PointF(320, 640))));
+        }
+
+        [Fact]
+        public void ZoomKeepsTheDataPointUnderTheCursor()
+        {
+            ScrollZoomController controller = new ScrollZoomController(new Control { ClientSize = new Size(800, 600) });
+            controller.ImageSize = new Size(1280, 960);
+            controller.ZoomFactor = 1;
+            PointF before = controller.DataPointFromWindowPoint(new PointF(300, 200));
+
+            controller.Zoom(new Point(300, 200), 1.2f);
+
+            Assert.Equal(1.2f, controller.ZoomFactor, 5);
+            AssertNear(before, controller.DataPointFromWindowPoint(new PointF(300, 200)));
+        }
+
+        [Fact]
+        public void CornerDragPastTheOppositeCornerIsNormalisedAndSnapped()
+        {
+            using (MouseTarget preview = new MouseTarget { Size = new Size(512, 512), SnapSize = new Size(100, 100) })
+            {
+                RectangleF published = RectangleF.Empty;
+                preview.RegionUpdate += (s, e) => published = e.Rectangle;
+                preview.CropRectangle = new RectangleF(0.25f, 0.25f, 0.5f, 0.5f);
+
+                // The 256x256 default image fits at zoom 2: the right bottom handle sits at 384.
+                preview.Down(384, 384);
+                preview.Drag(64, 64);
+
+                RectangleF expected = new RectangleF(0.13f, 0.13f, 0.12f, 0.12f);
+                Assert.Equal(expected.X, published.X, 4);
+                Assert.Equal(expected.Width, published.Width, 4);
+                Assert.Equal(expected.Height, preview.CropRectangle.Height, 4);
+                Assert.Equal(new Rectangle(13, 13, 12, 12), preview.PixelRegion);
+            }
+        }
+
+        [Fact]
+        public void DoubleClickOnTheCentreHandleResetsTheCrop()
+        {
+            using (MouseTarget preview = new MouseTarget { Size = new Size(512, 512), SnapSize = new Size(100, 100) })
+            {
+                RectangleF published = RectangleF.Empty;
+                preview.RegionUpdate += (s, e) => published = e.Rectangle;
+                preview.CropRectangle = new RectangleF(0.25f, 0.25f, 0.25f, 0.25f);
+
+                preview.Down(192, 192);
+                preview.DoubleClick(192, 192);
+
+                Assert.Equal(new RectangleF(0, 0, 1, 1), published);
+                Assert.Equal(new RectangleF(0, 0, 1, 1), preview.CropRectangle);
+            }
+        }
+    }
+}
