@@ -1,12 +1,15 @@
 // Stand-in for a PDF rasterizer: draws a PDF page with System.Drawing for printing and for
 // turning a page into a picture. It draws the page's images (JPEG, and 8-bit grey or RGB
-// images) where the page's content stream places them, also inside form XObjects, on white;
-// text and vector graphics are not drawn.
+// images) where the page's content stream places them, also inside form XObjects, on white,
+// and the text of simple (one byte per character) fonts in one sans-serif face at its position
+// and size; composite fonts, vector graphics and colours are not drawn.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Runtime.InteropServices;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Content;
@@ -45,10 +48,35 @@ namespace DocumentLayout
 		static void Draw(CSequence content, PdfDictionary resources, Matrix ctm, Graphics g)
 		{
 			var stack = new System.Collections.Generic.Stack<Matrix>();
+			Matrix tm = new Matrix(), lm = new Matrix();
+			float size = 12, leading = 0;
+			bool simpleFont = true;
 			foreach (CObject obj in content)
 			{
 				if (!(obj is COperator op)) continue;
-				if (op.Name == "q") stack.Push(ctm.Clone());
+				if (op.Name == "BT") { tm = new Matrix(); lm = new Matrix(); }
+				else if (op.Name == "Tf")
+				{
+					size = Num(op.Operands[1]);
+					PdfDictionary font = resources?.Elements.GetDictionary("/Font")?.Elements.GetDictionary(((CName)op.Operands[0]).Name);
+					simpleFont = font?.Elements.GetName("/Subtype") != "/Type0";
+				}
+				else if (op.Name == "TL") leading = Num(op.Operands[0]);
+				else if (op.Name == "Tm" || op.Name == "Td" || op.Name == "TD" || op.Name == "T*" || op.Name == "'" || op.Name == "\"")
+				{
+					if (op.Name == "Tm") lm = new Matrix(Num(op.Operands[0]), Num(op.Operands[1]), Num(op.Operands[2]), Num(op.Operands[3]), Num(op.Operands[4]), Num(op.Operands[5]));
+					else if (op.Name == "Td" || op.Name == "TD") lm.Translate(Num(op.Operands[0]), Num(op.Operands[1]), MatrixOrder.Prepend);
+					else lm.Translate(0, -leading, MatrixOrder.Prepend);
+					if (op.Name == "TD") leading = -Num(op.Operands[1]);
+					tm = lm.Clone();
+				}
+				if (op.Name == "Tj" || op.Name == "TJ" || op.Name == "'" || op.Name == "\"")
+				{
+					CObject last = op.Operands[op.Operands.Count - 1];
+					string text = last is CArray array ? string.Concat(array.OfType<CString>().Select(c => c.Value)) : ((CString)last).Value;
+					if (simpleFont) ShowText(g, text, size, tm, ctm);
+				}
+				else if (op.Name == "q") stack.Push(ctm.Clone());
 				else if (op.Name == "Q" && stack.Count > 0) ctm = stack.Pop();
 				else if (op.Name == "cm")
 				{
@@ -79,6 +107,27 @@ namespace DocumentLayout
 						Draw(ContentReader.ReadContent(xobj.Stream.UnfilteredValue), xobj.Elements.GetDictionary("/Resources") ?? resources, inner, g);
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// Draws text with its baseline at the text matrix's origin and moves the text matrix on
+		/// by the drawn width.
+		/// </summary>
+		static void ShowText(Graphics g, string text, float size, Matrix tm, Matrix ctm)
+		{
+			text = Encoding.GetEncoding(1252).GetString(text.Select(c => (byte)c).ToArray());
+			Matrix m = tm.Clone();
+			m.Multiply(ctm, MatrixOrder.Append);
+			float[] e = m.Elements;
+			float scale = (float)Math.Sqrt(Math.Abs(e[0] * e[3] - e[1] * e[2]));
+			if (scale * size < 0.5f) return;
+			using (var font = new Font(FontFamily.GenericSansSerif, size * scale, GraphicsUnit.World))
+			{
+				float ascent = size * scale * font.FontFamily.GetCellAscent(FontStyle.Regular) / font.FontFamily.GetEmHeight(FontStyle.Regular);
+				var format = StringFormat.GenericTypographic;
+				g.DrawString(text, font, Brushes.Black, e[4], e[5] - ascent, format);
+				tm.Translate(g.MeasureString(text, font, PointF.Empty, format).Width / scale, 0, MatrixOrder.Prepend);
 			}
 		}
 
