@@ -49,7 +49,7 @@ namespace ICScanner
         }
 
         public ICAutoColor(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, PropertyID id)
-            : base(scanner, id, PropertyType.Switch)
+            : base(scanner, id, PropertyType.SwitchProperty)
         {
             mIC = ic;
             _scanner = scanner;

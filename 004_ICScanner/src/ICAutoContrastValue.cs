@@ -14,11 +14,11 @@ namespace ICScanner
         int _value;
 
         public ICAutoContrastValue(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, IScanner.PropertyID id)
-              : base(scanner, id, PropertyType.Range)
+              : base(scanner, id, PropertyType.RangeProperty)
         {
             // The auto-contrast property may not exist yet when this runs, so it is looked up
             // again lazily in Available and in the Value setter.
-            _pAutoContrast = (ICContrast2)scanner.FindProperty(PropertyID.AutoContrast);
+            _pAutoContrast = (ICContrast2)scanner.FindProperty(PropertyID.Contrast2);
         }
 
         public override void Reset()
@@ -32,7 +32,7 @@ namespace ICScanner
             {
                 if (_pAutoContrast == null)
                 {
-                    _pAutoContrast = (ICContrast2)Scanner.FindProperty(PropertyID.AutoContrast);
+                    _pAutoContrast = (ICContrast2)Scanner.FindProperty(PropertyID.Contrast2);
                 }
                 return _pAutoContrast != null && _pAutoContrast.Switch == true;
             }
@@ -63,7 +63,7 @@ namespace ICScanner
                 _value = Math.Min(Maximum, Math.Max(Minimum, value));
                 if (_pAutoContrast == null)
                 {
-                    _pAutoContrast = (ICContrast2)Scanner.FindProperty(PropertyID.AutoContrast);
+                    _pAutoContrast = (ICContrast2)Scanner.FindProperty(PropertyID.Contrast2);
                 }
                 if (_pAutoContrast != null)
                 {

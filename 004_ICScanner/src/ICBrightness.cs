@@ -15,7 +15,7 @@ namespace ICScanner
         private Filter _gammaFilter = new Filter();
 
         public ICBrightness(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id)
-            : base(scanner, id, PropertyType.Range)
+            : base(scanner, id, PropertyType.RangeProperty)
         {
             FrameFilterContainer frameFilterContainer = ic.Tag as FrameFilterContainer;
             if (frameFilterContainer != null)

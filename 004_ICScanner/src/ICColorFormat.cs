@@ -22,7 +22,7 @@ namespace ICScanner
 		Filter _filter = new Filter();
 
 		public ICColorFormat(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, PropertyID id)
-			: base(scanner, id, PropertyType.List)
+			: base(scanner, id, PropertyType.ListProperty)
 		{
 			mIC = ic;
 

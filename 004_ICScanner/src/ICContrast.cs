@@ -15,7 +15,7 @@ namespace ICScanner
         private Filter _contrastFilter = new Filter();
         
         public ICContrast(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id)
-            : base(scanner, id, PropertyType.Range)
+            : base(scanner, id, PropertyType.RangeProperty)
         {
             // The filter can only run if the control's Tag holds a filter container; otherwise the
             // property marks itself invalid and the factory drops it.

@@ -23,7 +23,7 @@ namespace ICScanner
         }
 
         public ICContrast2(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, PropertyID id)
-            : base(scanner, id, PropertyType.Switch)
+            : base(scanner, id, PropertyType.SwitchProperty)
         {
             mIC = ic;
             // Default is off, so Reset disables the filter.
@@ -35,7 +35,7 @@ namespace ICScanner
             _filter.Fps = 10; // initial setting
             // The frame rate list value is a string; it is parsed as a float and truncated, for
             // example "7.5" becomes 7.
-            scanner.OnPropertyChanged += (s, e) => { if (e.ID == PropertyID.FRAME_RATE) _filter.Fps = (int)Convert.ToSingle(((IListProperty)scanner.FindProperty(PropertyID.FRAME_RATE)).Value); };
+            scanner.OnPropertyChanged += (s, e) => { if (e.ID == PropertyID.Framerate) _filter.Fps = (int)Convert.ToSingle(((IListProperty)scanner.FindProperty(PropertyID.Framerate)).Value); };
         }
 
         public override bool Available

@@ -30,7 +30,7 @@ namespace ICScanner
         }
 
         public ICDPI(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, IScanner.PropertyID id)
-            : base(scanner, id, PropertyType.List)
+            : base(scanner, id, PropertyType.ListProperty)
         {
             _IC = ic;
 

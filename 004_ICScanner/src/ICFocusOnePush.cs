@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using IScanner;
-using Log;
 using TIS.Imaging;
 using System.Threading;
 
@@ -23,7 +22,7 @@ namespace ICScanner
         private Thread _focusThread;
 
         public ICFocusOnePush(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id)
-            : base(scanner, id, PropertyType.OnePush)
+            : base(scanner, id, PropertyType.OnePushProperty)
         {
             _ic = ic;
             mProperty = (VCDButtonProperty)ic.VCDPropertyItems.FindInterface(VCDIDs.VCDID_Focus, VCDIDs.VCDElement_OnePush, VCDIDs.VCDInterface_Button);

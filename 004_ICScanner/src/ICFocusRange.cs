@@ -11,7 +11,7 @@ namespace ICScanner
         private VCDRangeProperty mProperty;
 
         public ICFocusRange(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id) :
-            base(scanner, id, PropertyType.Range)
+            base(scanner, id, PropertyType.RangeProperty)
 		{
             // Looks up the focus value through its range interface; cameras without focus give
             // null.

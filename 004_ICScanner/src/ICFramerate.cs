@@ -25,7 +25,7 @@ namespace ICScanner
         }
 
         public ICFramerate(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id)
-            : base(scanner, id, PropertyType.List)
+            : base(scanner, id, PropertyType.ListProperty)
         {
             mIC = ic;
             Update();

@@ -22,7 +22,7 @@ namespace ICScanner
 		}
 
 		public ICHFlip(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, PropertyID id)
-			: base(scanner, id, PropertyType.Switch)
+			: base(scanner, id, PropertyType.SwitchProperty)
 		{
 			mIC = ic;
 		}

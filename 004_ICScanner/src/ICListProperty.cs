@@ -19,7 +19,7 @@ namespace ICScanner
         }
 
         public ICListProperty(IScanner.IScanner scanner, VCDMapStringsProperty property, PropertyID id)
-            : base(scanner, id, PropertyType.List)
+            : base(scanner, id, PropertyType.ListProperty)
         {
             mProperty = property;
         }

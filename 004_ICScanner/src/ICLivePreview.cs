@@ -21,7 +21,7 @@ namespace ICScanner
         }
        
         public ICLivePreview(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id) :
-			base(scanner, id, PropertyType.Switch)
+			base(scanner, id, PropertyType.SwitchProperty)
 		{
 			mIC = ic;
 		}

@@ -24,7 +24,7 @@ namespace ICScanner
 		}
 
 		public ICLowPerformanceMode(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, PropertyID id)
-			: base(scanner, id, PropertyType.Switch)
+			: base(scanner, id, PropertyType.SwitchProperty)
 		{
 			mIC = ic;
 			// Captured once at construction and not read again in the code shown.
@@ -115,7 +115,7 @@ namespace ICScanner
 					mIC.VideoFormat = newVideoFormat;
 					// The frame rates on offer depend on the format, so the FRAME_RATE property is
 					// refreshed.
-					ICPropertyFactory.Properties[mIC].Find(o => o.ID == PropertyID.FRAME_RATE).Update();
+					ICPropertyFactory.Properties[mIC].Find(o => o.ID == PropertyID.Framerate).Update();
 					RaisePropertyUpdate();
 					if (liveState)
 					{

@@ -30,7 +30,7 @@ namespace ICScanner
         #region Constructor
 
         public ICPaperFormatNew(IScanner.IScanner scanner, ICImagingControl ic, PropertyID id):
-            base(scanner, id, PropertyType.List)
+            base(scanner, id, PropertyType.ListProperty)
         {
             this._IC = ic;
 

@@ -27,7 +27,7 @@ namespace ICScanner
 		}
 
 		public ICPerspectiveCorrection(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, PropertyID id)
-			: base(scanner, id, PropertyType.Switch)
+			: base(scanner, id, PropertyType.SwitchProperty)
 		{
 			mIC = ic;
 			_filter = new PerspectiveCorrectionFilter();

@@ -30,7 +30,7 @@ namespace ICScanner
                 new VCDInfo() { VCDId=VCDIDs.VCDID_Hue , VCDElement=VCDIDs.VCDElement_Value , VCDInterface=VCDIDs.VCDInterface_Range}},
             { PropertyID.Saturation,
                 new VCDInfo() { VCDId=VCDIDs.VCDID_Saturation , VCDElement=VCDIDs.VCDElement_Value , VCDInterface=VCDIDs.VCDInterface_Range}},
-            { PropertyID.Whitebalance,
+            { PropertyID.WhiteBalance,
                 new VCDInfo() { VCDId=VCDIDs.VCDID_WhiteBalance , VCDElement=VCDIDs.VCDElement_Value , VCDInterface=VCDIDs.VCDInterface_Range}},
             { PropertyID.Gain,
                 new VCDInfo() { VCDId=VCDIDs.VCDID_Gain , VCDElement=VCDIDs.VCDElement_Value , VCDInterface=VCDIDs.VCDInterface_Range}}
@@ -42,23 +42,23 @@ namespace ICScanner
         /// </summary>
         private Dictionary<PropertyID, Type> VirtualProperties = new Dictionary<PropertyID, Type>
         {
-            { PropertyID.PerformanceMode, typeof(ICLowPerformanceMode) },
+            { PropertyID.LowPerformanceMode, typeof(ICLowPerformanceMode) },
             { PropertyID.Framerate, typeof(ICFramerate) },
-            { PropertyID.Videoformat, typeof(ICVideoformat) },
-            { PropertyID.Colormode, typeof(ICColorFormat) },
-            { PropertyID.Paperformat, typeof(ICPaperFormatNew) },
-            { PropertyID.LivepreviewEnabled, typeof(ICLivePreview) },
+            { PropertyID.VideoFormat, typeof(ICVideoformat) },
+            { PropertyID.ColorFormat, typeof(ICColorFormat) },
+            { PropertyID.PaperFormat, typeof(ICPaperFormatNew) },
+            { PropertyID.LivePreview, typeof(ICLivePreview) },
             { PropertyID.Brightness, typeof(ICBrightness) },
             { PropertyID.FocusOnePush, typeof(ICFocusOnePush) },
             { PropertyID.FocusRange, typeof(ICFocusRange) },
             { PropertyID.VFlip, typeof(ICVFlip) },
             { PropertyID.HFlip, typeof(ICHFlip) },
             { PropertyID.AutoColor, typeof (ICAutoColor) },
-            { PropertyID.Unsharpmask, typeof(ICUnsharpMask) },
+            { PropertyID.UnsharpMask, typeof(ICUnsharpMask) },
             { PropertyID.Contrast, typeof(ICContrast) },
             { PropertyID.Contrast2, typeof(ICContrast2) },
             { PropertyID.DPI, typeof(ICDPI) },
-            { PropertyID.AutoContrastFactor, typeof (ICAutoContrastValue) },
+            { PropertyID.AutoContrastValue, typeof (ICAutoContrastValue) },
             { PropertyID.PerspectiveCorrection, typeof(ICPerspectiveCorrection) }
         };
 

@@ -13,7 +13,7 @@ namespace ICScanner
         private VCDRangeProperty mProperty;
 
         public ICRangeProperty(IScanner.IScanner scanner, VCDRangeProperty property, PropertyID id)
-            : base(scanner, id, PropertyType.Range)
+            : base(scanner, id, PropertyType.RangeProperty)
         {
             mProperty = property;
         }

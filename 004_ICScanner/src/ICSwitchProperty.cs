@@ -11,7 +11,7 @@ namespace ICScanner
         private VCDSwitchProperty mProperty;
 
         public ICSwitchProperty(IScanner.IScanner scanner, VCDSwitchProperty property, PropertyID id)
-            : base(scanner, id, PropertyType.Switch)
+            : base(scanner, id, PropertyType.SwitchProperty)
         {
             mProperty = property;
         }

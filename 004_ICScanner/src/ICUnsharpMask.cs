@@ -51,7 +51,7 @@ namespace ICScanner
         bool mEnabled = true;
 
         public ICUnsharpMask(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, IScanner.PropertyID id)
-            : base(scanner, id, PropertyType.Switch)
+            : base(scanner, id, PropertyType.SwitchProperty)
         {
             mIC = ic;
             _filter = new Filter();

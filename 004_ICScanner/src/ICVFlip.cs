@@ -24,7 +24,7 @@ namespace ICScanner
         }
 
         public ICVFlip(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, IScanner.PropertyID id)
-                   : base(scanner, id, PropertyType.Switch)
+                   : base(scanner, id, PropertyType.SwitchProperty)
         {
             mIC = ic;
         }

@@ -25,7 +25,7 @@ namespace ICScanner
         }
 
         public ICVideoformat(IScanner.IScanner scanner, TIS.Imaging.ICImagingControl ic, IScanner.PropertyID id)
-                  : base(scanner, id, IScanner.PropertyType.List)
+                  : base(scanner, id, IScanner.PropertyType.ListProperty)
         {
             mIC = ic;
             Update();

@@ -89,7 +89,7 @@ namespace ICScanner.ScannerProperties
         Filter _filter = new Filter();
 
         public ICGamma (IScanner.IScanner scanner, ICImagingControl ic, PropertyID id):
-            base(scanner, id, PropertyType.Filter)
+            base(scanner, id, PropertyType.FilterProperty)
 		{
             FrameFilterContainer filterContainer;
 
