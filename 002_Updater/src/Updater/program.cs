@@ -145,7 +145,7 @@ namespace Updater
                     {
                         //If the display Name is the Update Job, restart it.
 
-                        if (bitsJob.DisplayName == string.Format("GalroMex{0}",product))
+                        if (bitsJob.DisplayName == string.Format("TISUpdate{0}",product))
                         {
                             switch (bitsJob.State)
                             {
