@@ -12,7 +12,8 @@ using D3DXMath;
 namespace Rendering
 {
     /// <summary>
-    /// A 2D renderer drawing into a back buffer bitmap; Flip copies it to the window.
+    /// A 2D renderer drawing into a back buffer bitmap; Flip swaps it with the front buffer that
+    /// the window shows.
     /// </summary>
     public class D3D9Renderer : IRenderer
     {
@@ -64,9 +65,14 @@ namespace Rendering
                 DisposeBuffers();
                 _backBuffer = new Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height), PixelFormat.Format32bppArgb);
                 _frontBuffer = new Bitmap(_backBuffer.Width, _backBuffer.Height, PixelFormat.Format32bppArgb);
-                _graphics = Graphics.FromImage(_backBuffer);
-                _graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
+                CreateGraphics();
             }
+        }
+
+        private void CreateGraphics()
+        {
+            _graphics = Graphics.FromImage(_backBuffer);
+            _graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
         }
 
         public void Cls()
@@ -88,11 +94,11 @@ namespace Rendering
             }
             lock (_frontLock)
             {
-                using (Graphics g = Graphics.FromImage(_frontBuffer))
-                {
-                    g.CompositingMode = CompositingMode.SourceCopy;
-                    g.DrawImageUnscaled(_backBuffer, 0, 0);
-                }
+                Bitmap shown = _backBuffer;
+                _backBuffer = _frontBuffer;
+                _frontBuffer = shown;
+                _graphics.Dispose();
+                CreateGraphics();
             }
             if (!_presentPending)
             {
