@@ -150,11 +150,11 @@ namespace dwmGlassBar
         /// </summary>
         public void Draw(Graphics g)
         {
-            Rectangle r = ClientRectangle;
             if (!_visible)
             {
                 return;
             }
+            Rectangle r = ClientRectangle;
             if (_isSeparator)
             {
                 int x = r.X + r.Width / 2;
