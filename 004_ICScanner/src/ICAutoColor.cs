@@ -202,7 +202,7 @@ namespace ICScanner
                 fixed (short* hlsPtr = _hlsBuffer)
                 {
                     // hlsStride is width*6 bytes: three shorts of two bytes each per pixel.
-                    HistogramAdjustment(srcPtr, destPtr, hlsPtr, width * 6, width, height, stride);
+                    HistogramAdjustment(destPtr, srcPtr, hlsPtr, width * 6, width, height, stride);
                 }
             }
 
