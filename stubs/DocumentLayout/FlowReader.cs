@@ -51,8 +51,16 @@ namespace DocumentLayout
 			using (var doc = WordprocessingDocument.Open(file, false))
 			{
 				MainDocumentPart main = doc.MainDocumentPart;
-				foreach (W.Paragraph p in main.Document.Body.Descendants<W.Paragraph>())
+				foreach (var element in main.Document.Body.Descendants().Where(e => e is W.Paragraph || e is W.AltChunk))
 				{
+					// An altChunk holding RTF is read in its place.
+					if (element is W.AltChunk chunk)
+					{
+						var part = main.GetPartById(chunk.Id.Value);
+						if (part.ContentType.Contains("rtf")) using (var r = new StreamReader(part.GetStream(), Encoding.GetEncoding(1252))) blocks.AddRange(ReadRtf(r.ReadToEnd()));
+						continue;
+					}
+					var p = (W.Paragraph)element;
 					var text = new StringBuilder();
 					foreach (var e in p.Descendants())
 					{

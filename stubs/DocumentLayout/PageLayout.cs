@@ -30,42 +30,46 @@ namespace DocumentLayout
 				if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new FailsafeFontResolver();
 			}
 			var font = new XFont("Arial", 11);
+			// A page gets its graphics when something is drawn on it, so no empty content stream
+			// is written for a page left blank.
 			PdfPage page = first ?? doc.AddPage();
-			XGraphics gfx = XGraphics.FromPdfPage(page);
+			XGraphics gfx = null, measure = XGraphics.CreateMeasureContext(new XSize(page.Width.Point, page.Height.Point), XGraphicsUnit.Point, XPageDirection.Downwards);
 			double y = Margin, lineHeight = font.GetHeight();
 			double width = page.Width.Point - 2 * Margin, bottom = page.Height.Point - Margin;
-			Action newPage = () =>
+			Func<double, XGraphics> place = h =>
 			{
-				gfx.Dispose();
-				gfx = XGraphics.FromPdfPage(doc.AddPage());
-				y = Margin;
+				if (y + h > bottom)
+				{
+					gfx?.Dispose();
+					gfx = null;
+					page = doc.AddPage();
+					y = Margin;
+				}
+				return gfx ?? (gfx = XGraphics.FromPdfPage(page));
 			};
 
 			foreach (Block b in blocks)
 			{
-				if (b.PageBreak) newPage();
+				if (b.PageBreak) place(double.MaxValue);
 				else if (b.Image != null)
 				{
 					XImage img = XImage.FromStream(new MemoryStream(b.Image));
 					double w = b.Width > 0 ? b.Width : img.PointWidth, h = b.Height > 0 ? b.Height : img.PointHeight;
 					double scale = Math.Min(1, Math.Min(width / w, (bottom - Margin) / h));
-					w *= scale;
-					h *= scale;
-					if (y + h > bottom) newPage();
-					gfx.DrawImage(img, Margin, y, w, h);
-					y += h;
+					place(h * scale).DrawImage(img, Margin, y, w * scale, h * scale);
+					y += h * scale;
 				}
 				else
 				{
-					foreach (string line in Wrap(gfx, b.Text.Replace("\t", "    "), font, width))
+					foreach (string line in Wrap(measure, b.Text.Replace("\t", "    "), font, width))
 					{
-						if (y + lineHeight > bottom) newPage();
-						gfx.DrawString(line, font, XBrushes.Black, Margin, y, XStringFormats.TopLeft);
+						XGraphics g = place(lineHeight);
+						if (line.Length > 0) g.DrawString(line, font, XBrushes.Black, Margin, y, XStringFormats.TopLeft);
 						y += lineHeight;
 					}
 				}
 			}
-			gfx.Dispose();
+			gfx?.Dispose();
 		}
 
 		/// <summary>
