@@ -48,24 +48,24 @@ namespace ScrollZoomWindow
         public float ZoomFactor
         {
             get { return Math.Max(_zoom, Math.Min(_windowSize.Width / (float)DataSize.Width, _windowSize.Height / (float)DataSize.Height)); }
-            set { _zoom = value; }
-        }
-
-        /// <summary>
-        /// Offset of the image centre from the window centre. It is held so that an image larger
-        /// than the window keeps covering it and a smaller one stays centred.
-        /// </summary>
-        public PointF DrawingOrigin
-        {
-            get
+            set
             {
-                float zoom = ZoomFactor;
-                float maxX = Math.Max(0, (DataSize.Width * zoom - _windowSize.Width) / 2);
-                float maxY = Math.Max(0, (DataSize.Height * zoom - _windowSize.Height) / 2);
-                return new PointF(Math.Max(-maxX, Math.Min(maxX, _origin.X)), Math.Max(-maxY, Math.Min(maxY, _origin.Y)));
+                _zoom = value;
+                _origin = DrawingOrigin;
             }
         }
 
+        /// <summary>
+        /// Offset of the image centre from the window centre, the pan.
+        /// </summary>
+        public PointF DrawingOrigin
+        {
+            get { return Clamp(_origin); }
+        }
+
+        /// <summary>
+        /// Maps a pixel of the displayed image to a client pixel.
+        /// </summary>
         public PointF WindowPointFromDataPoint(PointF p)
         {
             float zoom = ZoomFactor;
@@ -74,6 +74,9 @@ namespace ScrollZoomWindow
                 origin.Y + _windowSize.Height / 2.0f + zoom * (p.Y - DataSize.Height / 2.0f));
         }
 
+        /// <summary>
+        /// Maps a client pixel to a pixel of the displayed image.
+        /// </summary>
         public PointF DataPointFromWindowPoint(PointF p)
         {
             float zoom = ZoomFactor;
@@ -90,8 +93,8 @@ namespace ScrollZoomWindow
             PointF data = DataPointFromWindowPoint(p);
             _zoom = ZoomFactor * factor;
             float zoom = ZoomFactor;
-            _origin = new PointF(p.X - _windowSize.Width / 2.0f - zoom * (data.X - DataSize.Width / 2.0f),
-                p.Y - _windowSize.Height / 2.0f - zoom * (data.Y - DataSize.Height / 2.0f));
+            _origin = Clamp(new PointF(p.X - _windowSize.Width / 2.0f - zoom * (data.X - DataSize.Width / 2.0f),
+                p.Y - _windowSize.Height / 2.0f - zoom * (data.Y - DataSize.Height / 2.0f)));
         }
 
         /// <summary>
@@ -99,8 +102,19 @@ namespace ScrollZoomWindow
         /// </summary>
         public void Move(Point delta)
         {
-            PointF origin = DrawingOrigin;
-            _origin = new PointF(origin.X - delta.X, origin.Y - delta.Y);
+            _origin = Clamp(new PointF(_origin.X - delta.X, _origin.Y - delta.Y));
+        }
+
+        /// <summary>
+        /// Limits an origin so the image covers the window along an axis where it is larger and
+        /// stays centred where it is smaller.
+        /// </summary>
+        private PointF Clamp(PointF origin)
+        {
+            float zoom = ZoomFactor;
+            float maxX = Math.Max(0, (DataSize.Width * zoom - _windowSize.Width) / 2);
+            float maxY = Math.Max(0, (DataSize.Height * zoom - _windowSize.Height) / 2);
+            return new PointF(Math.Max(-maxX, Math.Min(maxX, origin.X)), Math.Max(-maxY, Math.Min(maxY, origin.Y)));
         }
 
         /// <summary>

@@ -57,6 +57,19 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
+        public void PanStopsAtTheImageEdgeAndIsNotKeptWhileFitted()
+        {
+            ScrollZoomController controller = new ScrollZoomController(new Control { ClientSize = new Size(800, 600) });
+            controller.ImageSize = new Size(1280, 960);
+            controller.Move(new Point(-100, -60));
+            controller.ZoomFactor = 1;
+            Assert.Equal(PointF.Empty, controller.DrawingOrigin);
+
+            controller.Move(new Point(-1000, 50));
+            Assert.Equal(new PointF(240, -50), controller.DrawingOrigin);
+        }
+
+        [Fact]
         public void CornerDragPastTheOppositeCornerIsNormalisedAndSnapped()
         {
             using (MouseTarget preview = new MouseTarget { Size = new Size(512, 512), SnapSize = new Size(100, 100) })
