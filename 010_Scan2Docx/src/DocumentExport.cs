@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Drawing;
 using System.Drawing.Imaging;
-using ElnorioScan;
 
 namespace Scan2Docx{
 	/// <summary>
@@ -97,7 +96,7 @@ namespace Scan2Docx{
 				bool overWriteAll = false;
 				int count = 0;
 				
-				foreach(ElnorioScan.VerticalImageStrip2.ImageItem item in items){
+				foreach(VerticalImageStrip2.ImageItem item in items){
 					// The progress window belongs to the UI thread, so it is updated only through
 					// Invoke.
 					parent.Invoke(new Action(delegate() { win.Info = item.Name; }));

@@ -20,7 +20,6 @@ using ScrollZoomWindow;
 using dwmGlassBar;
 using FootSwitch;
 
-using TXTextControl;
 
 namespace Scan2Docx
 {
@@ -173,6 +172,7 @@ namespace Scan2Docx
             dataView.OnExportItem += dataView_OnExportItem;
             dataView.OnDeleteItem += dataView_OnDeleteItem;
             dataView.OnUpdated += dataView_OnSelectedItemChanged;
+            dataView.ItemNameChanged += dataView_ItemNameChanged;
             dataView.TempPath = _tempPath;
             dataView.ProgramPath = _programPath;
 
@@ -719,6 +719,29 @@ namespace Scan2Docx
             {
                 dataView.SelectedItem.Rename();
             }
+        }
+
+        /// <summary>
+        /// After a label edit: renames the page and its file, or refuses an invalid or taken name.
+        /// </summary>
+        private void dataView_ItemNameChanged(object sender, VImageStrip.ItemNameChangedEventArgs e)
+        {
+            string filename = Path.Combine(_tempPath, e.Newname + e.Item.Extension);
+            if (filename == e.Item.Filename)
+            {
+                return;
+            }
+            if (!IsValidFilename(e.Newname) || File.Exists(filename))
+            {
+                MessageBox.Show(LocalizationManager.GetString("ICScannerApplication_FilenameNotValid"), "Scan2Docx");
+                // The list view takes the edited label after this handler, so the old name is
+                // shown again afterwards.
+                BeginInvoke(new Action(() => dataView.UpdateIcon(e.Item)));
+                return;
+            }
+            File.Move(e.Item.Filename, filename);
+            e.Item.Filename = filename;
+            e.Item.Name = e.Newname;
         }
 
         #endregion
@@ -1604,7 +1627,7 @@ namespace Scan2Docx
             string cntStr = _scanCount.ToString();
             // Left-pads the counter to three digits: 7 becomes "007" and 42 becomes "042". 1234
             // stays as it is.
-            for (int i = 0; i < 3 - cntStr.Length; cntStr = "0" + cntStr, ++i) ;
+            cntStr = cntStr.PadLeft(3, '0');
 
             string name = _newPageName + " " + cntStr;
             string filepath = System.IO.Path.Combine(_tempPath, name);
@@ -1638,7 +1661,7 @@ namespace Scan2Docx
             string str_extension = Path.GetExtension(tmp_filename);
             string cntStr = _scanCount.ToString();
 
-            for (int i = 0; i < 3 - cntStr.Length; cntStr = "0" + cntStr, ++i) ;
+            cntStr = cntStr.PadLeft(3, '0');
 
             string name = _newPageName + " " + cntStr;
             string filepath = Path.Combine(_tempPath, name + str_extension);
@@ -1957,7 +1980,7 @@ namespace Scan2Docx
 
         private void InitTempPath()
         {
-            _tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Scan2Docx\\temp");
+            _tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Scan2Docx", "temp");
             if (!System.IO.Directory.Exists(_tempPath))
             {
                 System.IO.Directory.CreateDirectory(_tempPath);

@@ -357,7 +357,7 @@ namespace Scan2Docx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to E&amp;xit.
+        ///   Looks up a localized string similar to &amp;About.
         /// </summary>
         internal static string ICScannerApplication_menuItem11 {
             get {
@@ -366,7 +366,7 @@ namespace Scan2Docx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to E&amp;xport....
+        ///   Looks up a localized string similar to &amp;Help.
         /// </summary>
         internal static string ICScannerApplication_menuItem2 {
             get {
@@ -375,7 +375,7 @@ namespace Scan2Docx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &amp;Save.
+        ///   Looks up a localized string similar to &amp;Help.
         /// </summary>
         internal static string ICScannerApplication_menuItem3 {
             get {

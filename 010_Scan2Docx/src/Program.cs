@@ -1,23 +1,14 @@
-using Cedar;
-using dIMAGEdoc;
-using dTWAIN;
-using ImageUtil;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
 using PdfSharp.Pdf.IO;
 using PluginInterface;
-using ScanCommon;
-using ScanCommon.CustomControls;
 using System;
 using System.Drawing.Printing;
 using System.IO.Ports;
 using System.Threading;
 using System.Windows.Forms;
 using Util;
-using ScanCommon.Util;
 using System.Drawing.Imaging;
-using Albetec.VIS2;
-using dTWAIN.NET;
 
 namespace Scan2Docx
 {
