@@ -103,7 +103,15 @@ namespace Rendering
             if (!_presentPending)
             {
                 _presentPending = true;
-                _control.BeginInvoke(new MethodInvoker(Present));
+                try
+                {
+                    _control.BeginInvoke(new MethodInvoker(Present));
+                }
+                catch
+                {
+                    _presentPending = false;
+                    throw;
+                }
             }
         }
 
