@@ -385,21 +385,26 @@ namespace ICScanner
             {
                 if (_scanRequested && _scanImage == null)
                 {
-                    _scanImage = ToBitmap(e.Frame);
+                    _scanImage = ToBitmap(e.Frame, false);
                     _scanDone.Set();
                 }
             }
             EventHandler<ImageGrabedEventArgs> handler = ImageAvailable;
             if (handler != null)
             {
-                using (Bitmap image = ToBitmap(e.Frame))
+                using (Bitmap image = ToBitmap(e.Frame, true))
                 {
                     handler(this, new ImageGrabedEventArgs(image));
                 }
             }
         }
 
-        private static unsafe Bitmap ToBitmap(IFrame frame)
+        /// <summary>
+        /// Copies a frame into a new bitmap. The preview draws live images the way a camera's
+        /// device-independent bitmaps are laid out, bottom row first, so live images are handed
+        /// on in that row order; scans keep the frame's own order.
+        /// </summary>
+        private static unsafe Bitmap ToBitmap(IFrame frame, bool bottomUp)
         {
             int width = frame.FrameType.Width;
             int height = frame.FrameType.Height;
@@ -407,7 +412,8 @@ namespace ICScanner
             BitmapData data = image.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
             for (int y = 0; y < height; y++)
             {
-                Buffer.MemoryCopy(frame.Ptr + y * width * 4, (byte*)data.Scan0 + y * data.Stride, width * 4, width * 4);
+                int row = bottomUp ? height - 1 - y : y;
+                Buffer.MemoryCopy(frame.Ptr + row * width * 4, (byte*)data.Scan0 + y * data.Stride, width * 4, width * 4);
             }
             image.UnlockBits(data);
             return image;
