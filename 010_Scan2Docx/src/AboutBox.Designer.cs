@@ -30,7 +30,7 @@ namespace Scan2Docx
             this.MinimizeBox = false;
             this.Name = "AboutBox";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "About";
             this.ResumeLayout(false);
         }
