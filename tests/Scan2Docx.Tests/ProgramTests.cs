@@ -247,6 +247,10 @@ namespace Scan2Docx.Tests
             ClickBar(app, "glassBarItem_brightness");
             MoveSlider(Application.OpenForms.OfType<BrightnessSlider>().Single(), brightness.Maximum);
             Assert.Equal(brightness.Maximum, brightness.Value);
+
+            ClickBar(app, "glassBarItem_contrast");
+            MoveSlider(Application.OpenForms.OfType<ContrastSlider>().Single(), 40);
+            Assert.Equal(40, ((IRangeProperty)Scanner(app).FindProperty(PropertyID.Contrast)).Value);
         }
 
         /// <summary>
