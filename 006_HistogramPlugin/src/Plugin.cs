@@ -24,7 +24,7 @@ namespace HistogramPlugin
 
         public override PluginInterface.PluginLoadStyle LoadStyle
         {
-            get { return PluginInterface.PluginLoadStyle.OnAppLaunched; }
+            get { return PluginInterface.PluginLoadStyle.Automatic; }
         }
 
         public override IPlugin GetInstance()

@@ -80,7 +80,7 @@ namespace PluginInterface
             {
                 _plugins = new List<string>();
                 _factoryDict = new Dictionary<string, IPluginFactory>();
-                var files = Directory.GetFiles(Application.StartupPath + @"\Plugins", "*.icp");
+                var files = Directory.GetFiles(Path.Combine(Application.StartupPath, "Plugins"), "*.icp");
                 foreach (var file in files)
                 {
                     try
