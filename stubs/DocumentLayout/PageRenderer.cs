@@ -93,7 +93,10 @@ namespace DocumentLayout
 							if (img == null) continue;
 							var pts = new[] { new PointF(0, 1), new PointF(1, 1), new PointF(0, 0) };
 							ctm.TransformPoints(pts);
-							g.DrawImage(img, pts);
+							// Mono's printing scales a parallelogram destination wrongly, so an
+							// upright image is drawn into its rectangle.
+							if (Math.Abs(pts[0].Y - pts[1].Y) < 0.01f && Math.Abs(pts[0].X - pts[2].X) < 0.01f) g.DrawImage(img, new RectangleF(pts[0].X, pts[0].Y, pts[1].X - pts[0].X, pts[2].Y - pts[0].Y));
+							else g.DrawImage(img, pts);
 						}
 					}
 					else if (xobj.Elements.GetName("/Subtype") == "/Form")
@@ -126,7 +129,12 @@ namespace DocumentLayout
 			{
 				float ascent = size * scale * font.FontFamily.GetCellAscent(FontStyle.Regular) / font.FontFamily.GetEmHeight(FontStyle.Regular);
 				var format = StringFormat.GenericTypographic;
-				g.DrawString(text, font, Brushes.Black, e[4], e[5] - ascent, format);
+				// Drawn as a path: Mono's printing puts DrawString text at the wrong place.
+				using (var path = new GraphicsPath())
+				{
+					path.AddString(text, font.FontFamily, (int)FontStyle.Regular, size * scale, new PointF(e[4], e[5] - ascent), format);
+					g.FillPath(Brushes.Black, path);
+				}
 				tm.Translate(g.MeasureString(text, font, PointF.Empty, format).Width / scale, 0, MatrixOrder.Prepend);
 			}
 		}
