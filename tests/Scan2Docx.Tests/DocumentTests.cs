@@ -113,6 +113,7 @@ namespace Scan2Docx.Tests
             finally
             {
                 app.Close();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             }
         }
 
