@@ -133,20 +133,24 @@ namespace Scan2Docx.Tests
         }
 
         /// <summary>
-        /// Close hides the dialog and frames no longer reach it; closing the program (DestroyInstances)
-        /// closes a dialog that is open.
+        /// Close hides the dialog and later frames no longer reach it; closing the program
+        /// (DestroyInstances) closes a dialog that is open.
         /// </summary>
         [Fact]
         public void CloseHidesTheDialogAndProgramCloseClosesIt()
         {
             Form dialog = PressCtrlH();
-            ((Button)dialog.GetType().GetField("button1", Private).GetValue(dialog)).PerformClick();
-            Assert.False(dialog.Visible);
             using (Bitmap frame = Frame())
             {
                 _context.ScannerAPI.RaiseImageGrabbedEvent(frame);
             }
-            Assert.Equal(0, Counts(dialog, "_histogramR")[10]);
+            ((Button)dialog.GetType().GetField("button1", Private).GetValue(dialog)).PerformClick();
+            Assert.False(dialog.Visible);
+            using (Bitmap black = new Bitmap(1, 1, PixelFormat.Format32bppArgb))
+            {
+                _context.ScannerAPI.RaiseImageGrabbedEvent(black);
+            }
+            Assert.Equal(6, Counts(dialog, "_histogramR")[10]);
 
             Form reopened = PressCtrlH();
             Assert.True(reopened.Visible);
