@@ -42,9 +42,12 @@ namespace Scan2Docx.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
             Page(Color.Red, Color.Blue);
             Environment.SetEnvironmentVariable("TIS_STANDIN_IMAGE", _image);
-            // The plug-in folder is looked for beside the test host, where there is none: the
-            // first look fails (as it would without plug-ins) before the window asks.
-            try { var plugins = PluginManager.Plugins; } catch (DirectoryNotFoundException) { }
+            // The window's plug-in scan looks beside the test host, where there are none: the
+            // program's plug-in is loaded from this folder's Plugins as PluginTests does.
+            if (typeof(PluginManager).GetField("_factoryDict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
+            {
+                new PluginTests().Dispose();
+            }
         }
 
         public void Dispose()
