@@ -726,12 +726,14 @@ namespace Scan2Docx
         /// </summary>
         private void dataView_ItemNameChanged(object sender, VImageStrip.ItemNameChangedEventArgs e)
         {
-            string filename = Path.Combine(_tempPath, e.Newname + e.Item.Extension);
+            // Mono's label editor keeps the line break of the Enter key that ends the edit.
+            string newName = e.Newname.TrimEnd('\r', '\n');
+            string filename = Path.Combine(_tempPath, newName + e.Item.Extension);
             if (filename == e.Item.Filename)
             {
                 return;
             }
-            if (!IsValidFilename(e.Newname) || File.Exists(filename))
+            if (!IsValidFilename(newName) || File.Exists(filename))
             {
                 MessageBox.Show(LocalizationManager.GetString("ICScannerApplication_FilenameNotValid"), "Scan2Docx");
                 // The list view takes the edited label after this handler, so the old name is
@@ -741,7 +743,8 @@ namespace Scan2Docx
             }
             File.Move(e.Item.Filename, filename);
             e.Item.Filename = filename;
-            e.Item.Name = e.Newname;
+            e.Item.Name = newName;
+            BeginInvoke(new Action(() => dataView.UpdateIcon(e.Item)));
         }
 
         #endregion

@@ -312,7 +312,8 @@ namespace Scan2Docx.Tests
                 Pump(() => _messages == 1);
             }
             Assert.Equal("Page 001", first.Name);
-            Rename(strip, 0, "Cover");
+            // Ended with Enter: the label editor keeps its line break.
+            Rename(strip, 0, "Cover\n");
             Assert.Equal("Cover", first.Name);
             Assert.True(File.Exists(Path.Combine(_temp, "Cover.jpg")));
             Assert.False(File.Exists(Path.Combine(_temp, "Page 001.jpg")));
