@@ -162,6 +162,8 @@ namespace Scan2Docx{
 								if(warningDlg.Result == DialogResult.Cancel) break;
 								else if(warningDlg.Result == DialogResult.Ignore) overWriteAll = true;
 								else if(warningDlg.Result == DialogResult.No) continue;
+								try{ File.Copy(path, newFile, true); }
+								catch{ MessageBox.Show("Failed to save " + item.Name + item.Extension +"."); }
 							}
 							catch{
 								MessageBox.Show("Failed to save " + item.Name + item.Extension +".");
@@ -221,6 +223,7 @@ namespace Scan2Docx{
 				        // Single throws if there is not exactly one JPEG encoder. The catch below
 				        // reports that as a save error.
 				        image.Save(filename, codecsInfo.Single(i => i.MimeType == "image/jpeg"), codecParameters);
+				        WriteJpegResolution(filename, image);
 						break;
 						
 					case eImageFormat.BMP:
@@ -233,7 +236,24 @@ namespace Scan2Docx{
 				}
 			}
 			catch(Exception){
-				MessageBox.Show(_saveError);
+				MessageBox.Show(string.Format(_saveError, filename));
+			}
+		}
+		
+		/// <summary>
+		/// Writes the image's resolution into the JFIF header of the JPEG file, which Mono's
+		/// encoder leaves without one.
+		/// </summary>
+		/// <param name="filename">Path of the JPEG file.</param>
+		/// <param name="image">Image whose resolution is written.</param>
+		internal static void WriteJpegResolution(string filename, Image image){
+			using(FileStream file = new FileStream(filename, FileMode.Open, FileAccess.ReadWrite)){
+				byte[] header = new byte[11];
+				file.Read(header, 0, 11);
+				if(System.Text.Encoding.ASCII.GetString(header, 6, 4) != "JFIF") return;
+				int x = (int)Math.Round(image.HorizontalResolution), y = (int)Math.Round(image.VerticalResolution);
+				file.Position = 13;
+				file.Write(new byte[] { 1, (byte)(x >> 8), (byte)x, (byte)(y >> 8), (byte)y }, 0, 5);
 			}
 		}
 		

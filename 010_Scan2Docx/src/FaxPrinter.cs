@@ -83,6 +83,7 @@ namespace Scan2Docx
                     settings.FromPage = 1;
                     PrintDocument printdoc = new PrintDocument();
                     printdoc.PrinterSettings = settings;
+                    doc.Print(printdoc);
                 }
             }
             else
@@ -178,7 +179,9 @@ namespace Scan2Docx
                         }
 
                         bitmap.SetResolution(res, res);
-                        e.Graphics.DrawImage(bitmap, pageSettings.Margins.Left, pageSettings.Margins.Top);
+                        // At its size in hundredths of an inch: Mono's DrawImage(image, x, y) ignores
+                        // the resolution.
+                        e.Graphics.DrawImage(bitmap, pageSettings.Margins.Left, pageSettings.Margins.Top, bitmap.Width * 100 / res, bitmap.Height * 100 / res);
                     }
                 }
                 // HasMorePages must be true for the next page to be requested.

@@ -1028,7 +1028,7 @@ namespace Scan2Docx
 			while(File.Exists(NewTargetFileName) == true)
 			{
 				i++;
-				NewTargetFileName = string.Format("{0}\\{1}({2}){3}", Path.GetDirectoryName(TargetFileName), Path.GetFileNameWithoutExtension(TargetFileName), i, Path.GetExtension(TargetFileName));
+				NewTargetFileName = Path.Combine(Path.GetDirectoryName(TargetFileName), string.Format("{0}({1}){2}", Path.GetFileNameWithoutExtension(TargetFileName), i, Path.GetExtension(TargetFileName)));
 			}
 
 			return NewTargetFileName;
@@ -2049,11 +2049,12 @@ namespace Scan2Docx
             // uses to name the item.
             string filepath = System.IO.Path.Combine(_tempPath, name + ".jpg");
             img.Save(filepath, imageEncoder, para);
+            DocumentExport.WriteJpegResolution(filepath, img);
         }
 
         bool DeleteTempImage(string name, string ext, bool throwEx = false)
         {
-            string imagepath = _tempPath + "\\" + name + ext;
+            string imagepath = System.IO.Path.Combine(_tempPath, name + ext);
             try
             {
                 System.IO.File.Delete(imagepath);
@@ -2150,8 +2151,9 @@ namespace Scan2Docx
                                     using (System.Drawing.Bitmap image = new Bitmap(item.Filename))
                                     {
                                         // Uses the resolution stored in the image. Temp pages
-                                        // carry the scanner DPI from SaveImageToTemp.
-                                        pdfDoc.AddImage(image, item.Filename, image.HorizontalResolution, _imageSettings.JPGQuality);
+                                        // carry the scanner DPI from SaveImageToTemp; a JPEG
+                                        // without one reads as 0 under Mono and 96 on Windows.
+                                        pdfDoc.AddImage(image, item.Filename, image.HorizontalResolution > 0 ? image.HorizontalResolution : 96, _imageSettings.JPGQuality);
                                     }
                                 }
                                 else

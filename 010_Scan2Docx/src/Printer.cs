@@ -243,7 +243,9 @@ namespace Scan2Docx
 
                         image.SetResolution(resolution, resolution);
 
-                        e.Graphics.DrawImage(image, pageSettings.Margins.Left, pageSettings.Margins.Top);
+                        // At its size in hundredths of an inch: Mono's DrawImage(image, x, y) ignores
+                        // the resolution.
+                        e.Graphics.DrawImage(image, pageSettings.Margins.Left, pageSettings.Margins.Top, image.Width * 100 / resolution, image.Height * 100 / resolution);
                     }
                 }
 
