@@ -114,7 +114,7 @@ namespace Scan2Docx
                 imageItems.Where(i => File.Exists(i.Filename)).ToList().ForEach(item =>
                 {
                     ctrl.Invoke(new Action(() => { win.Info = item.Name; }));
-                    if(item.Extension == ".jpg")
+                    if(new[] { ".jpg", ".jpeg", ".png", ".bmp" }.Contains(item.Extension))
                     {
                         using (Bitmap bitmap = new Bitmap(item.Filename))
                         {
