@@ -43,13 +43,14 @@ namespace Scan2Docx.Tests
 
         /// <summary>
         /// Loads the plug-in once, as PluginManager's folder scan does for each Plugins/*.icp (the
-        /// scan looks in Application.StartupPath, which under the test host is the SDK's folder),
-        /// and starts it with a fresh context.
+        /// scan looks in Application.StartupPath, which under the test host is the SDK's folder,
+        /// so a scan made by another test finds none), and starts it with a fresh context.
         /// </summary>
         public PluginTests()
         {
             FieldInfo factories = typeof(PluginManager).GetField("_factoryDict", Private);
-            if (factories.GetValue(null) == null)
+            var loaded = (Dictionary<string, IPluginFactory>)factories.GetValue(null);
+            if (loaded == null || !loaded.ContainsKey("HistogramPlugin"))
             {
                 string file = Path.Combine(Path.GetDirectoryName(typeof(PluginTests).Assembly.Location), "Plugins", "HistogramPlugin.icp");
                 object factory = typeof(PluginManager).GetMethod("CreateFactory", Private).Invoke(null, new object[] { file });
