@@ -5,7 +5,8 @@ namespace ScrollZoomWindow
 {
     /// <summary>
     /// One dedicated thread that raises OnRender whenever a frame was asked for. Requests made
-    /// while a pass is pending or running coalesce into one more pass.
+    /// while a pass is pending or running coalesce into one more pass. Each pass is followed by a
+    /// short pause that lets threads waiting for the lock the pass held take it.
     /// </summary>
     public class RenderThread
     {
@@ -59,6 +60,10 @@ namespace ScrollZoomWindow
                     return;
                 }
                 OnRender?.Invoke(this, EventArgs.Empty);
+                // A pass may take longer than the time between requests. Mono's Monitor is not
+                // fair: without a pause the next pass takes OnRender's lock again at once and a
+                // thread waiting for it (the camera's frame thread in UpdateImage) never gets it.
+                Thread.Sleep(1);
             }
         }
     }
