@@ -206,6 +206,10 @@ namespace Scan2Docx.Tests
             Thread.Sleep(500);
             Key(app, Keys.Control | Keys.Space);
             Pump(() => Strip(app).Items.Count == 2);
+            Page(Color.Red, Color.Blue);
+            ((ISwitchProperty)Scanner(app).FindProperty(PropertyID.HFlip)).Switch = true;
+            Pump(() => View(app).HFlip);
+            Thread.Sleep(500);
             ClickBar(app, null);
             Pump(() => Strip(app).Items.Count == 3);
 
@@ -220,6 +224,13 @@ namespace Scan2Docx.Tests
                 Assert.True(first.GetPixel(first.Width / 2, first.Height - 5).R > 200);
                 Assert.True(first.GetPixel(first.Width / 2, 5).B > 200);
                 Assert.True(second.GetPixel(second.Width / 2, 5).G > 200);
+                // Mirrored in the frame's own axes and then turned, as the preview shows it:
+                // the red half is at the top.
+                using (Bitmap third = new Bitmap(Path.Combine(_temp, "Page 003.jpg")))
+                {
+                    Assert.True(third.GetPixel(third.Width / 2, 5).R > 200);
+                    Assert.True(third.GetPixel(third.Width / 2, third.Height - 5).B > 200);
+                }
             }
         }
 
