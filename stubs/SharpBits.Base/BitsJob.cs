@@ -1,7 +1,7 @@
 // Stand-in for SharpBits.Base's BitsJob (a Windows BITS job): downloads its file on a worker thread
 // into a temporary file beside the local name, reports through the job events, and Complete()
 // moves the file to its local name. SHARPBITS_STANDIN_RATE (bytes per second) throttles transfers
-// like a BITS bandwidth policy.
+// like a BITS bandwidth policy. A transfer that ends short of the announced length is in error.
 using System;
 using System.IO;
 using System.Net;
@@ -261,6 +261,10 @@ namespace SharpBits.Base
 					if (generation != _generation)
 					{
 						return;
+					}
+					if (Progress.BytesTotal != ulong.MaxValue && Progress.BytesTransferred != Progress.BytesTotal)
+					{
+						throw new IOException("The transfer ended before the length the server announced.");
 					}
 					Progress.BytesTotal = Progress.BytesTransferred;
 					State = JobState.Transferred;

@@ -68,11 +68,11 @@ namespace Scan2Docx.Tests
 			}
 		}
 
-		/// <summary>Serves the update XML of a product.</summary>
-		private void Serve(string product, string version)
+		/// <summary>Serves the update XML of a product, whose setup is at url (by default the served setup.bin).</summary>
+		private void Serve(string product, string version, string url = null)
 		{
 			File.WriteAllText(Path.Combine(_dir, "www", "en_US", product + ".xml"),
-				$"<update>\n<version>{version}</version>\n<changelog>changes</changelog>\n<download>\n<url>http://127.0.0.1:{_port}/setup.bin</url>\n</download>\n</update>");
+				$"<update>\n<version>{version}</version>\n<changelog>changes</changelog>\n<download>\n<url>{url ?? $"http://127.0.0.1:{_port}/setup.bin"}</url>\n</download>\n</update>");
 		}
 
 		private string Log => File.ReadAllText(_dir + @"\TISUpdate\Log.txt");
@@ -130,6 +130,48 @@ namespace Scan2Docx.Tests
 			RunUpdater(w => step < clicks.Length ? Click(Button(w, clicks[step++])) : installShown = Button(w, "btnInstallNow").Visible, "en_US", _updater, "Newer");
 			Assert.True(installShown);
 			Assert.Equal(File.ReadAllBytes(Path.Combine(_dir, "www", "setup.bin")), File.ReadAllBytes(SavePath("Newer")));
+		}
+
+		[Fact]
+		public void DownloadEndingShortOfItsLengthEndsInTheErrorMessage()
+		{
+			// A server that announces 3000 bytes and closes the connection after 1000.
+			TcpListener dropping = new TcpListener(IPAddress.Loopback, 0);
+			dropping.Start();
+			dropping.BeginAcceptTcpClient(r =>
+			{
+				using (TcpClient client = dropping.EndAcceptTcpClient(r))
+				using (NetworkStream stream = client.GetStream())
+				{
+					stream.Read(new byte[4096], 0, 4096);
+					byte[] header = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 3000\r\n\r\n");
+					stream.Write(header, 0, header.Length);
+					stream.Write(new byte[1000], 0, 1000);
+				}
+			}, null);
+			Serve("Short", "9.0.0.0", $"http://127.0.0.1:{((IPEndPoint)dropping.LocalEndpoint).Port}/setup.bin");
+			bool clicked = false, installShown = false, errorShown = false;
+			RunUpdater(w =>
+			{
+				if (!clicked)
+				{
+					clicked = true;
+					Click(Button(w, "btnDownloadNow"));
+				}
+				installShown |= Button(w, "btnInstallNow").Visible;
+				// The job's error handler shows its message box on the download thread.
+				Form error = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Text == "Error");
+				if (error != null && !errorShown)
+				{
+					errorShown = true;
+					error.BeginInvoke(new Action(error.Close));
+				}
+				return false;
+			}, "en_US", _updater, "Short");
+			dropping.Stop();
+			Assert.True(errorShown);
+			Assert.False(installShown);
+			Assert.False(File.Exists(SavePath("Short")));
 		}
 
 		private static bool Click(Button button)
