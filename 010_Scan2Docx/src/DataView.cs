@@ -35,6 +35,7 @@ namespace Scan2Docx
             InitializeComponent();
             ListView.ContextMenuStrip = contextMenuStrip1;
             ImageStripUpdated += (sender, e) => RaiseUpdated();
+            ListView.SelectedIndexChanged += (sender, e) => RaiseUpdated();
         }
 
         /// <summary>

@@ -128,14 +128,14 @@ namespace Scan2Docx{
 								                         	warningDlg.ShowDialog(parent);
 								                         }));
 								// Cancel leaves the loop, and the finally block still disposes the
-								// bitmap. No skips this item without advancing count or imgIndex,
-								// so the next custom filename reuses the same index.
+								// bitmap. No keeps the existing file and saves nothing for this
+								// item; count and imgIndex still advance, as for a saved item.
 								if(warningDlg.Result == DialogResult.Cancel) break;
 								else if(warningDlg.Result == DialogResult.Ignore) ignoreAllFiles = false;
-								else if(warningDlg.Result == DialogResult.No) continue;
+								else if(warningDlg.Result == DialogResult.No) newFile = null;
 							}
 							
-							SaveImage(bmp, newFile, quality);
+							if(newFile != null) SaveImage(bmp, newFile, quality);
 						}
 						finally {
 							if (bmp != null){
@@ -161,9 +161,11 @@ namespace Scan2Docx{
 								                         }));
 								if(warningDlg.Result == DialogResult.Cancel) break;
 								else if(warningDlg.Result == DialogResult.Ignore) overWriteAll = true;
-								else if(warningDlg.Result == DialogResult.No) continue;
-								try{ File.Copy(path, newFile, true); }
-								catch{ MessageBox.Show("Failed to save " + item.Name + item.Extension +"."); }
+								else if(warningDlg.Result == DialogResult.No) newFile = null;
+								if(newFile != null){
+									try{ File.Copy(path, newFile, true); }
+									catch{ MessageBox.Show("Failed to save " + item.Name + item.Extension +"."); }
+								}
 							}
 							catch{
 								MessageBox.Show("Failed to save " + item.Name + item.Extension +".");

@@ -67,13 +67,13 @@ namespace Scan2Docx
         }
 
         /// <summary>
-        /// If any item is PDF or RTF, the whole set goes through the merge path; otherwise each
-        /// image is printed as one page.
+        /// If any item is PDF, RTF, DOCX or DOC, the whole set goes through the merge path;
+        /// otherwise each image is printed as one page.
         /// </summary>
         public void Send(Control ctrl)
         {
             var items = _items.OfType<ImageItem>().ToList();
-            if( items.Any( item => item.Extension == ".pdf" || item.Extension == ".rtf" ) )
+            if( items.Any( item => item.Extension == ".pdf" || item.Extension == ".rtf" || item.Extension == ".docx" || item.Extension == ".doc" ) )
             {
                 using (var doc = new PDFDocument(ctrl))
                 {
@@ -114,7 +114,7 @@ namespace Scan2Docx
                 imageItems.Where(i => File.Exists(i.Filename)).ToList().ForEach(item =>
                 {
                     ctrl.Invoke(new Action(() => { win.Info = item.Name; }));
-                    if(new[] { ".jpg", ".jpeg", ".png", ".bmp" }.Contains(item.Extension))
+                    if(item.Extension == ".jpg")
                     {
                         using (Bitmap bitmap = new Bitmap(item.Filename))
                         {

@@ -88,9 +88,9 @@ namespace Scan2Docx
 
 
 
-            // One PDF or RTF item sends the whole set through the merged PDF path; otherwise each
-            // image is printed directly.
-            if (imageItems.Any(item => item.Extension == ".pdf" || item.Extension == ".rtf"))
+            // One PDF, RTF, DOCX or DOC item sends the whole set through the merged PDF path;
+            // otherwise each image is printed directly.
+            if (imageItems.Any(item => item.Extension == ".pdf" || item.Extension == ".rtf" || item.Extension == ".docx" || item.Extension == ".doc"))
             {
                 try
                 {

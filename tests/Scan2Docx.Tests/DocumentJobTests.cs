@@ -8,8 +8,12 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DocumentFormat.OpenXml.Packaging;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using VerticalImageStrip2;
 using Xunit;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Scan2Docx.Tests
 {
@@ -121,7 +125,7 @@ namespace Scan2Docx.Tests
             List<ImageItem> items = new List<ImageItem> { Page("a.jpg", 30, 20, 96), Document("b.pdf"), Page("c.jpg", 30, 20, 96), Page("d.jpg", 30, 20, 96) };
             string[] targets = { "a.jpeg", "b.pdf", "c.jpeg", "d.jpeg" };
             Func<string[]> oldOnes = () => targets.Where(t => File.ReadAllText(Path.Combine(_out, t)) == "old").ToArray();
-            var answers = new Queue<string>(new[] { "cmdYes", "cmdYes", "cmdNo", "cmdCancel", "cmdYesAll", "cmdYesAll" });
+            var answers = new Queue<string>(new[] { "cmdYes", "cmdYes", "cmdNo", "cmdCancel", "cmdYesAll", "cmdYesAll", "cmdYes", "cmdNo", "cmdNo", "cmdYesAll" });
             foreach (string t in targets) File.WriteAllText(Path.Combine(_out, t), "old");
 
             using (Answer<SaveWarning>(w => Click(w, answers.Dequeue(), "Answer_Click")))
@@ -132,10 +136,17 @@ namespace Scan2Docx.Tests
 
                 foreach (string t in targets) File.WriteAllText(Path.Combine(_out, t), "old");
                 DocumentExport.SaveItems(_app, items, _out, DocumentExport.eImageFormat.JPEG, 80, false, "", 0);
+                // Yes to all is asked once for the images and once for the documents.
+                Assert.Empty(oldOnes());
+
+                // Custom names: a page answered No keeps its number, the next page takes the next.
+                targets = new[] { "q_1.jpeg", "q_2.pdf", "q_3.jpeg", "q_4.jpeg" };
+                foreach (string t in targets) File.WriteAllText(Path.Combine(_out, t), "old");
+                DocumentExport.SaveItems(_app, items, _out, DocumentExport.eImageFormat.JPEG, 80, true, "q", 1);
             }
-            // Yes to all is asked once for the images and once for the documents.
             Assert.Empty(answers);
-            Assert.Empty(oldOnes());
+            Assert.Equal(new[] { "q_2.pdf", "q_3.jpeg" }, oldOnes());
+            Assert.Equal(8, Directory.GetFiles(_out).Length);
         }
 
         [Fact]
@@ -198,6 +209,38 @@ namespace Scan2Docx.Tests
             int width = pages[0].Image.Width, height = (int)(width * 11 / 17.0);
             Assert.True(Black(pages[0], width - 5, 5) && Black(pages[0], 5, height - 5) && !Black(pages[0], 5, height + 5));
             Assert.True(Black(pages[1], 195, 95) && !Black(pages[1], 205, 95) && !Black(pages[1], 195, 105));
+
+            // A set with a DOCX page and no PDF is printed as one merged document, here by the
+            // installed CUPS-PDF printer into ~/PDF.
+            string docx = Path.Combine(_temp, "memo.docx");
+            using (WordprocessingDocument word = WordprocessingDocument.Create(docx, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                word.AddMainDocumentPart().Document = new W.Document(new W.Body(new W.Paragraph(new W.Run(new W.Text("Memo")))));
+            }
+            string printed = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            Directory.CreateDirectory(printed);
+            string[] before = Directory.GetFiles(printed);
+            printer = Activator.CreateInstance(Internal("Printer"), new List<ImageItem> { Page("p.jpg", 200, 100, 100), new ImageItem(_app, docx) }, _temp);
+            using (Answer<Form>(w => { if (w.Text == "Print") w.DialogResult = DialogResult.OK; }))
+            {
+                Internal("Printer").GetMethod("Print").Invoke(printer, new object[] { _app, 100f });
+            }
+            int printedPages = 0;
+            for (int i = 0; i < 300 && printedPages != 2; i++)
+            {
+                Thread.Sleep(100);
+                try
+                {
+                    using (PdfDocument pdf = PdfReader.Open(Directory.GetFiles(printed).Except(before).Single(), PdfDocumentOpenMode.Import))
+                    {
+                        printedPages = pdf.PageCount;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+            Assert.Equal(2, printedPages);
         }
 
         [Fact]

@@ -313,6 +313,17 @@ namespace Scan2Docx.Tests
                 app.AddImageToImageStrip(new Bitmap(page));
                 app.AddImageToImageStrip(new Bitmap(page));
             }
+            // A click on a page selects it, and the bar's Delete follows the selection.
+            dwmGlassBar.glassBarItem delete = Get<dwmGlassBar.glassBarItem>(app, "glassBarItem_delete");
+            Assert.False(delete.Enabled);
+            Control items = typeof(ListView).GetFields(Flags).Select(f => f.GetValue(strip.ListView)).OfType<Control>().Single(c => c.GetType().Name == "ItemControl");
+            Point middle = strip.ListView.Items[1].Bounds.Location + new Size(10, 10);
+            foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+            {
+                typeof(Control).GetMethod(handler, Flags).Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Left, 1, middle.X, middle.Y, 0) });
+            }
+            Assert.Equal(new[] { strip.Items.ElementAt(1) }, strip.SelectedItems);
+            Assert.True(delete.Enabled);
             Key(app, Keys.Control | Keys.A);
             Assert.Equal(3, strip.SelectedItems.Count);
 
