@@ -251,6 +251,7 @@ namespace Scan2Docx
 
             EnableLivePreview();
             UpdatePlugins();
+            if(_pluginContext != null && _scanner != null) _pluginContext.ScannerAPI.RaiseOpenedEvent();
             UpdateGui();
 
             SplashForm.Instance.Close();
@@ -766,6 +767,7 @@ namespace Scan2Docx
 
         void DeviceLostEvent(object sender, DeviceLostEventArgs e)
         {
+            if(_pluginContext != null) _pluginContext.ScannerAPI.RaiseDeviceLostEvent();
             // Invoke marshals this to the UI thread and blocks the raising thread until the
             // message box is closed.
             this.Invoke(new Action(() =>
@@ -883,6 +885,7 @@ namespace Scan2Docx
                 default:
                     break;
             }
+            if(_pluginContext != null) _pluginContext.ScannerAPI.RaisePropertyChangedEvent();
 
             // Invoke needs a window handle. Without one, the dialog refresh is skipped.
             if (this.IsHandleCreated)
@@ -972,6 +975,7 @@ namespace Scan2Docx
 					// Errors while closing the previous device are only logged, so the switch
 					// still goes ahead.
 					scrollZoomWindow1.IsWaiting = false;
+					if(_pluginContext != null) _pluginContext.ScannerAPI.RaiseClosingEvent();
 					_scanner.Close();
 					if(_scanner.DeviceValid)
 					{
@@ -997,6 +1001,7 @@ namespace Scan2Docx
 					LoadDeviceSettings(e.DeviceName);
 					EnableLivePreview();
 					UpdatePlugins();
+					if(_pluginContext != null && _scanner != null) _pluginContext.ScannerAPI.RaiseOpenedEvent();
 					if(settingsDlg != null && settingsDlg.Visible)
 					{
 						settingsDlg.Reset(_scanner);
@@ -1778,6 +1783,7 @@ namespace Scan2Docx
                 scrollZoomWindow1.End();
             }
 
+            if(_pluginContext != null && _scanner != null) _pluginContext.ScannerAPI.RaiseClosingEvent();
             PluginManager.DestroyInstances();
 
             //save config and free correct scanner

@@ -357,6 +357,87 @@ namespace Scan2Docx.Tests
         }
 
         /// <summary>
+        /// A plug-in that writes down the scanner events of every context it is handed.
+        /// </summary>
+        private sealed class EventsPlugin : IPlugin
+        {
+            public readonly List<string> Heard = new List<string>();
+
+            public override void OnLoad(PlugInAPIContext context)
+            {
+                UpdateContext(context);
+            }
+
+            public override void UpdateContext(PlugInAPIContext context)
+            {
+                context.ScannerAPI.Opened += (s, e) => Hear("Opened");
+                context.ScannerAPI.PropertyChanged += (s, e) => Hear("PropertyChanged");
+                context.ScannerAPI.Closing += (s, e) => Hear("Closing");
+                context.ScannerAPI.DeviceLost += (s, e) => Hear("DeviceLost");
+            }
+
+            private void Hear(string name)
+            {
+                lock (Heard) Heard.Add(name);
+            }
+
+            public bool Has(string name)
+            {
+                lock (Heard) return Heard.Contains(name);
+            }
+
+            public override void OnClose() { }
+            public override void SelectLanguage(string lang) { }
+        }
+
+        private sealed class EventsPluginFactory : IPluginFactory
+        {
+            public readonly EventsPlugin Plugin = new EventsPlugin();
+            public override string Name => "Events";
+            public override PluginLoadStyle LoadStyle => PluginLoadStyle.Automatic;
+            public override IPlugin GetInstance() => Plugin;
+            public override void DestroyInstance() { }
+            public override void SelectLanguage(string language) { }
+        }
+
+        [Fact]
+        public void PluginsHearTheScannersEvents()
+        {
+            // Found beside the program's plug-ins, as the program's folder scan adds a factory.
+            var factories = (Dictionary<string, IPluginFactory>)typeof(PluginManager).GetField("_factoryDict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            EventsPluginFactory factory = new EventsPluginFactory();
+            factories.Add("Events", factory);
+            try
+            {
+                ICScannerApplication app = Start();
+                Assert.True(factory.Plugin.Has("Opened"));
+                ClickBar(app, "glassBarItem_contrast");
+                MoveSlider(Application.OpenForms.OfType<ContrastSlider>().Last(), 40);
+                Pump(() => factory.Plugin.Has("PropertyChanged"));
+                Assert.False(factory.Plugin.Has("Closing"));
+                app.Close();
+                Assert.True(factory.Plugin.Has("Closing"));
+
+                // The camera reports that it is gone; the program's message is answered.
+                app = Start();
+                IScanner.IScanner scanner = Scanner(app);
+                object camera = typeof(ICScanner.ICScanner).GetField("_ic", Flags).GetValue(scanner);
+                EventHandler lost = (EventHandler)camera.GetType().GetField("DeviceLost", Flags).GetValue(camera);
+                using (AnswerDialogs())
+                {
+                    lost(camera, EventArgs.Empty);
+                }
+                Assert.True(factory.Plugin.Has("DeviceLost"));
+                // The stand-in camera is still there: its frames stop with it.
+                scanner.Close();
+            }
+            finally
+            {
+                factories.Remove("Events");
+            }
+        }
+
+        /// <summary>
         /// Ends a label edit of the strip's list view with a new text.
         /// </summary>
         private static void Rename(DataView strip, int index, string label)
