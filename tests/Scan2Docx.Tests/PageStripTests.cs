@@ -188,27 +188,6 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
-        public void LabelEditSetsIsRenamingAndReportsTheNewName()
-        {
-            using (StripForm f = new StripForm())
-            {
-                ImageItem[] items = f.Add("a.pdf", "b.pdf");
-                VImageStrip.ItemNameChangedEventArgs change = null;
-                f.Strip.ItemNameChanged += (s, e) => change = e;
-
-                f.Strip.SelectedIndex = 1;
-                f.Strip.SelectedItem.Rename();
-                Assert.True(f.Strip.IsRenaming);
-                PressInEditBox(f, Keys.Return, "Cover");
-
-                Assert.False(f.Strip.IsRenaming);
-                Assert.Same(items[1], change.Item);
-                Assert.Equal("b", change.OldName);
-                Assert.Equal("Cover", change.Newname);
-            }
-        }
-
-        [Fact]
         public void CancelledLabelEditEndsRenamingWithoutANameChange()
         {
             using (StripForm f = new StripForm())

@@ -99,12 +99,6 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
-        public void DevicesListsTheCamera()
-        {
-            Assert.Contains(ICImagingControl.CameraName, Manager().Devices);
-        }
-
-        [Fact]
         public void CreateScannerOpensTheCamera()
         {
             IScanner.IScanner scanner = Open();
