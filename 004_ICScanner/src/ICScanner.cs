@@ -385,14 +385,17 @@ namespace ICScanner
             {
                 if (_scanRequested && _scanImage == null)
                 {
-                    _scanImage = ToBitmap(e.Frame, false);
+                    // The perspective correction warps the frame as it lies, with corners in its
+                    // rows; other scans are the picture upright, as the preview shows it.
+                    ISwitchProperty correction = FindProperty(PropertyID.PerspectiveCorrection) as ISwitchProperty;
+                    _scanImage = ToBitmap(e.Frame, correction == null || !correction.Switch);
                     _scanDone.Set();
                 }
             }
             EventHandler<ImageGrabedEventArgs> handler = ImageAvailable;
             if (handler != null)
             {
-                using (Bitmap image = ToBitmap(e.Frame, true))
+                using (Bitmap image = ToBitmap(e.Frame, false))
                 {
                     handler(this, new ImageGrabedEventArgs(image));
                 }
@@ -400,11 +403,11 @@ namespace ICScanner
         }
 
         /// <summary>
-        /// Copies a frame into a new bitmap. The preview draws live images the way a camera's
-        /// device-independent bitmaps are laid out, bottom row first, so live images are handed
-        /// on in that row order; scans keep the frame's own order.
+        /// Copies a frame into a new bitmap, in the frame's own row order (bottom row first, as a
+        /// camera's device-independent bitmaps are laid out and as the preview draws live images),
+        /// or upright: rows reversed, the picture's top row first.
         /// </summary>
-        private static unsafe Bitmap ToBitmap(IFrame frame, bool bottomUp)
+        private static unsafe Bitmap ToBitmap(IFrame frame, bool upright)
         {
             int width = frame.FrameType.Width;
             int height = frame.FrameType.Height;
@@ -412,7 +415,7 @@ namespace ICScanner
             BitmapData data = image.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
             for (int y = 0; y < height; y++)
             {
-                int row = bottomUp ? height - 1 - y : y;
+                int row = upright ? height - 1 - y : y;
                 Buffer.MemoryCopy(frame.Ptr + row * width * 4, (byte*)data.Scan0 + y * data.Stride, width * 4, width * 4);
             }
             image.UnlockBits(data);

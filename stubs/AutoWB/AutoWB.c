@@ -242,9 +242,11 @@ void histogramAdjustment(void *dest, void *src, void *hlsBuffer, int hlsStride, 
 /*
  * Finds the document page, a light area on a darker background: the frame is split into light
  * and dark by Otsu's threshold on luminance, the largest connected light area is taken, and its
- * corners are the extreme points along the diagonals: 0 top left, 1 top right, 2 bottom right,
- * 3 bottom left. False (corners untouched) when the two classes differ by less than 40 levels or
- * the quadrilateral covers less than 5% of the frame. dest receives a copy of src.
+ * corners are the extreme points along the diagonals of the picture, whose rows the frame holds
+ * bottom row first (a device-independent bitmap): 0 top left, 1 top right, 2 bottom right,
+ * 3 bottom left, given in the frame's own rows. False (corners untouched) when the two classes
+ * differ by less than 40 levels or the quadrilateral covers less than 5% of the frame. dest
+ * receives a copy of src.
  */
 int findCorners(void *dest, void *src, int width, int height, int stride, int *x0, int *y0, int *x1, int *y1, int *x2, int *y2, int *x3, int *y3)
 {
@@ -306,14 +308,14 @@ int findCorners(void *dest, void *src, int width, int height, int stride, int *x
         {
             if (label[i] != bestLabel)
                 continue;
-            int px = i % width, py = i / width;
+            int px = i % width, row = i / width, py = height - 1 - row;
             int keys[4] = { px + py, px - py, px + py, px - py };
             for (int k = 0; k < 4; k++)
                 if ((k == 0 || k == 3) ? keys[k] < v[k] : keys[k] > v[k])
                 {
                     v[k] = keys[k];
                     c[k][0] = px;
-                    c[k][1] = py;
+                    c[k][1] = row;
                 }
         }
         double area = 0;
@@ -338,8 +340,8 @@ int findCorners(void *dest, void *src, int width, int height, int stride, int *x
 
 /*
  * Maps the quadrilateral (x0,y0) top left, (x1,y1) top right, (x2,y2) bottom right, (x3,y3) bottom
- * left of src onto the whole of dst (dstwidth x dstheight), sampling src bilinearly; points that
- * fall outside src come out black.
+ * left of src onto the whole of dst (dstwidth x dstheight), corner 0 to corner 1 along dst's first
+ * row in memory, sampling src bilinearly; points that fall outside src come out black.
  */
 void warpPerspective(void *src, int width, int height, int stride, void *dst, int dstwidth, int dstheight, int dststride, int x0, int y0, int x1, int y1, int x2, int y2, int x3, int y3)
 {

@@ -2,6 +2,7 @@
 // Live frames are made on a worker thread at the frame rate from the image file named by the
 // environment variable TIS_STANDIN_IMAGE (read again for every frame and scaled to the video
 // format; no frame while the named file is missing), or a plain grey frame when it is unset.
+// Frames are laid out bottom row first, as a camera's RGB32 device-independent bitmaps are.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -311,8 +312,8 @@ namespace TIS.Imaging
         }
 
         /// <summary>
-        /// Copies the image into a frame, runs the device frame filters in turn and hands the
-        /// result to the sink.
+        /// Copies the image into a frame, bottom row first, runs the device frame filters in turn
+        /// and hands the result to the sink.
         /// </summary>
         private unsafe void DeliverFrame(Bitmap image, FrameType type)
         {
@@ -322,7 +323,7 @@ namespace TIS.Imaging
                 BitmapData data = image.LockBits(new Rectangle(0, 0, type.Width, type.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppRgb);
                 for (int y = 0; y < type.Height; y++)
                 {
-                    Buffer.MemoryCopy((byte*)data.Scan0 + y * data.Stride, src.Ptr + y * type.Width * 4, type.Width * 4, type.Width * 4);
+                    Buffer.MemoryCopy((byte*)data.Scan0 + y * data.Stride, src.Ptr + (type.Height - 1 - y) * type.Width * 4, type.Width * 4, type.Width * 4);
                 }
                 image.UnlockBits(data);
 

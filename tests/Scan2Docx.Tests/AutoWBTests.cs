@@ -98,8 +98,9 @@ namespace Scan2Docx.Tests
                 float sx = scan.Width / 80f, sy = scan.Height / 60f;
                 for (int i = 0; i < 4; i++)
                 {
+                    // The frame holds the picture bottom row first: corners count its rows from the bottom.
                     Assert.InRange(correction.Corners[i].X, (quad[i].X - 1) * sx, (quad[i].X + 1) * sx);
-                    Assert.InRange(correction.Corners[i].Y, (quad[i].Y - 1) * sy, (quad[i].Y + 1) * sy);
+                    Assert.InRange(scan.Height - 1 - correction.Corners[i].Y, (quad[i].Y - 1) * sy, (quad[i].Y + 1) * sy);
                 }
                 Assert.InRange(page.Width, 52 * sx, 56 * sx);
                 Assert.InRange(page.Height, 40 * sy, 44 * sy);

@@ -235,6 +235,66 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
+        public void AutoCropOutlinesThePageAsDrawnAndScansItUpright()
+        {
+            // A tilted white page on a dark ground, with a blue bar under its top edge.
+            using (Bitmap page = new Bitmap(160, 120))
+            using (Graphics g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.FromArgb(30, 30, 30));
+                g.FillPolygon(Brushes.White, new[] { new Point(30, 15), new Point(130, 25), new Point(140, 105), new Point(20, 95) });
+                g.FillRectangle(Brushes.Blue, 60, 30, 40, 8);
+                page.Save(_image, ImageFormat.Png);
+            }
+            ICScannerApplication app = Start();
+            ClickBar(app, "glassBarItem_rotateRight");
+            Assert.Equal(0, app.Angle);
+            ((ISwitchProperty)Scanner(app).FindProperty(PropertyID.PerspectiveCorrection)).Switch = true;
+
+            // The preview as drawn: the outline's corner 0 (a red dot) lies on the page's top
+            // left corner, with the page below right of it and the dark ground above left.
+            object renderer = Get<object>(View(app), "_renderer");
+            Color inside = Color.Empty, outside = Color.Empty;
+            Pump(() =>
+            {
+                lock (Get<object>(renderer, "_frontLock"))
+                {
+                    Bitmap shown = Get<Bitmap>(renderer, "_frontBuffer");
+                    int dots = 0, dotX = 0, dotY = 0;
+                    for (int y = 12; y < shown.Height - 12; y++)
+                    {
+                        for (int x = 12; x < shown.Width - 12; x++)
+                        {
+                            if (shown.GetPixel(x, y).ToArgb() == Color.Red.ToArgb())
+                            {
+                                dots++;
+                                dotX += x;
+                                dotY += y;
+                            }
+                        }
+                    }
+                    if (dots > 0)
+                    {
+                        inside = shown.GetPixel(dotX / dots + 12, dotY / dots + 12);
+                        outside = shown.GetPixel(dotX / dots - 12, dotY / dots - 12);
+                    }
+                    return dots > 0;
+                }
+            });
+            Assert.True(inside.R > 200 && inside.G > 200 && inside.B > 200);
+            Assert.True(outside.R < 100 && outside.G < 100 && outside.B < 100);
+
+            // The scanned page is warped upright: the blue bar is at its top.
+            ClickBar(app, null);
+            Pump(() => Strip(app).Items.Count == 1);
+            using (Bitmap scan = new Bitmap(Path.Combine(_temp, "Page 001.jpg")))
+            {
+                Assert.True(scan.GetPixel(scan.Width / 2, scan.Height * 17 / 100).B > 200 && scan.GetPixel(scan.Width / 2, scan.Height * 17 / 100).R < 60);
+                Assert.True(scan.GetPixel(scan.Width / 2, scan.Height * 83 / 100).R > 200);
+            }
+        }
+
+        [Fact]
         public void BarAndKeysTurnAndZoomTheView()
         {
             ICScannerApplication app = Start();
