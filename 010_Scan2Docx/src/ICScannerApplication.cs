@@ -251,7 +251,6 @@ namespace Scan2Docx
 
             EnableLivePreview();
             UpdatePlugins();
-            if(_pluginContext != null && _scanner != null) _pluginContext.ScannerAPI.RaiseOpenedEvent();
             UpdateGui();
 
             SplashForm.Instance.Close();
@@ -1001,7 +1000,6 @@ namespace Scan2Docx
 					LoadDeviceSettings(e.DeviceName);
 					EnableLivePreview();
 					UpdatePlugins();
-					if(_pluginContext != null && _scanner != null) _pluginContext.ScannerAPI.RaiseOpenedEvent();
 					if(settingsDlg != null && settingsDlg.Visible)
 					{
 						settingsDlg.Reset(_scanner);
@@ -1068,6 +1066,8 @@ namespace Scan2Docx
             {
                 PluginManager.UpdatePlugins(UpdatePluginContext());
             }
+            // The plug-ins hold the context of the device just opened (at start or after a change).
+            if(_scanner != null) _pluginContext.ScannerAPI.RaiseOpenedEvent();
         }
 
         private PlugInAPIContext UpdatePluginContext()

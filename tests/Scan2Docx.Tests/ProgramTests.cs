@@ -289,7 +289,8 @@ namespace Scan2Docx.Tests
             Pump(() => Strip(app).Items.Count == 1);
             using (Bitmap scan = new Bitmap(Path.Combine(_temp, "Page 001.jpg")))
             {
-                Assert.True(scan.GetPixel(scan.Width / 2, scan.Height * 17 / 100).B > 200 && scan.GetPixel(scan.Width / 2, scan.Height * 17 / 100).R < 60);
+                Color bar = scan.GetPixel(scan.Width / 2, scan.Height * 17 / 100);
+                Assert.True(bar.B > 200 && bar.R < 60);
                 Assert.True(scan.GetPixel(scan.Width / 2, scan.Height * 83 / 100).R > 200);
             }
         }
