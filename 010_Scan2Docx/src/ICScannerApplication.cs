@@ -966,6 +966,8 @@ namespace Scan2Docx
 
 		private void ScannerSettings_DeviceChanged(object sender, Settings.ScannerEventArgs e)
 		{
+			// The device already in use is left open, so picking it again does nothing.
+			if(_scanner != null && e.DeviceName == _scanner.Name) return;
 			try
 			{
 				// close previous scanner

@@ -361,6 +361,17 @@ namespace Scan2Docx.Tests
             paperFormat.SelectedItem = "A5";
             Assert.Equal("A5", Scanner(app).PaperFormat);
             Pump(() => View(app).CropRectangle.Width < 1.0f);
+
+            // The camera in use picked again in the device list's drop-down stays open.
+            ComboBox devices = (ComboBox)settings.Controls["cboDevices"];
+            devices.DroppedDown = true;
+            Control list = (Control)typeof(ComboBox).GetField("listbox_ctrl", Flags).GetValue(devices);
+            list.GetType().GetMethod("OnMouseUp", Flags).Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+            int frames = 0;
+            Scanner(app).ImageAvailable += (s, e) => frames++;
+            Pump(() => frames > 2);
+            ClickBar(app, null);
+            Pump(() => Strip(app).Items.Count == 1);
         }
 
         [Fact]
