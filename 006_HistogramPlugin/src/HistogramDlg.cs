@@ -268,8 +268,8 @@ namespace HistogramPlugin
                 }
             }
 
-            // Invalidate only queues a repaint; the paint happens later on the UI thread.
-            this.Invalidate(); //raises onpaint
+            // This runs on the camera's frame thread: the UI thread invalidates and paints later.
+            this.BeginInvoke(new MethodInvoker(Invalidate)); //raises onpaint
             _isReady = true;
         }
 
