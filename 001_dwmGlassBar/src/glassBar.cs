@@ -63,7 +63,8 @@ namespace dwmGlassBar
 
             // One tooltip serves the whole control, and its text is swapped to the hovered item.
             // ShowAlways lets it appear while the form is inactive.
-            this._tooltip = new ToolTip();
+            this.components = new Container();
+            this._tooltip = new ToolTip(this.components);
             this._tooltip.ShowAlways = true;
 
             // Initialize the Items collection.
@@ -355,8 +356,9 @@ namespace dwmGlassBar
             // is then added, and the complement of that count becomes the number of items placed
             // left of the main button. Example: four visible 40-pixel items with a 5-pixel
             // separator give a total of 180 and a midpoint of 90; the loop stops at 2, this makes
-            // 3, leftWidth is 135, and one item goes left.
-            left++;
+            // 3, leftWidth is 135, and one item goes left. A loop that ran to the end, as with no
+            // items or one, adds none, so every item goes right.
+            if (left < this.Items.Count) left++;
             int leftWidth = this.GetItemsWidth(left) ;
             int separator = 20;
             // Each side is given leftWidth, and a fixed 20-pixel gap is added, on top of the main
@@ -508,8 +510,7 @@ namespace dwmGlassBar
 
                     if (item != null)
                     {
-                        // Only items that can take focus get a tooltip; the others are still
-                        // highlighted.
+                        // Only items that can take focus get a tooltip.
                         if (item.CanFocus)
                         {
                             this._tooltip.SetToolTip(this, item.Text);
@@ -577,10 +578,10 @@ namespace dwmGlassBar
                  Rectangle pointRectangle = new Rectangle(p, Size.Empty);
 
                  // The main item is tested first, so it wins where it overlaps another item.
-                 // Disabled items are never returned.
-                 if (_mainItem.ClientRectangle.Contains(pointRectangle) && _mainItem.Enabled) return _mainItem;
+                 // Hidden and disabled items are never returned.
+                 if (_mainItem.ClientRectangle.Contains(pointRectangle) && _mainItem.CanFocus) return _mainItem;
                     foreach (glassBarItem item in Items)
-                        if (item.ClientRectangle.Contains(pointRectangle) && item.Enabled)
+                        if (item.ClientRectangle.Contains(pointRectangle) && item.CanFocus)
                             return item;
             return null;
         }

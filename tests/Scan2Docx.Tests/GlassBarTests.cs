@@ -29,7 +29,7 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
-        public void ClickRaisesItemClickedForEnabledItemsOnly()
+        public void ClickRaisesItemClickedForShownEnabledItemsOnly()
         {
             using (Form form = new Form { StartPosition = FormStartPosition.Manual, Location = Point.Empty, ClientSize = new Size(784, 520) })
             {
@@ -37,7 +37,9 @@ namespace Scan2Docx.Tests
                 glassBarItem enabled = new glassBarItem();
                 glassBarItem separator = new glassBarItem { IsSeparator = true };
                 glassBarItem disabled = new glassBarItem { Enabled = false };
+                glassBarItem hidden = new glassBarItem { Visible = false };
                 bar.Items.Add(enabled);
+                bar.Items.Add(hidden);
                 bar.Items.Add(separator);
                 bar.Items.Add(disabled);
                 form.Controls.Add(bar);
@@ -49,9 +51,28 @@ namespace Scan2Docx.Tests
                 bar.ClickItem(enabled);
                 bar.ClickItem(separator);
                 bar.ClickItem(disabled);
+                bar.ClickItem(hidden);
                 bar.ClickItem(bar.MainItem);
 
                 Assert.Equal(new[] { enabled, bar.MainItem }, clicked);
+            }
+        }
+
+        [Fact]
+        public void BarWithNoItemOrOneItemPaints()
+        {
+            using (Form form = new Form { ClientSize = new Size(784, 520) })
+            using (Bitmap target = new Bitmap(784, 87))
+            {
+                glassBar bar = new glassBar(form);
+                form.Controls.Add(bar);
+                bar.DrawToBitmap(target, bar.ClientRectangle);
+                glassBarItem item = new glassBarItem();
+                bar.Items.Add(item);
+                bar.DrawToBitmap(target, bar.ClientRectangle);
+
+                // The one item is placed right of the main item.
+                Assert.True(item.Location.X > bar.MainItem.ClientRectangle.Right);
             }
         }
     }
