@@ -38,7 +38,12 @@ namespace FootSwitch
         int devcount = 0;
 
         /// <summary>
-        /// True only while the last joySetCapture call succeeded.
+        /// The joystick index captured by the last successful joySetCapture.
+        /// </summary>
+        int _footSwitchId = -1;
+
+        /// <summary>
+        /// True only while the capture taken by the last successful joySetCapture call is held.
         /// </summary>
         public bool IsFootSwitchSet { get; private set; }
 
@@ -95,6 +100,11 @@ namespace FootSwitch
             {
                 components.Dispose();
             }
+            if( IsFootSwitchSet )
+            {
+                FootSwitch.joyReleaseCapture( _footSwitchId );
+                IsFootSwitchSet = false;
+            }
             base.Dispose( disposing );
         }
 
@@ -127,13 +137,15 @@ namespace FootSwitch
             switch (m.Msg)
             {
                 // Button messages arrive at the window passed to joySetCapture, which is this
-                // control.
+                // control; a pedal at the second joystick index sends the JOY2 messages.
                 case Constants.MM_JOY1BUTTONDOWN:
+                case Constants.MM_JOY2BUTTONDOWN:
                     if(ButtonDown != null) 
                         ButtonDown(this, EventArgs.Empty);
                     break;
 
                 case Constants.MM_JOY1BUTTONUP:
+                case Constants.MM_JOY2BUTTONUP:
                     if(ButtonUp != null) 
                         ButtonUp(this, EventArgs.Empty);
                     break;
@@ -142,8 +154,15 @@ namespace FootSwitch
                     // device has been changed; refresh devices
                     int id = getFootSwitchID();
                     // The pedal's index can change after a plug or unplug, so the index is looked
-                    // up again before capture is taken again.
+                    // up again. A capture already held is released first, since joySetCapture
+                    // refuses a joystick that is captured; a pedal found is then captured, also
+                    // one plugged in after the start.
                     if( IsFootSwitchSet )
+                    {
+                        FootSwitch.joyReleaseCapture( _footSwitchId );
+                        IsFootSwitchSet = false;
+                    }
+                    if( id != -1 )
                     {
                         setFootSwitch( this.Handle, id);
                     }
@@ -166,6 +185,7 @@ namespace FootSwitch
             if( retVal==0 )
             {      
                 IsFootSwitchSet = true;
+                _footSwitchId = devID;
                 writeToLog("Footswitch set succesfully!");
             }
             // we failed
@@ -214,6 +234,8 @@ namespace FootSwitch
 
         public const int MM_JOY1BUTTONDOWN = 0x3B5;
         public const int MM_JOY1BUTTONUP = 0x3B7;
+        public const int MM_JOY2BUTTONDOWN = 0x3B6;
+        public const int MM_JOY2BUTTONUP = 0x3B8;
 
         public const int MMSYSERR_BASE = 0;
         public const int MMSYSERR_NODRIVER = (MMSYSERR_BASE + 6);

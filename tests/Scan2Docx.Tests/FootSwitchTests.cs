@@ -20,7 +20,7 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
-        public void ButtonDownMessageRaisesButtonDown()
+        public void ButtonMessagesOfEitherJoystickRaiseButtonEvents()
         {
             using (MessageTarget footSwitch = new MessageTarget())
             {
@@ -34,6 +34,11 @@ namespace Scan2Docx.Tests
                 Assert.Equal(0, up);
                 footSwitch.Deliver(Constants.MM_JOY1BUTTONUP);
                 Assert.Equal(1, up);
+                // A pedal at the second joystick index.
+                footSwitch.Deliver(Constants.MM_JOY2BUTTONDOWN);
+                footSwitch.Deliver(Constants.MM_JOY2BUTTONUP);
+                Assert.Equal(2, down);
+                Assert.Equal(2, up);
             }
         }
     }
