@@ -93,9 +93,10 @@ namespace Scan2Docx.Tests
         {
             using (StripForm f = new StripForm())
             {
-                ImageItem[] items = f.Add("Report.pdf", "Letter.docx");
+                // An empty picture file cannot be read and gets the file icon too.
+                ImageItem[] items = f.Add("Report.pdf", "Letter.docx", "Broken.png");
 
-                Assert.Equal(new[] { "Report", "Letter" }, f.Labels);
+                Assert.Equal(new[] { "Report", "Letter", "Broken" }, f.Labels);
                 Assert.Equal(".docx", items[1].Extension);
                 // The file icon is 60 pixels wide; the grey placeholder after a failure is 256.
                 Assert.All(items, i => Assert.Equal(new Size(60, 60), i.Icon.Size));
@@ -171,6 +172,29 @@ namespace Scan2Docx.Tests
 
                 Assert.Equal(reversed, f.Strip.Items);
                 Assert.Equal(new[] { "c", "b", "a" }, f.Labels);
+            }
+        }
+
+        [Fact]
+        public void DragIsReportedOnlyWhileTheLeftButtonIsHeldAfterAPressOnASelection()
+        {
+            using (StripForm f = new StripForm())
+            {
+                f.Add("a.pdf");
+                int drags = 0;
+                f.Strip.ItemDraged += (s, e) => drags++;
+                Action<string, MouseButtons> mouse = (name, button) => typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(f.Strip.ListView, new object[] { new MouseEventArgs(button, 1, 20, 20, 0) });
+
+                f.Strip.SelectedIndex = 0;
+                mouse("OnMouseDown", MouseButtons.Left);
+                mouse("OnMouseMove", MouseButtons.Left);
+                mouse("OnMouseUp", MouseButtons.Left);
+                f.Strip.ClearSelected();
+                mouse("OnMouseDown", MouseButtons.Right);
+                mouse("OnMouseMove", MouseButtons.Right);
+
+                Assert.Equal(1, drags);
             }
         }
 

@@ -80,14 +80,22 @@ namespace VerticalImageStrip2
         void UpdateImageStripIcon(ImageItem item, string path)
         {
             var converter = new FileToIconConverter();
-            Image icon;
+            Image icon = null;
             // The picture check looks at the extension of path, lowercased. In the second
-            // constructor that is the icon path, not the item's own file.
+            // constructor that is the icon path, not the item's own file. A picture that cannot
+            // be read gets the file icon, as other files do.
             if (_ImageExtensions.FindIndex(item2 => { return item2 == Path.GetExtension(path).ToLower(); }) >= 0)
             {
-                icon = CreateImageIcon(path);
+                try
+                {
+                    icon = CreateImageIcon(path);
+                }
+                catch (Exception ex)
+                {
+                    Util.Log.WriteException(ex);
+                }
             }
-            else
+            if (icon == null)
             {
                 try
                 {
@@ -114,6 +122,11 @@ namespace VerticalImageStrip2
                     }
                     icon = _cachedEmtyIcon;
                 }
+            }
+            // A refresh releases the icon it replaces; the shared placeholder stays.
+            if (item.Icon != null && item.Icon != _cachedEmtyIcon)
+            {
+                item.Icon.Dispose();
             }
             item.Icon = icon;
             

@@ -275,10 +275,10 @@ namespace VerticalImageStrip2
         {
 
             this.listView1.BeginUpdate();
-            // The image is stored under the item's name, and the list view item points to it by
-            // that same key.
-            this.imageList1.Images.Add(item.Name, item.Icon);
-            var lsviewitem = new ListViewItem(item.Name, item.Name);
+            // The image is stored under the item's file name, which no other item shares, and the
+            // list view item points to it by that same key.
+            this.imageList1.Images.Add(item.Filename, item.Icon);
+            var lsviewitem = new ListViewItem(item.Name, item.Filename);
             lsviewitem.Tag = item;
             this.listView1.Items.Add(lsviewitem);
             // Dictionary.Add throws if the same ImageItem instance is added twice.
@@ -388,11 +388,11 @@ namespace VerticalImageStrip2
             if (lsviewitem != null)
             {
                 // The old image is removed by the key the list view item currently uses. It is
-                // then re-added under the item's present name, so the key and label follow a
+                // then re-added under the item's present file name, so the key and label follow a
                 // rename.
                 this.imageList1.Images.RemoveByKey(lsviewitem.ImageKey);
-                this.imageList1.Images.Add(item.Name, item.Icon);
-                lsviewitem.ImageKey = item.Name;
+                this.imageList1.Images.Add(item.Filename, item.Icon);
+                lsviewitem.ImageKey = item.Filename;
                 lsviewitem.Text = item.Name;
             }
 
@@ -432,7 +432,8 @@ namespace VerticalImageStrip2
         {
             down = true;
             
-            // A drag is flagged only for a left press while something is already selected.
+            // A drag is flagged only for a left press while something is already selected, and
+            // only until the button is released.
             if (e.Button == MouseButtons.Left && this.listView1.SelectedItems.Count > 0)
             {
                 _itemDragStart = true;
@@ -441,6 +442,7 @@ namespace VerticalImageStrip2
 
         private void listView1_MouseUp(object sender, MouseEventArgs e)
         {
+            _itemDragStart = false;
             // Clicked is raised only when the press also happened in listView1, so a release that
             // began elsewhere is ignored.
             if (down)
