@@ -150,7 +150,7 @@ namespace Scan2Docx.Tests
 				}
 			}, null);
 			Serve("Short", "9.0.0.0", $"http://127.0.0.1:{((IPEndPoint)dropping.LocalEndpoint).Port}/setup.bin");
-			bool clicked = false, installShown = false, errorShown = false;
+			bool clicked = false, installShown = false, errorShown = false, errorOnWindowThread = false;
 			RunUpdater(w =>
 			{
 				if (!clicked)
@@ -159,17 +159,19 @@ namespace Scan2Docx.Tests
 					Click(Button(w, "btnDownloadNow"));
 				}
 				installShown |= Button(w, "btnInstallNow").Visible;
-				// The job's error handler shows its message box on the download thread.
+				// The job's error handler raised on the download thread shows its message box on the window's thread.
 				Form error = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Text == "Error");
 				if (error != null && !errorShown)
 				{
 					errorShown = true;
+					errorOnWindowThread = !error.InvokeRequired;
 					error.BeginInvoke(new Action(error.Close));
 				}
 				return false;
 			}, "en_US", _updater, "Short");
 			dropping.Stop();
 			Assert.True(errorShown);
+			Assert.True(errorOnWindowThread);
 			Assert.False(installShown);
 			Assert.False(File.Exists(SavePath("Short")));
 		}
@@ -203,9 +205,6 @@ namespace Scan2Docx.Tests
 			Environment.SetEnvironmentVariable("SHARPBITS_STANDIN_RATE", null);
 			Assert.False(File.Exists(SavePath(product)));
 
-			// XMLParser leaves the downloaded XML open until its reader is collected; the next start writes it again.
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
 			RunUpdater(w => File.Exists(SavePath(product)), "en_US", _updater, product);
 			Assert.Equal(3000, new FileInfo(SavePath(product)).Length);
 			BitsManager manager = new BitsManager();

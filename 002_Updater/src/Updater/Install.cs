@@ -46,6 +46,7 @@ namespace Updater
 			var fsWatchdog = new FileSystemWatcher(_tempPath);
 			fsWatchdog.Renamed += _fsWatchdog_Renamed;
 			fsWatchdog.EnableRaisingEvents = true;
+			Disposed += (s, e) => fsWatchdog.Dispose();
 
 			if (ico != null)
 			{
@@ -99,6 +100,7 @@ namespace Updater
 			var fsWatchdog = new FileSystemWatcher(_tempPath);
 			fsWatchdog.Renamed += _fsWatchdog_Renamed;
 			fsWatchdog.EnableRaisingEvents = true;
+			Disposed += (s, e) => fsWatchdog.Dispose();
 
 			if (ico != null)
 			{
@@ -268,15 +270,19 @@ namespace Updater
 		}
 
 		/// <summary>
-		/// Occurs when an error happens in the Download Manager
+		/// Occurs when an error happens in the Download Manager, on the job's thread; the message
+		/// and the closing run on the window's thread.
 		/// </summary>
 		/// <param name="sender">The source of the event.</param>
 		/// <param name="e">The <see cref="SharpBits.Base.JobErrorNotificationEventArgs"/> instance containing the event data.</param>
 		private void downloadUpdateJob_OnJobError(object sender, JobErrorNotificationEventArgs e)
 		{
 			_downloadUpdateJob.Cancel();
-			MessageBox.Show("The download encountered a problem. The Updater will retry the download on the next start.", "Error");
-			Close();
+			Invoke(new Action(() =>
+			{
+				MessageBox.Show("The download encountered a problem. The Updater will retry the download on the next start.", "Error");
+				Close();
+			}));
 		}
 
 		/// <summary>

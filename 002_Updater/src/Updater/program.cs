@@ -39,6 +39,12 @@ namespace Updater
             string product = string.Empty;
             // temp path for logging and download
             string tempPath = Environment.ExpandEnvironmentVariables(@"%TEMP%\TISUpdate");
+
+            // Create temp folder if not exsits, before the first line of the log goes there
+            if (!Directory.Exists(tempPath))
+            {
+                Directory.CreateDirectory(tempPath);
+            }
             
             // Icon to extract from application to set for BITS and form
             Icon img = null; 
@@ -62,12 +68,6 @@ namespace Updater
 
             Logger.WriteLine(tempPath, Environment.NewLine + Environment.NewLine);
             Logger.WriteLine(tempPath, string.Format("---{0} Updater Launched!---{1}", product, Environment.NewLine));
-
-            // Create temp folder if not exsits
-            if (!Directory.Exists(tempPath))
-            {
-                Directory.CreateDirectory(tempPath);
-            }
 
             // Extract application icon to use for BITS download and form description
             try

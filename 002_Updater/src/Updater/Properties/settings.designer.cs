@@ -16,7 +16,7 @@ namespace Updater.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://archive.updates.example/{0}/api/1.0/query/?productCode={1}&output=xml" +
+        [global::System.Configuration.DefaultSettingValueAttribute("https://archive.updates.example/{0}/api/1.0/query/?productCode={1}&output=xml" +
             "")]
         public string DownloadLink {
             get {

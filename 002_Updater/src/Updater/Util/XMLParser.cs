@@ -16,10 +16,11 @@ namespace Updater.Util
         public static Info LoadXMLToInfo(string path)
         {
             var dummy = new Info();
+            XmlTextReader reader = null;
             try
             {
                 // XML Object
-                XmlTextReader reader = new XmlTextReader(path);
+                reader = new XmlTextReader(path);
                 reader.XmlResolver = null;
                 
                 
@@ -58,6 +59,13 @@ namespace Updater.Util
             catch (Exception e)
             {
                 Logger.WriteLine(Environment.ExpandEnvironmentVariables(@"%TEMP%\TISUpdate"), string.Format("Error in XMLParser: {0}{1}", Environment.NewLine, e.Message));
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
 
 #if DEBUG
