@@ -165,9 +165,8 @@ namespace ScrollZoomWindow
         {
             _fadeIn = true;
             _fadeOut = false;
-            // Uses time of day in milliseconds, so a fade that runs across midnight sees elapsed
-            // time jump negative.
-            _fadeTime = DateTime.Now.TimeOfDay.TotalMilliseconds;
+            // Uses the clock in milliseconds since year 1, so a fade may run across midnight.
+            _fadeTime = DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond;
             Visible = true;
         }
 
@@ -175,7 +174,7 @@ namespace ScrollZoomWindow
         {
             _fadeIn = false;
             _fadeOut = true;
-            _fadeTime = DateTime.Now.TimeOfDay.TotalMilliseconds;
+            _fadeTime = DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond;
         }
 
         private double _fadeTime;
@@ -192,10 +191,10 @@ namespace ScrollZoomWindow
         {
             if (_fadeIn)
             {
-                double time = (DateTime.Now.TimeOfDay.TotalMilliseconds - _fadeTime);
-                // Clamps elapsed time against the start timestamp rather than against FadeInTime;
-                // Alpha is capped at 1 on the next line anyway.
-                time = Math.Min(time, _fadeTime);
+                double time = (DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond - _fadeTime);
+                // Clamps elapsed time against FadeInTime; Alpha is capped at 1 on the next line
+                // anyway.
+                time = Math.Min(time, FadeInTime);
                 
                 Alpha = Math.Min(1, (float)time / (float)FadeInTime);
                
@@ -212,7 +211,7 @@ namespace ScrollZoomWindow
             }
             else if (_fadeOut)
             {
-                double time = (DateTime.Now.TimeOfDay.TotalMilliseconds - _fadeTime);
+                double time = (DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerMillisecond - _fadeTime);
                 // Alpha holds for FadeDelay ms before fading; with the defaults the gadget
                 // disappears 2000 ms after FadeOut is called.
                 time -= FadeDelay;

@@ -50,8 +50,10 @@ namespace ScrollZoomWindow
             Renderer.Rotation = 0;
             foreach (var gadget in Gadgets)
             {
-                // Child gadgets sit in both Gadgets and a parent's Controls, so a child can be
-                // drawn twice: once at its own location and once offset by its parent.
+                // Child gadgets sit in both Gadgets and a parent's Controls; they are drawn only
+                // with their parent, offset by its location.
+                if (Gadgets.Exists(parent => parent.Controls.Contains(gadget)))
+                    continue;
                 RenderGadget(gadget, gadget.Location);
             }
         }

@@ -48,8 +48,8 @@ namespace ScrollZoomWindow
             }
             set
             {
-                // Value is clamped to the current range; changing Minimum or Maximum later does
-                // not re-clamp it.
+                // Value is clamped to the current range; changing Minimum or Maximum later
+                // re-clamps it.
                 _value = Math.Max(Math.Min(Maximum, value), Minimum);
             }
         }
@@ -64,6 +64,7 @@ namespace ScrollZoomWindow
             {
                 // Each bound is clamped against the other, so the range stays Minimum <= Maximum.
                 _minimum = Math.Min(_maximum, value);
+                _value = Math.Max(_value, _minimum);
             }
         }
 
@@ -76,6 +77,7 @@ namespace ScrollZoomWindow
             set
             {
                 _maximum = Math.Max(_minimum, value);
+                _value = Math.Min(_value, _maximum);
             }
         }
 
@@ -113,7 +115,7 @@ namespace ScrollZoomWindow
             renderer.Color = BackColor;
             // The background extends 5 px around the bar and above it to cover the caption and a 2
             // px gap.
-            renderer.DrawFilledRectangle(-5, -_textSize.Height - 2 - 5, Size.Width + 10, Size.Height + 10 + _textSize.Height + 2 + 5);
+            renderer.DrawFilledRectangle(-5, -_textSize.Height - 2 - 5, Size.Width + 10, Size.Height + 5 + _textSize.Height + 2 + 5);
    
             if (BorderEnabled)
             {
@@ -133,10 +135,8 @@ namespace ScrollZoomWindow
             int bar = 5;
            
             int fullbars = (int)((width - BorderWidth) / bar);
-            // Value is divided by the span without subtracting Minimum, so this is a true fraction
-            // only when Minimum is 0; if Maximum equals Minimum the divide is by zero and the
-            // float cast is undefined.
-            int numbers = (int)(fullbars * (percent / (float)(Maximum - Minimum)));
+            // The fraction of the range from Minimum; an empty range (Maximum equals Minimum) is full.
+            int numbers = Maximum == Minimum ? fullbars : (int)(fullbars * ((percent - Minimum) / (float)(Maximum - Minimum)));
 
             renderer.Alpha = (Color.A / 255f) * Alpha;
             renderer.Color = Color;

@@ -237,6 +237,7 @@ namespace ScrollZoomWindow
 
         void control_ParentChanged(object sender, EventArgs e)
         {
+            MouseWheel -= new MouseEventHandler(parent_MouseWheel);
             MouseWheel += new MouseEventHandler(parent_MouseWheel);
         }
 
@@ -249,7 +250,6 @@ namespace ScrollZoomWindow
         void parent_MouseWheel(object sender, MouseEventArgs e)
         {
             Point p = e.Location;
-            p.Offset(-Left, -Top);
             PointF pointBeforeZoom = _controller.DataPointFromWindowPoint(p.ToPointF());
 
             if (e.Delta < 0)
@@ -560,8 +560,8 @@ namespace ScrollZoomWindow
         {
             if (DesignMode)
             {
-                Brush b = new SolidBrush(Color.FromArgb(22, 81, 156));
-                pe.Graphics.FillRectangle(b, pe.ClipRectangle);
+                using (Brush b = new SolidBrush(Color.FromArgb(22, 81, 156)))
+                    pe.Graphics.FillRectangle(b, pe.ClipRectangle);
             }
             else
             {
@@ -889,8 +889,9 @@ namespace ScrollZoomWindow
                     if (_renderer is Rendering.D3D9Renderer)
                         _initRenderer = true;
                 }
-                catch
+                catch (Exception e)
                 {
+                    Util.Log.WriteException(e);
                 }
             }
         }
@@ -959,6 +960,12 @@ namespace ScrollZoomWindow
 
                 try
                 {
+                    // The previous table's texture is released before a new one replaces it.
+                    if (_lutTexture != null)
+                    {
+                        _lutTexture.Free();
+                        _lutTexture = null;
+                    }
                     _lutTexture = _renderer.CreateTexture3D(16, 16, 16);
 
                     _effect = _renderer.LoadEffect("effect.fx");
@@ -992,8 +999,8 @@ namespace ScrollZoomWindow
         /// </summary>
         public void UpdateLut(byte[] lutdata)
         {
-            _updateLut = true;
             Array.Copy(lutdata, _lutData, lutdata.Length);
+            _updateLut = true;
         }
 
         

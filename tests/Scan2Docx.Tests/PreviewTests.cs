@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
+using Rendering;
 using ScrollZoomWindow;
 using Xunit;
 
@@ -16,6 +19,17 @@ namespace Scan2Docx.Tests
             public void Down(int x, int y) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
             public void Drag(int x, int y) => OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x, y, 0));
             public void DoubleClick(int x, int y) => OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, x, y, 0));
+            public void Wheel(int x, int y) => OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, x, y, 120));
+        }
+
+        /// <summary>
+        /// An overlay gadget that notes the origin of each of its paints.
+        /// </summary>
+        private class NotingGadget : MyGadget
+        {
+            public readonly List<PointF> Origins = new List<PointF>();
+            public NotingGadget() : base(string.Empty) { }
+            public override void OnPaint(IRenderer renderer) => Origins.Add(renderer.Origin);
         }
 
         private static void AssertNear(PointF expected, PointF actual)
@@ -105,6 +119,78 @@ namespace Scan2Docx.Tests
                 Assert.Equal(new RectangleF(0, 0, 1, 1), published);
                 Assert.Equal(new RectangleF(0, 0, 1, 1), preview.CropRectangle);
             }
+        }
+
+        [Fact]
+        public void WheelZoomsOnceAroundThePointUnderTheCursorAfterTheParentChanged()
+        {
+            using (Form form = new Form())
+            using (MouseTarget preview = new MouseTarget { Location = new Point(100, 50), Size = new Size(512, 512) })
+            {
+                Panel first = new Panel(), second = new Panel();
+                form.Controls.Add(first);
+                form.Controls.Add(second);
+                first.Controls.Add(preview);
+                second.Controls.Add(preview);
+                ScrollZoomController controller = (ScrollZoomController)typeof(ScrollZoomWindow.ScrollZoomWindow)
+                    .GetField("_controller", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(preview);
+                PointF before = controller.DataPointFromWindowPoint(new PointF(300, 200));
+
+                preview.Wheel(300, 200);
+
+                // One notch: the fitted zoom 2 times 1.2.
+                Assert.Equal(2.4f, preview.ZoomFactor, 4);
+                AssertNear(before, controller.DataPointFromWindowPoint(new PointF(300, 200)));
+            }
+        }
+
+        /// <summary>
+        /// Paints with the preview's renderer into a window and returns what it shows.
+        /// </summary>
+        private static Bitmap Paint(Action<IRenderer> paint)
+        {
+            Bitmap shown = new Bitmap(200, 100);
+            using (Control window = new Control { Size = shown.Size })
+            using (D3D9Renderer renderer = new D3D9Renderer())
+            using (Graphics g = Graphics.FromImage(shown))
+            {
+                renderer.Init(window.Handle);
+                paint(renderer);
+                renderer.Flip(new PaintEventArgs(g, new Rectangle(Point.Empty, shown.Size)));
+            }
+            return shown;
+        }
+
+        [Fact]
+        public void ProgressBarFillsTheShareOfItsRangeAboveMinimum()
+        {
+            foreach (MyProgressBar bar in new[] { new MyProgressBar { Minimum = 50, Value = 75 }, new MyProgressBar { Maximum = 0 } })
+            {
+                bar.Visible = false;
+                bar.Size = new Size(102, 10);
+                using (Bitmap shown = Paint(renderer => { renderer.Origin = new PointF(20, 40); bar.OnPaint(renderer); }))
+                {
+                    int lit = 0;
+                    for (int x = 0; x < shown.Width; x++)
+                    {
+                        lit += shown.GetPixel(x, 45).A > 0 ? 1 : 0;
+                    }
+                    // 20 cells of 3 lit pixels fit the bar: half of them at 75 of 50..100, all
+                    // of them in the empty range 0..0.
+                    Assert.Equal(bar.Maximum == 0 ? 60 : 30, lit);
+                }
+            }
+        }
+
+        [Fact]
+        public void ChildGadgetIsDrawnOnceAtItsParentsOffset()
+        {
+            NotingGadget parent = new NotingGadget { Location = new Point(20, 10) };
+            NotingGadget child = new NotingGadget { Location = new Point(5, 5) };
+            parent.Controls.Add(child);
+            Paint(renderer => { MyGui.Reset(renderer); MyGui.Render(); }).Dispose();
+            parent.Visible = false;
+            Assert.Equal(new[] { new PointF(25, 15) }, child.Origins);
         }
     }
 }
