@@ -276,7 +276,7 @@ namespace Scan2Docx
 				{
 					// Toggles the Destination switch only when it is available and writable.
 					ISwitchProperty prop = (ISwitchProperty)((ICScanner.ICScanner)_scanner).FindProperty(PropertyID.Destination);
-					if(prop.Available && !prop.ReadOnly)
+					if(prop != null && prop.Available && !prop.ReadOnly)
 					{
 						prop.Switch = !prop.Switch;
 					}
@@ -306,7 +306,7 @@ namespace Scan2Docx
                 dataView.SelectAll();
             }
 
-            if (e.Control && e.KeyCode == Keys.F)
+            if (e.Control && e.KeyCode == Keys.F && _scanner != null)
             {
                 IOnePushProperty p = (IOnePushProperty)_scanner.FindProperty(PropertyID.FocusOnePush);
                 if (p != null)
@@ -977,12 +977,12 @@ namespace Scan2Docx
 					// still goes ahead.
 					scrollZoomWindow1.IsWaiting = false;
 					if(_pluginContext != null) _pluginContext.ScannerAPI.RaiseClosingEvent();
-					_scanner.Close();
 					if(_scanner.DeviceValid)
 					{
 						_scanner.StopLive();
 						_scanner.SaveDeviceState(System.IO.Path.Combine(_programPath, _scanner.Name + ".xml"));
 					}
+					_scanner.Close();
 				}
 			}
 			catch(Exception ex)
@@ -1381,6 +1381,9 @@ namespace Scan2Docx
                     }
                     else
                     {
+                        // As above, Invoke throws once the form is closed or disposed.
+                        try
+                        {
                         this.Invoke(new MethodInvoker(() =>
                         {
                             UpdateGui();
@@ -1391,6 +1394,10 @@ namespace Scan2Docx
                                 RotateLeft();
                             }
                         }));
+                        }
+                        catch
+                        {
+                        }
                     }
                 };
 
@@ -1615,7 +1622,8 @@ namespace Scan2Docx
 							catch(Exception e)
 							{
 								Util.Log.WriteLine(e.ToString());
-								// A failed crop leaves this page out of the result.
+								// A failed crop keeps the page uncropped.
+								imgListOut.Add(image);
 								continue;
 							}
 						}
@@ -1657,7 +1665,7 @@ namespace Scan2Docx
             SaveImageToTemp(name, image);
             ImageItem itm = new ImageItem(this, System.IO.Path.Combine(_tempPath, name) + ext);
             dataView.Items.Add(itm);
-            FileInfo fileInfo = new FileInfo(filepath + ext);
+            FileInfo fileInfo = new FileInfo(System.IO.Path.Combine(_tempPath, name) + ext);
             itm.Timestamp = fileInfo.LastWriteTime.ToString();
         }
 
@@ -1757,7 +1765,7 @@ namespace Scan2Docx
             }
             catch { dlg.FilterIndex = 0; }
             dlg.AddExtension = true;
-            dlg.InitialDirectory = Environment.SpecialFolder.Personal.ToString();
+            dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             dlg.RestoreDirectory = true;
             dlg.Title = LocalizationManager.GetString("Strings_importimages");
             return dlg;
@@ -2153,7 +2161,7 @@ namespace Scan2Docx
                                 List<string> imageFormats = new List<string>() { ".jpg", ".jpeg", ".png", ".bmp" };
                                 // Raster images, recognized by extension, are added as pictures.
                                 // Every other type is added as a document.
-                                int sel = imageFormats.FindIndex(item2 => item2 == item.Extension);
+                                int sel = imageFormats.FindIndex(item2 => item2 == item.Extension.ToLower());
                                 if (sel >= 0)
                                 {
                                     using (System.Drawing.Bitmap image = new Bitmap(item.Filename))
@@ -2210,6 +2218,11 @@ namespace Scan2Docx
                     {
                         pdfDoc.Dispose();
                     }
+                    // A page that fails ends the loop before the window is closed above.
+                    this.Invoke(new Action(() =>
+                    {
+                        if (win.Visible) win.Close();
+                    }));
                 }
 
                 // Skips the UI update once the form is gone.
@@ -2425,7 +2438,7 @@ namespace Scan2Docx
                         string src = file.ToString();
                         if (File.Exists(src))
                         {
-                            if (!SupportedFiles.Any(ext => ext == Path.GetExtension(src)))
+                            if (!SupportedFiles.Any(ext => ext == Path.GetExtension(src).ToLower()))
                             {
                                 // not supported file
                                 if (cnt == maxCnt)

@@ -71,8 +71,15 @@ namespace Scan2Docx
 
         public static Boolean SelectLanguage(String languageString)
         {
-            // An unknown culture name throws here instead of returning null.
-            CultureInfo ci = new CultureInfo(languageString);
+            // An unknown culture name leaves ci null.
+            CultureInfo ci = null;
+            try
+            {
+                ci = new CultureInfo(languageString);
+            }
+            catch (ArgumentException)
+            {
+            }
             if (ci != null)
             {
                 Thread.CurrentThread.CurrentUICulture = ci;

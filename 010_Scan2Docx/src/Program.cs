@@ -84,7 +84,8 @@ namespace Scan2Docx
             // Run returns once the window closes; this waits for the background work before the
             // process ends.
             app.Wait();
-            Settings.ProcessorIdleStatesEnable = false;
+            // Idle states are turned on again for the system once the program ends.
+            Settings.ProcessorIdleStatesEnable = true;
         }
     }
 }

@@ -109,8 +109,13 @@ namespace Scan2Docx
 
         private void UpdateSettings()
         {
-            // These fields reach the shared settings before validation, so a rejected prefix or
-            // index still leaves them changed.
+            // Prefix and index are checked before any field reaches the shared settings, so a
+            // rejected prefix or index leaves them unchanged.
+            int index;
+            if (chkCustomName.Checked && (!FilenameValid || !int.TryParse(txtIndex.Text, out index)))
+            {
+                throw new Exception();
+            }
             _settings.DefaultTargetDirectory = txtTarget.Text;
             _settings.ImageFileType = (DocumentExport.eImageFormat)cboImageType.SelectedIndex;
             _settings.UseCustomFilename = chkCustomName.Checked;
@@ -121,7 +126,6 @@ namespace Scan2Docx
                 if (FilenameValid)
                 {
                     _settings.FilenamePrefix = txtPrefix.Text;
-                    // If Parse throws here, the new prefix has already been stored.
                     _settings.Index = int.Parse(txtIndex.Text);
                 }
                 else

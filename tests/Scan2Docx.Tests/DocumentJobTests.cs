@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
@@ -173,6 +174,38 @@ namespace Scan2Docx.Tests
             Assert.Equal("Scan2Docx", _app.Text);
         }
 
+        [Fact]
+        public void ExportWithADamagedPageShowsAnErrorAndClosesItsProgress()
+        {
+            ImageItem page = Page("damaged.jpg", 30, 20, 96);
+            File.WriteAllText(page.Filename, "damaged");
+            int messages = 0;
+            bool forced = false;
+            Stopwatch watch = new Stopwatch();
+            // The message comes from the export's thread and is answered there; a progress window
+            // still open 15 s later is closed, so that the export returns.
+            using (Answer<Form>(w =>
+            {
+                if (w.GetType().Name == "MessageBoxForm" && messages++ == 0)
+                {
+                    watch.Start();
+                    w.BeginInvoke(new Action(w.Close));
+                }
+                else if (w is ProgressWindow && watch.ElapsedMilliseconds > 15000)
+                {
+                    forced = true;
+                    w.Close();
+                }
+            }))
+            {
+                typeof(ICScannerApplication).GetMethod("ExportPDF", Flags).Invoke(_app, new object[] { new List<ImageItem> { page }, Path.Combine(_out, "out.pdf") });
+                ManualResetEvent done = (ManualResetEvent)typeof(ICScannerApplication).GetField("_waitEvent", Flags).GetValue(_app);
+                while (!done.WaitOne(10)) Application.DoEvents();
+            }
+            Assert.True(messages > 0);
+            Assert.False(forced);
+        }
+
         /// <summary>
         /// The pages a print job drew, through a preview print controller put into the
         /// document of <paramref name="printer"/>.
@@ -252,6 +285,46 @@ namespace Scan2Docx.Tests
 
             Assert.Equal(Path.Combine(_temp, "photo(2).png"), name.Invoke(_app, new object[] { Path.Combine(_temp, "photo.png") }));
             Assert.Equal(Path.Combine(_temp, "other.png"), name.Invoke(_app, new object[] { Path.Combine(_temp, "other.png") }));
+        }
+
+        [Fact]
+        public void ImportTakesAFileWhoseExtensionIsUpperCaseAndExportsItAsAnImage()
+        {
+            string file = Path.Combine(_dir, "PHOTO.JPG"), pdf = Path.Combine(_out, "photo.pdf");
+            using (Bitmap bmp = new Bitmap(30, 20)) bmp.Save(file, ImageFormat.Jpeg);
+            DataView strip = (DataView)typeof(ICScannerApplication).GetField("dataView", Flags).GetValue(_app);
+            HashSet<Form> messages = new HashSet<Form>();
+            // The import dialog is answered with the file; a message is closed.
+            using (Answer<Form>(w =>
+            {
+                object dialog = w.GetType().GetField("owner", Flags)?.GetValue(w);
+                if (dialog is OpenFileDialog)
+                {
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Flags).GetValue(dialog)).Text = file;
+                    ((Button)typeof(FileDialog).GetField("openSaveButton", Flags).GetValue(dialog)).PerformClick();
+                }
+                else if (w.GetType().Name == "MessageBoxForm" && messages.Add(w))
+                {
+                    w.BeginInvoke(new Action(w.Close));
+                }
+            }))
+            {
+                typeof(ICScannerApplication).GetMethod("menuItem_ImportFiles_Click", Flags).Invoke(_app, new object[] { _app, EventArgs.Empty });
+                for (int i = 0; i < 1500 && !_app.Enabled; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                Assert.Equal("PHOTO", strip.Items.Single().Name);
+                typeof(ICScannerApplication).GetMethod("ExportPDF", Flags).Invoke(_app, new object[] { strip.Items.ToList(), pdf });
+                ManualResetEvent done = (ManualResetEvent)typeof(ICScannerApplication).GetField("_waitEvent", Flags).GetValue(_app);
+                while (!done.WaitOne(10)) Application.DoEvents();
+            }
+            Assert.Empty(messages);
+            using (PdfDocument doc = PdfReader.Open(pdf, PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal(1, doc.PageCount);
+            }
         }
 
         [Fact]

@@ -328,6 +328,24 @@ namespace Scan2Docx.Tests
             Assert.Equal(40, ((IRangeProperty)Scanner(app).FindProperty(PropertyID.Contrast)).Value);
         }
 
+        [Fact]
+        public void DestinationAndFocusKeysWithoutTheirPropertyOrCameraDoNothing()
+        {
+            ICScannerApplication app = Start();
+            // The camera has no destination switch.
+            Key(app, Keys.F12);
+            // The camera reports that it is gone: no device is set up until the user picks one.
+            IScanner.IScanner scanner = Scanner(app);
+            object camera = typeof(ICScanner.ICScanner).GetField("_ic", Flags).GetValue(scanner);
+            using (AnswerDialogs())
+            {
+                ((EventHandler)camera.GetType().GetField("DeviceLost", Flags).GetValue(camera))(camera, EventArgs.Empty);
+            }
+            Assert.Null(Scanner(app));
+            Key(app, Keys.Control | Keys.F);
+            scanner.Close();
+        }
+
         /// <summary>
         /// Moves a slider window's slider as the user does.
         /// </summary>
