@@ -1384,16 +1384,16 @@ namespace Scan2Docx
                         // As above, Invoke throws once the form is closed or disposed.
                         try
                         {
-                        this.Invoke(new MethodInvoker(() =>
-                        {
-                            UpdateGui();
-                            SetScanButtonsEnable(true);
-                            if(Settings.AutomaticRotation == 1)
+                            this.Invoke(new MethodInvoker(() =>
                             {
-                                RotateLeft();
-                                RotateLeft();
-                            }
-                        }));
+                                UpdateGui();
+                                SetScanButtonsEnable(true);
+                                if(Settings.AutomaticRotation == 1)
+                                {
+                                    RotateLeft();
+                                    RotateLeft();
+                                }
+                            }));
                         }
                         catch
                         {
