@@ -77,7 +77,8 @@ namespace Scan2Docx
             {
                 using (var doc = new PDFDocument(ctrl))
                 {
-                    CreatePrintDocument(items, doc, ctrl);
+                    if (!CreatePrintDocument(items, doc, ctrl))
+                        return;
                     PrinterSettings settings = new PrinterSettings();
                     settings.PrinterName = FaxName;
                     settings.FromPage = 1;
@@ -100,25 +101,39 @@ namespace Scan2Docx
 
         /// <summary>
         /// Merges the items on a worker thread while the modal progress window blocks the caller.
-        /// The worker closes the window when it finishes.
+        /// The worker closes the window when it finishes. Returns false when the user canceled; an
+        /// image that fails to load is thrown again here, on the caller's thread.
         /// </summary>
-        private void CreatePrintDocument(List<ImageItem> imageItems, PDFDocument doc, Control ctrl)
+        private bool CreatePrintDocument(List<ImageItem> imageItems, PDFDocument doc, Control ctrl)
         {
             var count = 0;
+            Exception error = null;
             var win = new ProgressWindow(imageItems.Count);
             win.TopLevel = true;
             // Progress window members are touched only through ctrl.Invoke, because the window
             // belongs to the UI thread.
             new Thread( () => 
             {
-                imageItems.Where(i => File.Exists(i.Filename)).ToList().ForEach(item =>
+                imageItems = imageItems.Where(i => File.Exists(i.Filename)).ToList();
+                imageItems.ForEach(item =>
                 {
+                    // After a cancel or a failure the remaining items are passed over.
+                    if (win.isCanceled || error != null)
+                        return;
                     ctrl.Invoke(new Action(() => { win.Info = item.Name; }));
                     if(item.Extension == ".jpg")
                     {
-                        using (Bitmap bitmap = new Bitmap(item.Filename))
+                        try
                         {
-                            doc.AddImage(bitmap, item.Filename, 221.71f, 50);
+                            using (Bitmap bitmap = new Bitmap(item.Filename))
+                            {
+                                doc.AddImage(bitmap, item.Filename, 221.71f, 50);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            error = ex;
+                            return;
                         }
                     }
                     else
@@ -140,6 +155,10 @@ namespace Scan2Docx
                 ctrl.Invoke(new Action(()=>{ win.Close(); }));
             } ).Start();
             win.ShowDialog(ctrl);
+            win.Dispose();
+            if (error != null)
+                throw error;
+            return !win.isCanceled;
         }
 
         /// <summary>
@@ -170,7 +189,7 @@ namespace Scan2Docx
 
                         float res = bitmap.HorizontalResolution;
                         
-                        if (bmp_widthincm > width)
+                        if (bmp_widthincm > width || bmp_heightincm > height)
                         {
                             // Choosing the larger of the two axis ratios makes both axes fit and
                             // keeps the aspect ratio. For example, 1700 px on an 827-wide page

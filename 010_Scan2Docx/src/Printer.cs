@@ -96,7 +96,8 @@ namespace Scan2Docx
                 {
                     using (PDFDocument doc = new PDFDocument(ctrl))
                     {
-                        CreatePrintDocument(imageItems, doc, ctrl, ScannerDPI);
+                        if (!CreatePrintDocument(imageItems, doc, ctrl, ScannerDPI))
+                            return;
 
                         PrintDocument docToPrint = new PrintDocument();
                         PrintDialog _pdfPrintDialog1 = new PrintDialog
@@ -129,11 +130,13 @@ namespace Scan2Docx
         /// <summary>
         /// Fills the PDF on a worker thread while the progress window blocks modally; ShowDialog
         /// returns only after the worker closes the window, so the document is complete before
-        /// printing.
+        /// printing. Returns false when the user canceled; an image that fails to load is thrown
+        /// again here, on the caller's thread.
         /// </summary>
-        private void CreatePrintDocument(List<ImageItem> imageItems, PDFDocument doc, Control ctrl, float ScannerDPI)
+        private bool CreatePrintDocument(List<ImageItem> imageItems, PDFDocument doc, Control ctrl, float ScannerDPI)
         {
             int count = 0;
+            Exception error = null;
             ProgressWindow win = null;
             win = new ProgressWindow(imageItems.Count);
             win.TopLevel = true;
@@ -141,10 +144,13 @@ namespace Scan2Docx
             List<string> _ImageExtensions = new List<string> { ".jpg", ".jpeg", ".png", ".bmp" };
             new Thread(() =>
             {
-                // Missing files are skipped, but count still indexes the full list, so a skipped
-                // file shifts which item the next-page check looks at.
-                imageItems.Where(i => File.Exists(i.Filename)).ToList().ForEach(item =>
+                // Missing files are skipped; count indexes the list of the files found.
+                imageItems = imageItems.Where(i => File.Exists(i.Filename)).ToList();
+                imageItems.ForEach(item =>
                 {
+                    // After a cancel or a failure the remaining items are passed over.
+                    if (win.isCanceled || error != null)
+                        return;
                     // The progress window belongs to the UI thread, so every change to it goes
                     // through Invoke.
                     ctrl.Invoke(new Action(() =>
@@ -155,9 +161,17 @@ namespace Scan2Docx
 
                     if (imageType >= 0)
                     {
-                        using (Bitmap image = new Bitmap(item.Filename))
+                        try
                         {
-                            doc.AddImage(image, item.Filename, ScannerDPI, 50L);
+                            using (Bitmap image = new Bitmap(item.Filename))
+                            {
+                                doc.AddImage(image, item.Filename, ScannerDPI, 50L);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            error = ex;
+                            return;
                         }
                     }
                     else
@@ -177,7 +191,7 @@ namespace Scan2Docx
                     {
                         win.Value = count;
                     }));
-                    // Cancel only closes the window; the loop keeps adding the remaining items.
+                    // Cancel closes the window; the remaining items are not added.
                     if (win.isCanceled)
                     {
                         ctrl.Invoke(new Action(() =>
@@ -194,6 +208,10 @@ namespace Scan2Docx
             }).Start();
 
             win.ShowDialog(ctrl);
+            win.Dispose();
+            if (error != null)
+                throw error;
+            return !win.isCanceled;
         }
 
 
@@ -233,7 +251,7 @@ namespace Scan2Docx
 
                         float resolution = image.HorizontalResolution;
 
-                        if (imageWidth > availableWidth)
+                        if (imageWidth > availableWidth || imagehHeight > availablHeight)
                         {
                             // Raising the resolution shrinks the drawn size to fit: 1700 px into
                             // 800 gives 212.5 dpi; the larger of the two ratios keeps the whole

@@ -244,6 +244,51 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
+        public void PrintShrinksTallImagesToThePageHeight()
+        {
+            // 2 x 30 inches, narrower than the page but taller.
+            List<ImageItem> items = new List<ImageItem> { Page("tall.jpg", 200, 3000, 100) };
+            object printer = Activator.CreateInstance(Internal("Printer"), items, _temp);
+            object fax = Activator.CreateInstance(Internal("FaxPrinter"), items, _temp, new PrinterSettings().PrinterName);
+            PreviewPageInfo[] pages;
+            using (Answer<Form>(w => { if (w.Text == "Print") w.DialogResult = DialogResult.OK; }))
+            {
+                pages = Preview(printer, () => Internal("Printer").GetMethod("Print").Invoke(printer, new object[] { _app, 100f }));
+            }
+            pages = pages.Concat(Preview(fax, () => fax.GetType().GetMethod("Send").Invoke(fax, new object[] { _app }))).ToArray();
+
+            // The whole height is on the page, the width shrunk with it.
+            foreach (PreviewPageInfo page in pages)
+            {
+                int height = page.Image.Height, width = height / 15;
+                Assert.True(Black(page, 5, height - 5) && Black(page, width - 5, 5) && !Black(page, width + 5, 5));
+            }
+        }
+
+        [Fact]
+        public void CanceledOrFailedMergeOfAPrintPrintsNothing()
+        {
+            string page = Page("big.jpg", 2000, 2000, 200).Filename, rtf = Path.Combine(_temp, "d.rtf");
+            File.WriteAllText(rtf, @"{\rtf1 Memo}");
+            List<ImageItem> items = Enumerable.Range(0, 20).Select(i => new ImageItem(_app, page)).Concat(new[] { new ImageItem(_app, rtf) }).ToList();
+            object printer = Activator.CreateInstance(Internal("Printer"), items, _temp);
+            bool asked = false;
+            using (Answer<ProgressWindow>(w => Click(w, "cmdCancel", "cmdCancel_Click")))
+            using (Answer<Form>(w => { if (w.Text == "Print") { asked = true; w.DialogResult = DialogResult.Cancel; } }))
+            {
+                Internal("Printer").GetMethod("Print").Invoke(printer, new object[] { _app, 100f });
+            }
+            Assert.False(asked);
+
+            // A page that cannot be loaded: its error reaches the caller, the window is gone.
+            File.WriteAllText(Path.Combine(_temp, "bad.jpg"), "no image");
+            printer = Activator.CreateInstance(Internal("Printer"), new List<ImageItem> { new ImageItem(_app, Path.Combine(_temp, "bad.jpg"), page), items.Last() }, _temp);
+            Exception error = Record.Exception(() => Internal("Printer").GetMethod("Print").Invoke(printer, new object[] { _app, 100f }));
+            Assert.IsType<ArgumentException>(error.InnerException);
+            Assert.Empty(Application.OpenForms.OfType<ProgressWindow>());
+        }
+
+        [Fact]
         public void ImportedFilesTakeTheFirstFreeNameInTheTempFolder()
         {
             File.WriteAllText(Path.Combine(_temp, "photo.png"), "");
