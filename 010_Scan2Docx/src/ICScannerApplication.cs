@@ -2161,7 +2161,7 @@ namespace Scan2Docx
                                 List<string> imageFormats = new List<string>() { ".jpg", ".jpeg", ".png", ".bmp" };
                                 // Raster images, recognized by extension, are added as pictures.
                                 // Every other type is added as a document.
-                                int sel = imageFormats.FindIndex(item2 => item2 == item.Extension.ToLower());
+                                int sel = imageFormats.FindIndex(item2 => item2 == item.Extension);
                                 if (sel >= 0)
                                 {
                                     using (System.Drawing.Bitmap image = new Bitmap(item.Filename))
@@ -2432,9 +2432,9 @@ namespace Scan2Docx
                     {
                         string file = Files[index];
                         cnt++;
-                        // The copy gets a free name in the temp folder. The original file is not
-                        // touched.
-                        string filepath = CreateTempTargetFileName(Path.Combine(_tempPath, Path.GetFileName(file.ToString())));
+                        // The copy gets a free name in the temp folder, with the extension in lower
+                        // case as the program compares it. The original file is not touched.
+                        string filepath = CreateTempTargetFileName(Path.Combine(_tempPath, Path.GetFileNameWithoutExtension(file) + Path.GetExtension(file).ToLower()));
                         string src = file.ToString();
                         if (File.Exists(src))
                         {
