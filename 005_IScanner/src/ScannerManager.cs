@@ -98,8 +98,8 @@ using Util;
 		public IScanner CreateScanner(string name)
 		{
 			// Reading Devices fills the lookup, so a caller may create a scanner without listing
-			// devices first.
-			if(_factoryDict == null)
+			// devices first (also after InitFactoryDict, which leaves the lookup empty).
+			if(_factoryDict == null || !_factoryDict.ContainsKey(name))
 			{
 				List<String> devices = Devices;
 			}

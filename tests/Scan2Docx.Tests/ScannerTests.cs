@@ -117,6 +117,16 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
+        public void CreateScannerAfterInitFactoryDictOpensTheCamera()
+        {
+            ScannerManager manager = Manager();
+            manager.InitFactoryDict();
+            IScanner.IScanner scanner = manager.CreateScanner(ICImagingControl.CameraName);
+            _opened.Add(scanner);
+            Assert.True(scanner.DeviceValid);
+        }
+
+        [Fact]
         public void StartLiveDeliversFramesOfTheNamedImage()
         {
             IScanner.IScanner scanner = Open();
