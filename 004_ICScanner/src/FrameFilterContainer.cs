@@ -24,6 +24,17 @@ namespace ICScanner
             }
         }
 
+        /// <summary>
+        /// Drops every filter, for a control whose properties are built again.
+        /// </summary>
+        public void ClearFilters()
+        {
+            lock (_filters)
+            {
+                _filters.Clear();
+            }
+        }
+
         public override unsafe void Transform(IFrame src, IFrame dest)
         {
             int size = src.FrameType.Width * src.FrameType.Height * 4;

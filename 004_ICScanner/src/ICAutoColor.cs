@@ -93,12 +93,10 @@ namespace ICScanner
             }
             set
             {
-                // mEnabled is stored here, but the filter's Enabled flag is not set in this
-                // setter.
                 mEnabled = value;
                 try
                 {
-                    var temp = _filter;
+                    _filter.Enabled = mEnabled;
                 }
                 catch (Exception ex)
                 {
@@ -164,6 +162,7 @@ namespace ICScanner
                     filePixelOffsetVertical += fileVerticalOffsetPerPatch;
                 }
             }
+            bitmap.Dispose();
 
             return data;
         }

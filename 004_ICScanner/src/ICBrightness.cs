@@ -62,14 +62,14 @@ namespace ICScanner
             { 
                 // Reading back maps gamma 1.2 to 120 and then 50; gamma 0.8 maps to 80 and then
                 // -50.
-                int value = (int)(_gammaFilter.Gamma * 100);
+                float value = _gammaFilter.Gamma * 100;
                 if (value >= 100)
-                    value = (int)Transform(value, 0, 100, 100, 140);
+                    value = Transform(value, 0, 100, 100, 140);
                 else
                     if (value < 100)
-                        value = (int)Transform(value, -100, 0, 60, 100);
+                        value = Transform(value, -100, 0, 60, 100);
 
-                return value;
+                return (int)Math.Round(value);
             }
             set 
             {

@@ -79,14 +79,16 @@ namespace ICScanner
                 {
                     if (_filter != null)
                         _filter.Enabled = mEnabled;
-                    // If a handler of the update event throws, mEnabled is reset, but the filter
-                    // stays enabled.
+                    // If a handler of the update event throws, the switch and the filter are
+                    // turned off and the handler's exception goes on.
                     RaisePropertyUpdate();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     mEnabled = false;
-                    throw new Exception();
+                    if (_filter != null)
+                        _filter.Enabled = false;
+                    throw;
                 }
             }
         }

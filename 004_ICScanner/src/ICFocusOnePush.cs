@@ -128,9 +128,14 @@ namespace ICScanner
                                  return _ic.DeviceFrameRates.Max() > 1;
                              }).FirstOrDefault();
 
-                    // If no format qualifies this is null and throws here, with live stopped and
-                    // busy still set.
-                    var newVideoFormat = selectedVideoFormat.Name;
+                    // If no format qualifies, the saved format and rate are set again, and the
+                    // branch below restarts live as it was.
+                    if (selectedVideoFormat == null)
+                    {
+                        _ic.VideoFormat = videoFormatBackup;
+                        _ic.DeviceFrameRate = deviceFrameRateBackup;
+                    }
+                    var newVideoFormat = _ic.VideoFormat;
                     var newFrameRate = _ic.DeviceFrameRates.Max();
                     if (videoFormatBackup != newVideoFormat || deviceFrameRateBackup != newFrameRate)
                     {
@@ -147,14 +152,14 @@ namespace ICScanner
                         {
                             _ic.LiveStart();
                         }
+                        _isBusy = false;
                         RaisePropertyUpdate();
 
                         return;
                     }
 
-                    // The thread restores the format and live state. The saved frame rate is not
-                    // put back there.
-                    StartFocusThread(runningBackup, videoFormatBackup);
+                    // The thread restores the format, frame rate and live state.
+                    StartFocusThread(runningBackup, videoFormatBackup, deviceFrameRateBackup);
                     return;
                 }
                 if (_isBusy)
@@ -167,7 +172,7 @@ namespace ICScanner
             }
         }
 
-        private void StartFocusThread(bool running,string vid)
+        private void StartFocusThread(bool running,string vid, float rate)
         {
             if (_focusThread != null && _focusThread.IsAlive)
             {
@@ -187,6 +192,7 @@ namespace ICScanner
                     Thread.Sleep(2000);
                     _ic.LiveStop();
                     _ic.VideoFormat = vid;
+                    _ic.DeviceFrameRate = rate;
                     if (running && _ic.DeviceValid)
                     {
                         _ic.LiveStart();

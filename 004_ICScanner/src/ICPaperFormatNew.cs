@@ -254,7 +254,7 @@ namespace ICScanner
                         string info = res[1];
 
                         if (info != string.Empty)
-                            _metaInfos.Add(res1, info);
+                            _metaInfos[res1] = info;
                         
                         val = val.Remove(val.IndexOf('/'));
                     }
@@ -276,12 +276,12 @@ namespace ICScanner
                 result = true;
             }
 
-            //set default if not specified
-            if (mDefault == "")
+            //set default if not specified (a node without formats yields none)
+            if (mDefault == "" && result)
             {
                 mDefault = mPaperFormats[0];
             }
-            if (mValue == "")
+            if (mValue == "" && result)
             {
                 mValue = mPaperFormats[0];
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using IScanner;
 using TIS.Imaging;
 
@@ -71,9 +72,19 @@ namespace ICScanner
         public List<IProperty> CreateProperties(ICImagingControl ic, ICScanner scanner)
         {
             // Building again for the same control replaces its earlier list instead of adding a
-            // duplicate key.
+            // duplicate key; the earlier properties are disposed and their filters leave the
+            // control's container, as the new properties add their own.
             if (Properties.ContainsKey(ic))
             {
+                foreach (IDisposable old in Properties[ic].OfType<IDisposable>())
+                {
+                    old.Dispose();
+                }
+                FrameFilterContainer container = ic.Tag as FrameFilterContainer;
+                if (container != null)
+                {
+                    container.ClearFilters();
+                }
                 Properties.Remove(ic);
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using ICScanner;
 using IScanner;
 using Xunit;
@@ -76,6 +77,37 @@ namespace Scan2Docx.Tests
                 Assert.InRange(c.R, 110, 130);
                 Assert.Equal(c.R, c.G);
                 Assert.Equal(c.R, c.B);
+            }
+        }
+
+        /// <summary>
+        /// Properties built again for the camera's control replace the earlier ones and their
+        /// filters: sharpening switched off leaves the page's two greys as they are, and auto
+        /// colour stretches the light one to white.
+        /// </summary>
+        [Fact]
+        public void FilterSwitchesActOnScansAfterPropertiesAreBuiltAgain()
+        {
+            IScanner.IScanner scanner = Open(g =>
+            {
+                g.Clear(Color.FromArgb(100, 100, 100));
+                g.FillRectangle(new SolidBrush(Color.FromArgb(150, 150, 150)), 40, 0, 40, 60);
+            });
+            object ic = typeof(ICScanner.ICScanner).GetField("_ic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scanner);
+            new ICPropertyFactory().CreateProperties((TIS.Imaging.ICImagingControl)ic, (ICScanner.ICScanner)scanner);
+            ((ISwitchProperty)scanner.FindProperty(PropertyID.UnsharpMask)).Switch = false;
+            using (Bitmap scan = scanner.ScanImage())
+            {
+                for (int x = scan.Width / 8; x < scan.Width * 7 / 8; x++)
+                {
+                    Assert.InRange(scan.GetPixel(x, scan.Height / 2).G, 100, 150);
+                }
+            }
+
+            ((ISwitchProperty)scanner.FindProperty(PropertyID.AutoColor)).Switch = true;
+            using (Bitmap scan = scanner.ScanImage())
+            {
+                Assert.True(scan.GetPixel(scan.Width * 3 / 4, scan.Height / 2).G > 245);
             }
         }
 

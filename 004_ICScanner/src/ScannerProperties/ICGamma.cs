@@ -81,8 +81,7 @@ namespace ICScanner.ScannerProperties
         #endregion
 
         /// <summary>
-        /// The property's Enabled flag is separate from the filter's own Enabled flag and is not
-        /// passed on to it.
+        /// The property's Enabled flag, passed on to the filter's own Enabled flag.
         /// </summary>
         private bool _enabled;
 
@@ -147,6 +146,7 @@ namespace ICScanner.ScannerProperties
             set
             {
                 _enabled = value;
+                _filter.Enabled = value;
             }
         }
 
