@@ -20,6 +20,7 @@ namespace HistogramPlugin
         int[] _histogramR = new int[256];
         int[] _histogramG = new int[256];
         int[] _histogramB = new int[256];
+        int[] _histogramGray = new int[256];
 
         volatile int GraphHeight = 220;
         volatile int GraphWidth = 270;
@@ -224,49 +225,61 @@ namespace HistogramPlugin
             int[] histogramR = new int[256];
             int[] histogramG = new int[256];
             int[] histogramB = new int[256];
+            int[] histogramGray = new int[256];
 
             System.Drawing.Imaging.BitmapData srcData = img.LockBits(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, img.PixelFormat);
             byte* srcPointer = (byte*)srcData.Scan0.ToPointer();
 
             GetHistogram(srcPointer, img.Width, img.Height, srcData.Stride, histogramR, histogramG, histogramB);
 
-            img.UnlockBits(srcData);
-
-            _histogramR = histogramR;
-            _histogramG = histogramG;
-            _histogramB = histogramB;
-
-            // The weights are the 0.299/0.587/0.114 luma weights applied to the bin counts. For
+            // Grayscale counts each pixel's luma, with the 0.299/0.587/0.114 weights. For
             // example, R=100, G=200, B=50 gives 29.9 + 117.4 + 5.7 = 153.
             if (_selectedIndex == 4) //grayscale
             {
-                int[] histogramGray = _histogramB.Select((value, index) =>
-                    (int)(_histogramR[index] * 0.299f + _histogramG[index] * 0.587f + _histogramB[index] * 0.114f)).ToArray();
+                for (int y = 0; y < img.Height; ++y)
+                {
+                    byte* p = srcPointer + y * srcData.Stride;
+                    for (int x = 0; x < img.Width; ++x, p += 4)
+                        ++histogramGray[(int)(p[2] * 0.299f + p[1] * 0.587f + p[0] * 0.114f)];
+                }
+            }
 
+            img.UnlockBits(srcData);
+
+            if (_selectedIndex == 4) //grayscale
+            {
                 viewMax = histogramGray.Max();
             }
             else
             {
-                viewMax = Math.Max(Math.Max(_histogramG.Max(), _histogramR.Max()), _histogramB.Max());
+                viewMax = Math.Max(Math.Max(histogramG.Max(), histogramR.Max()), histogramB.Max());
             }
 
 
-            // Log scaling replaces the counts in place after viewMax was taken. Empty bins stay 0
-            // because the log of 0 has no value.
+            // Log scaling replaces the new counts after viewMax was taken, before they are swapped
+            // in. Empty bins stay 0 because the log of 0 has no value.
             if (useLog)
             {
-                for (int i = 0; i < _histogramR.Length; ++i)
+                for (int i = 0; i < histogramR.Length; ++i)
                 {
-                    if (_histogramR[i] > 0)
-                        _histogramR[i] = LogX(_histogramR[i], 1.1);
+                    if (histogramR[i] > 0)
+                        histogramR[i] = LogX(histogramR[i], 1.1);
 
-                    if (_histogramG[i] > 0)
-                        _histogramG[i] = LogX(_histogramG[i], 1.1);
+                    if (histogramG[i] > 0)
+                        histogramG[i] = LogX(histogramG[i], 1.1);
 
-                    if (_histogramB[i] > 0)
-                        _histogramB[i] = LogX(_histogramB[i], 1.1);
+                    if (histogramB[i] > 0)
+                        histogramB[i] = LogX(histogramB[i], 1.1);
+
+                    if (histogramGray[i] > 0)
+                        histogramGray[i] = LogX(histogramGray[i], 1.1);
                 }
             }
+
+            _histogramR = histogramR;
+            _histogramG = histogramG;
+            _histogramB = histogramB;
+            _histogramGray = histogramGray;
 
             // This runs on the camera's frame thread: the UI thread invalidates and paints later.
             this.BeginInvoke(new MethodInvoker(Invalidate)); //raises onpaint
@@ -313,11 +326,12 @@ namespace HistogramPlugin
 
             g.DrawString(cnt, f, Brushes.Black, new PointF(x - 2 - sz.Width, y - 5));
 
-            // With log scaling the mid label uses the same base-1.1 log as the bars. For example,
-            // viewMax 2000 gives LogX(1000, 1.1) = 72.
+            // With log scaling the bars are base-1.1 logs, so the mid label is the count at half
+            // the axis. For example, viewMax 2000 gives a top of LogX(2000, 1.1) = 79 and a mid
+            // label of 1.1 ^ 39.5 = 43.
             if (useLog)
             {
-                int key = LogX(viewMax / 2, 1.1);
+                int key = (int)Math.Pow(1.1, maximum / 2.0);
                 cnt = key.ToString();
             }
             else
@@ -334,6 +348,7 @@ namespace HistogramPlugin
             g.DrawLine(Pens.Black, x + width / 2, y + height, x + width / 2, y + height + 5);
             DrawString(g, f, "255", x + width, y + height);
             g.DrawLine(Pens.Black, x + width, y + height, x + width, y + height + 5);
+            f.Dispose();
         }
 
         void DrawString(Graphics g, Font f, string text, float x, float y)
@@ -353,6 +368,7 @@ namespace HistogramPlugin
             GraphicsPath path = new GraphicsPath(FillMode.Winding);
             path.AddPolygon(points.ToArray());
             g.FillPath(b, path);
+            path.Dispose();
 
             DrawSmooth(g, data, x, y, width, height, maximum);
         }
@@ -395,6 +411,7 @@ namespace HistogramPlugin
 
                 for (int i = 0; i < smoothed.Count - 1; ++i)
                     g.DrawLine(p, smoothed[i], smoothed[i + 1]);
+                p.Dispose();
 
                 int MinUp, MinDown;
 
@@ -469,10 +486,8 @@ namespace HistogramPlugin
                     break;
 
                 case 4: //grayscale
-                    int[] histGray = _histogramB.Select((value, index) =>
-                        (int)(_histogramR[index] * 0.299f + _histogramG[index] * 0.587f + _histogramB[index] * 0.114f)).ToArray();
-                    // Grayscale is scaled to its own peak, which is lower than the largest channel
-                    // peak.
+                    int[] histGray = _histogramGray;
+                    // Grayscale is scaled to its own peak.
                     viewMax = histGray.Max();
                     DrawHistogram(e.Graphics, histGray, x, y + height, width, height, viewMax, Brushes.Gray);
                     DrawZeros(e.Graphics, histGray, x + 10, 10, width, height);
@@ -622,13 +637,14 @@ namespace HistogramPlugin
             MinUp = 2;
             try
             {
-                for (int i = 0; i < 255; i++)
+                // The five-bin averages of NofUp and NofDown read up to bin i + 5.
+                for (int i = 0; i < hist.Length - 5; i++)
                 {
                     int U = NofUp(i, hist);
 
                     if (U >= MinDown) //number of points to go up
                     {
-                        for (int j = i + U; j < 255; j++)
+                        for (int j = i + U; j < hist.Length - 5; j++)
                         {
                             int D = NofDown(j, hist);
 

@@ -51,6 +51,7 @@ namespace HistogramPlugin
 
         HistogramDlg _dialog;
         Bitmap _tmpImg = null;
+        KeyEventHandler _keyDown;
 
         /// <summary>
         /// Raw byte copy from the C runtime, declared cdecl to match its calling convention.
@@ -81,6 +82,10 @@ namespace HistogramPlugin
                 {
                     _tmpImg.Dispose();
                 }
+
+                // A closed add-on hears no more frames or keys.
+                _context.ScannerAPI.ImageGrabbed -= ScannerAPI_OnImageGrabbed;
+                _context.ApplicationAPI.MainForm.KeyDown -= _keyDown;
             }
             catch
             {
@@ -93,11 +98,13 @@ namespace HistogramPlugin
         }
 
         /// <summary>
-        /// Each call adds another ImageGrabbed handler, so every call adds one more histogram
-        /// update per grabbed image.
+        /// Moves the ImageGrabbed handler from the earlier context, if any, to the new one, so each
+        /// grabbed image is analysed once.
         /// </summary>
         public override void UpdateContext(PlugInAPIContext context)
         {
+            if (_context != null)
+                _context.ScannerAPI.ImageGrabbed -= ScannerAPI_OnImageGrabbed;
             _context = context;
             _context.ScannerAPI.ImageGrabbed += new EventHandler<IScanner.ImageGrabedEventArgs>(ScannerAPI_OnImageGrabbed);
         }
@@ -106,7 +113,7 @@ namespace HistogramPlugin
         {
             // The shortcut is hooked on the main form's KeyDown, so it fires only while that form
             // receives the key.
-            _context.ApplicationAPI.MainForm.KeyDown += (s, e) =>
+            _context.ApplicationAPI.MainForm.KeyDown += _keyDown = (s, e) =>
             {
                 if (e.Control && e.KeyCode == Keys.H)
                 {

@@ -134,6 +134,45 @@ namespace Scan2Docx.Tests
         }
 
         /// <summary>
+        /// Grayscale counts each pixel's luma: red gives 76, (10, 20, 30) gives 18.
+        /// </summary>
+        [Fact]
+        public void GrayscaleCountsThePixelsLuma()
+        {
+            Form dialog = PressCtrlH();
+            ((ComboBox)dialog.GetType().GetField("comboBox1", Private).GetValue(dialog)).SelectedIndex = 4;
+
+            using (Bitmap frame = Frame())
+            {
+                _context.ScannerAPI.RaiseImageGrabbedEvent(frame);
+            }
+
+            Assert.Equal(new[] { 2, 6 }, new[] { Counts(dialog, "_histogramGray")[76], Counts(dialog, "_histogramGray")[18] });
+        }
+
+        /// <summary>
+        /// A context handed on again, or the plug-in closed and loaded anew, leaves one handler
+        /// for each frame, and the closed plug-in answers no Ctrl+H.
+        /// </summary>
+        [Fact]
+        public void EachFrameReachesOneHistogram()
+        {
+            PressCtrlH();
+            PluginManager.UpdatePlugins(_context);
+            PluginManager.DestroyInstances();
+            PluginManager.OnLoad(_context);
+            Form dialog = PressCtrlH();
+            using (Bitmap frame = Frame())
+            {
+                _context.ScannerAPI.RaiseImageGrabbedEvent(frame);
+            }
+
+            Delegate handlers = (Delegate)typeof(PluginAPI_Scanner).GetField("ImageGrabbed", Private).GetValue(_context.ScannerAPI);
+            Assert.Single(handlers.GetInvocationList());
+            Assert.Equal(6, Counts(dialog, "_histogramR")[10]);
+        }
+
+        /// <summary>
         /// Close hides the dialog and later frames no longer reach it; closing the program
         /// (DestroyInstances) closes a dialog that is open.
         /// </summary>
