@@ -56,7 +56,7 @@ namespace TIS.Imaging
 
         private static readonly VideoFormat[] _formats =
         {
-            new VideoFormat("RGB32", 1600, 1200, 1, new[] { 5f, 10f, 15f }),
+            new VideoFormat("RGB32", 1600, 1200, 1, new[] { 3.75f, 5f, 10f, 15f }),
             new VideoFormat("RGB32", 1024, 768, 1, new[] { 7.5f, 15f, 30f }),
             new VideoFormat("RGB32", 800, 600, 2, new[] { 15f, 30f }),
             new VideoFormat("RGB32", 640, 480, 1, new[] { 15f, 30f })

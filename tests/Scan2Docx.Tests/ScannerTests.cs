@@ -171,6 +171,24 @@ namespace Scan2Docx.Tests
             Assert.Equal(new[] { PropertyID.Contrast, PropertyID.VFlip, PropertyID.PaperFormat, PropertyID.FocusOnePush }, changed.ToArray());
         }
 
+        /// <summary>
+        /// Autofocus below 4 fps runs at a faster rate and then puts the saved one back.
+        /// </summary>
+        [Fact]
+        public void SlowAutofocusPutsTheFrameRateBack()
+        {
+            IScanner.IScanner scanner = Open();
+            ((IListProperty)scanner.FindProperty(PropertyID.Framerate)).Value = 3.75f.ToString();
+            NextFrame(scanner);
+            ManualResetEvent focused = new ManualResetEvent(false);
+            scanner.OnPropertyChanged += (s, e) => { if (e.ID == PropertyID.FocusOnePush) focused.Set(); };
+            ((IOnePushProperty)scanner.FindProperty(PropertyID.FocusOnePush)).Push();
+
+            Assert.True(focused.WaitOne(10000));
+            object ic = typeof(ICScanner.ICScanner).GetField("_ic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scanner);
+            Assert.Equal(3.75f, ((ICImagingControl)ic).DeviceFrameRate);
+        }
+
         [Fact]
         public void ChangingVideoFormatOrFrameRateRestartsLive()
         {
