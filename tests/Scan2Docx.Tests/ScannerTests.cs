@@ -117,6 +117,16 @@ namespace Scan2Docx.Tests
         }
 
         [Fact]
+        public void CreateScannerAfterInitFactoryDictOpensTheCamera()
+        {
+            ScannerManager manager = Manager();
+            manager.InitFactoryDict();
+            IScanner.IScanner scanner = manager.CreateScanner(ICImagingControl.CameraName);
+            _opened.Add(scanner);
+            Assert.True(scanner.DeviceValid);
+        }
+
+        [Fact]
         public void StartLiveDeliversFramesOfTheNamedImage()
         {
             IScanner.IScanner scanner = Open();
@@ -159,6 +169,24 @@ namespace Scan2Docx.Tests
             Assert.Equal(focus.Default, focus.Value);
 
             Assert.Equal(new[] { PropertyID.Contrast, PropertyID.VFlip, PropertyID.PaperFormat, PropertyID.FocusOnePush }, changed.ToArray());
+        }
+
+        /// <summary>
+        /// Autofocus below 4 fps runs at a faster rate and then puts the saved one back.
+        /// </summary>
+        [Fact]
+        public void SlowAutofocusPutsTheFrameRateBack()
+        {
+            IScanner.IScanner scanner = Open();
+            ((IListProperty)scanner.FindProperty(PropertyID.Framerate)).Value = 3.75f.ToString();
+            NextFrame(scanner);
+            ManualResetEvent focused = new ManualResetEvent(false);
+            scanner.OnPropertyChanged += (s, e) => { if (e.ID == PropertyID.FocusOnePush) focused.Set(); };
+            ((IOnePushProperty)scanner.FindProperty(PropertyID.FocusOnePush)).Push();
+
+            Assert.True(focused.WaitOne(10000));
+            object ic = typeof(ICScanner.ICScanner).GetField("_ic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scanner);
+            Assert.Equal(3.75f, ((ICImagingControl)ic).DeviceFrameRate);
         }
 
         [Fact]
