@@ -19,3 +19,8 @@ int joyGetDevCapsW(int id, void *caps, int size)
 {
     return JOYERR_UNPLUGGED;
 }
+
+int joyReleaseCapture(int id)
+{
+    return JOYERR_UNPLUGGED;
+}
