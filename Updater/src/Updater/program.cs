@@ -31,7 +31,7 @@ namespace Updater
             Application.SetCompatibleTextRenderingDefault(false);
 
             // Dummy for current version
-            var dummy = new Version(0, 0, 0, 0);
+            var currentVersion = new Version(0, 0, 0, 0);
             string language = string.Empty;
             //get path of .exe
             string path = string.Empty;
@@ -113,8 +113,8 @@ namespace Updater
             // Get the current installed version.
             try
             {
-                dummy = AssemblyName.GetAssemblyName(path).Version;
-                Logger.WriteLine(tempPath, "Currently installed Version: " + dummy);
+                currentVersion = AssemblyName.GetAssemblyName(path).Version;
+                Logger.WriteLine(tempPath, "Currently installed Version: " + currentVersion);
             }
             catch (Exception e)
             {
@@ -122,7 +122,7 @@ namespace Updater
             }
 
             // Check if current installed version is lower than latest
-            if (dummy < latestVersionInfo.LatestVersion)
+            if (currentVersion < latestVersionInfo.LatestVersion)
             {
                 // updated version is available
                 Logger.WriteLine(tempPath, "Update available.");
@@ -205,18 +205,18 @@ namespace Updater
         /// <returns>The local setup version.</returns>
         static Version GetLocalSetupVersion(string tempPath, string product)
         {
-            Version dummy = new Version(0, 0, 0, 0);
+            Version setupVersion = new Version(0, 0, 0, 0);
             try
             {
                 string setupPath = Environment.ExpandEnvironmentVariables(
                     string.Format(@"{0}\{1}UpdateSetup.exe", tempPath, product));
-                dummy = new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(setupPath).FileVersion);
+                setupVersion = new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(setupPath).FileVersion);
             }
             catch (Exception e)
             {
                 Logger.WriteLine(tempPath, e.Message);
             }
-            return dummy;
+            return setupVersion;
         }
 
         /// <summary>
