@@ -11,7 +11,6 @@ namespace dwmGlassBar
     [DefaultEvent("ItemClicked"),ToolboxItem(true)]
     public class glassBar : UserControl
     {
-        // Fields.
         private Form _frmParent;
         private bool _CompositionEnabled;
         private DwmMargins _frmMargins;
@@ -47,7 +46,6 @@ namespace dwmGlassBar
 
         #endregion
 
-        // Fields.
         private bool _useAnimations = true;
         private Padding _margin = new Padding(10,0,10,0);
 
