@@ -374,8 +374,8 @@ namespace dwmGlassBar
                 // 1 = 90 extra and the right side gets (135 - 135) / 3 = 0. The right-side divisor
                 // equals the count before the complement, which the increment keeps at one or
                 // more.
-                additonalPadding = (int)(leftWidth- this.GetItemsWidth(left)) / left;
-                 middlePointPadding = (int)(leftWidth - this.GetItemsWidth(left,this.Items.Count))/(this.Items.Count-left);
+                additonalPadding = (leftWidth- this.GetItemsWidth(left)) / left;
+                 middlePointPadding = (leftWidth - this.GetItemsWidth(left,this.Items.Count))/(this.Items.Count-left);
             }
             
             // Calculate all sizes.
