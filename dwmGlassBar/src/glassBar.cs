@@ -310,12 +310,12 @@ namespace dwmGlassBar
         /// </summary>
         int GetItemsWidth(int idx,int cItems)
         {
-            int y = 0;
+            int width = 0;
             for (int i = idx; i < cItems; i++)
             {
-                if(Items[i].Visible) y += this.Renderer.SeparatorWidth + this.Items[i].ClientRectangle.Width; 
+                if(Items[i].Visible) width += this.Renderer.SeparatorWidth + this.Items[i].ClientRectangle.Width; 
             }
-            return y;
+            return width;
         }
 
         /// <summary>
@@ -365,8 +365,8 @@ namespace dwmGlassBar
             left = this.Items.Count - left;
 
             
-            int additonalPadding = 0;
-            int middlePointPadding = 0;
+            int leftPadding = 0;
+            int rightPadding = 0;
             if (left > 0)
             {
                 // Each padding spreads the difference between leftWidth and that side's own width
@@ -374,8 +374,8 @@ namespace dwmGlassBar
                 // 1 = 90 extra and the right side gets (135 - 135) / 3 = 0. The right-side divisor
                 // equals the count before the complement, which the increment keeps at one or
                 // more.
-                additonalPadding = (leftWidth- this.GetItemsWidth(left)) / left;
-                 middlePointPadding = (leftWidth - this.GetItemsWidth(left,this.Items.Count))/(this.Items.Count-left);
+                leftPadding = (leftWidth- this.GetItemsWidth(left)) / left;
+                 rightPadding = (leftWidth - this.GetItemsWidth(left,this.Items.Count))/(this.Items.Count-left);
             }
             
             // Calculate all sizes.
@@ -383,7 +383,7 @@ namespace dwmGlassBar
             Size actualSize = new Size(mainButtonWidth+leftandright, this.ClientSize.Height);
             // Centers the bar horizontally. The value goes negative when the control is narrower
             // than the bar.
-            int left2 = (this.ClientSize.Width-actualSize.Width)/2;
+            int barLeft = (this.ClientSize.Width-actualSize.Width)/2;
             
               // Parts are centered vertically, then shifted 2 pixels down. Items sit 4 pixels
               // below the bar top.
@@ -396,54 +396,54 @@ namespace dwmGlassBar
 
             // Draw center Button (main).
 
-              this._renderer.DrawBarPart(e.Graphics, new Rectangle(left2+mainButtonLeft, mainButtonTop, partCenter.Width, partCenter.Height), BarPart.Center);
+              this._renderer.DrawBarPart(e.Graphics, new Rectangle(barLeft+mainButtonLeft, mainButtonTop, partCenter.Width, partCenter.Height), BarPart.Center);
 
                 // Centers the main item inside the center part. Its Location is reassigned on
                 // every paint.
                 Point mainButtonDrawPoint = new Point((partCenter.Width - this._mainItem.ClientRectangle.Width) / 2, (partCenter.Height - this._mainItem.ClientRectangle.Height) / 2);
-                this._mainItem.Location = new Point(left2 + mainButtonLeft + mainButtonDrawPoint.X, mainButtonTop + mainButtonDrawPoint.Y);
+                this._mainItem.Location = new Point(barLeft + mainButtonLeft + mainButtonDrawPoint.X, mainButtonTop + mainButtonDrawPoint.Y);
                 this._mainItem.Draw(g);
 
             // Draw left bar.
-            Rectangle leftBarPosition = new Rectangle(left2+partLeft.Width, barTop, mainButtonLeft-partLeft.Width, partThumb.Height);
+            Rectangle leftBarPosition = new Rectangle(barLeft+partLeft.Width, barTop, mainButtonLeft-partLeft.Width, partThumb.Height);
             _renderer.DrawBarPart(g, leftBarPosition, BarPart.Thumb);
 
             // The right strip starts at the center part's right edge and reuses the left strip's
             // width, so both sides stay symmetric.
-            Rectangle rightbarpos = new Rectangle(left2+mainButtonLeft +partCenter.Width, barTop, mainButtonLeft - partLeft.Width, partThumb.Height);
+            Rectangle rightbarpos = new Rectangle(barLeft+mainButtonLeft +partCenter.Width, barTop, mainButtonLeft - partLeft.Width, partThumb.Height);
             _renderer.DrawBarPart(g, rightbarpos, BarPart.Thumb);
 
-            Rectangle barPosition = new Rectangle(left2, barTop, partLeft.Width, partLeft.Height);
+            Rectangle barPosition = new Rectangle(barLeft, barTop, partLeft.Width, partLeft.Height);
             _renderer.DrawBarPart(g, barPosition, BarPart.Left);
 
             // The right cap is pulled in by one pixel from the bar's right end.
-            Rectangle barRightpos = new Rectangle(left2 + actualSize.Width - partRight.Width - 1, barTop, partRight.Width, partRight.Height);
+            Rectangle barRightpos = new Rectangle(barLeft + actualSize.Width - partRight.Width - 1, barTop, partRight.Width, partRight.Height);
             _renderer.DrawBarPart(g, barRightpos, BarPart.Right);
 
             // Item locations are assigned only here, on every paint. Items are drawn after the bar
             // parts so they appear on top of them.
             int progress = 0;
-            int temp;
-            for (temp = 0; temp < this.Items.Count; temp++)
+            int i;
+            for (i = 0; i < this.Items.Count; i++)
             {
-                if (temp< left)
+                if (i< left)
                 {
-                    Items[temp].Location = new Point(left2 + partLeft.Width + progress, itemsTop);
-                    progress += this._renderer.SeparatorWidth + Items[temp].ClientRectangle.Width + additonalPadding; 
+                    Items[i].Location = new Point(barLeft + partLeft.Width + progress, itemsTop);
+                    progress += this._renderer.SeparatorWidth + Items[i].ClientRectangle.Width + leftPadding; 
                     
                 }
                 else
                 {
                     // The first right-side item restarts the running offset at 10 pixels past the
                     // center part and two separators.
-                    if(left == temp)
+                    if(left == i)
                     {
                         progress = 10;
                     }
-                       Items[temp].Location = new Point(left2 + mainButtonLeft + partCenter.Width + Renderer.SeparatorWidth + Renderer.SeparatorWidth + progress, itemsTop);
-                    progress += this._renderer.SeparatorWidth + Items[temp].ClientRectangle.Width + middlePointPadding;
+                       Items[i].Location = new Point(barLeft + mainButtonLeft + partCenter.Width + Renderer.SeparatorWidth + Renderer.SeparatorWidth + progress, itemsTop);
+                    progress += this._renderer.SeparatorWidth + Items[i].ClientRectangle.Width + rightPadding;
                 }
-                Items[temp].Draw(g);
+                Items[i].Draw(g);
             }
 
         
