@@ -182,7 +182,7 @@ namespace FootSwitch
             int retVal = FootSwitch.joySetCapture( hwnd, devID, 0, false );
             
             // we succeeded
-            if( retVal==0 )
+            if( retVal==Constants.JOYERR_NOERROR )
             {      
                 IsFootSwitchSet = true;
                 _footSwitchId = devID;
