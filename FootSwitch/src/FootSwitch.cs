@@ -22,7 +22,7 @@ namespace FootSwitch
         public static extern int joyReleaseCapture(int uJoyID);
 
         [DllImport("winmm.dll")]
-        public static extern int joyGetDevCapsW(int uJoyID, ref DEVCAPSW pjc, int cbjc);
+        public static extern int joyGetDevCapsW(int uJoyID, ref JOYCAPSW pjc, int cbjc);
 
         // Device notification registration
         [DllImport("user32.dll", EntryPoint = "RegisterDeviceNotificationW")]
@@ -198,7 +198,7 @@ namespace FootSwitch
 
         private int getFootSwitchID()
         {       
-            DEVCAPSW capsw = new DEVCAPSW();
+            JOYCAPSW capsw = new JOYCAPSW();
 
             devcount = FootSwitch.joyGetNumDevs();
             writeToLog(devcount.ToString() + " joystick devices found. ( May be a strangely high number... ) ");
@@ -265,7 +265,7 @@ namespace FootSwitch
     /// unsigned 16-bit values.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public struct DEVCAPSW
+    public struct JOYCAPSW
     {
         public ushort wMid;
         public ushort wPid;
