@@ -101,10 +101,10 @@ namespace PluginInterface
             }
         }
 
-        private static IPluginFactory CreateFactory(string name)
+        private static IPluginFactory CreateFactory(string file)
         {
             IPluginFactory factory = null;
-            var DllAssembly = Assembly.LoadFile(name);
+            var DllAssembly = Assembly.LoadFile(file);
             if (DllAssembly != null)
             {
                 var typeNames = FindDerivedTypesFromAssembly(DllAssembly, typeof(IPluginFactory), true);
@@ -112,7 +112,7 @@ namespace PluginInterface
                 {
                     foreach (var typeName in typeNames)
                     {
-                        var tname = new FileInfo(name).Name;
+                        var tname = new FileInfo(file).Name;
                         string fileName = tname.Substring(0, tname.IndexOf("."));
                         var type = DllAssembly.GetType(fileName + "." + typeName);
                         if (type != null)
