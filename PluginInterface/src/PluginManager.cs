@@ -168,11 +168,11 @@ namespace PluginInterface
         #endregion
 
         /// <summary>
-        /// The parameter hides the static _pluginContext field, which stays unset. Only Automatic
+        /// The static _pluginContext field stays unset. Only Automatic
         /// factories are loaded; if OnLoad throws, OnClose is called on that add-on and the
         /// exception is swallowed, and an exception from OnClose itself is not caught.
         /// </summary>
-        public static void OnLoad(PlugInAPIContext _pluginContext)
+        public static void OnLoad(PlugInAPIContext pluginContext)
         {
             PluginFactories
                 .Where(pf => pf.LoadStyle == PluginLoadStyle.Automatic)
@@ -182,7 +182,7 @@ namespace PluginInterface
                 {
                     try
                     {
-                        p.OnLoad(_pluginContext);
+                        p.OnLoad(pluginContext);
                     }
                     catch (Exception)
                     {
