@@ -162,8 +162,7 @@ namespace PluginInterface
             if (!File.Exists(file)) return null;
             var fileInfo = new FileInfo(file);
 
-            string name = fileInfo.Name;
-            return name;
+            return fileInfo.Name;
         }
         #endregion
 
