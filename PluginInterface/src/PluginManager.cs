@@ -101,10 +101,10 @@ namespace PluginInterface
             }
         }
 
-        private static IPluginFactory CreateFactory(string name)
+        private static IPluginFactory CreateFactory(string file)
         {
             IPluginFactory factory = null;
-            var DllAssembly = Assembly.LoadFile(name);
+            var DllAssembly = Assembly.LoadFile(file);
             if (DllAssembly != null)
             {
                 var typeNames = FindDerivedTypesFromAssembly(DllAssembly, typeof(IPluginFactory), true);
@@ -112,7 +112,7 @@ namespace PluginInterface
                 {
                     foreach (var typeName in typeNames)
                     {
-                        var tname = new FileInfo(name).Name;
+                        var tname = new FileInfo(file).Name;
                         string fileName = tname.Substring(0, tname.IndexOf("."));
                         var type = DllAssembly.GetType(fileName + "." + typeName);
                         if (type != null)
@@ -162,17 +162,16 @@ namespace PluginInterface
             if (!File.Exists(file)) return null;
             var fileInfo = new FileInfo(file);
 
-            string name = fileInfo.Name;
-            return name;
+            return fileInfo.Name;
         }
         #endregion
 
         /// <summary>
-        /// The parameter hides the static _pluginContext field, which stays unset. Only Automatic
+        /// The static _pluginContext field stays unset. Only Automatic
         /// factories are loaded; if OnLoad throws, OnClose is called on that add-on and the
         /// exception is swallowed, and an exception from OnClose itself is not caught.
         /// </summary>
-        public static void OnLoad(PlugInAPIContext _pluginContext)
+        public static void OnLoad(PlugInAPIContext pluginContext)
         {
             PluginFactories
                 .Where(pf => pf.LoadStyle == PluginLoadStyle.Automatic)
@@ -182,7 +181,7 @@ namespace PluginInterface
                 {
                     try
                     {
-                        p.OnLoad(_pluginContext);
+                        p.OnLoad(pluginContext);
                     }
                     catch (Exception)
                     {
