@@ -139,7 +139,7 @@ namespace Scan2Docx{
 						}
 						finally {
 							if (bmp != null){
-								((IDisposable)bmp).Dispose();
+								bmp.Dispose();
 							}
 						}
 					}

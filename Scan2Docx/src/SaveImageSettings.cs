@@ -58,11 +58,11 @@ namespace Scan2Docx
         {
             Util.XmlConfig Config = new Util.XmlConfig(filename);
 
-            Config.SetValue("image", "TargetDirectory", (object)DefaultTargetDirectory);
-            Config.SetValue("image", "FileType", (object)ImageFileType);
-            Config.SetValue("image", "JpgQuality", (object)JPGQuality);
-            Config.SetValue("image", "FilenamePrefix", (object)FilenamePrefix);
-            Config.SetValue("image", "Index", (object)Index);
+            Config.SetValue("image", "TargetDirectory", DefaultTargetDirectory);
+            Config.SetValue("image", "FileType", ImageFileType);
+            Config.SetValue("image", "JpgQuality", JPGQuality);
+            Config.SetValue("image", "FilenamePrefix", FilenamePrefix);
+            Config.SetValue("image", "Index", Index);
         }
     }
 }
