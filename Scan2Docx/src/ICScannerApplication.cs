@@ -699,7 +699,7 @@ namespace Scan2Docx
                 {
                     ImageItem imageItem = dataView.SelectedItem;
                     string filename = System.IO.Path.Combine(TempPath, imageItem.Name + imageItem.Extension);
-                    System.Diagnostics.Process viewer = System.Diagnostics.Process.Start(filename);
+                    System.Diagnostics.Process.Start(filename);
                 }
                 catch (Exception ex)
                 {
@@ -954,8 +954,7 @@ namespace Scan2Docx
 		{
 			if(_scanner != null && _scanner.DeviceValid)
 			{
-				IntPtr Handle = settingsDlg.Handle;
-				_scanner.ShowPropertyDialog(Handle);
+				_scanner.ShowPropertyDialog(settingsDlg.Handle);
 
 				if(settingsDlg != null && settingsDlg.Visible)                           
 				{
@@ -1437,9 +1436,6 @@ namespace Scan2Docx
         private bool SetLanguage(ref string lang)
         {
             bool success = false;
-            System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
-            stopwatch.Start();
-
             try
             {
                 // A stored language that is neither en-US nor supported falls back to the system
@@ -1495,7 +1491,6 @@ namespace Scan2Docx
                 success = false;
             }
 
-            stopwatch.Stop();
             return success;
         }
 
@@ -1525,8 +1520,6 @@ namespace Scan2Docx
         {
             try
             {
-				bool? useProcessorIdleStates = Scan2Docx.Settings.ProcessorIdleStatesEnable;
-
                 //save globale config data
                 Util.XmlConfig iniFile = new Util.XmlConfig(System.IO.Path.Combine(_programPath, _configFilename));
                 iniFile.SetValue("common", "language", LocalizationManager.SelectedLanguage);
@@ -1889,8 +1882,6 @@ namespace Scan2Docx
             try
             {
                 scrollZoomWindow1.SnapSize = new Size(_scanner.Width, _scanner.Height);
-                RectangleF currentRect = scrollZoomWindow1.CropRectangle;
-                string paperFormat = _scanner.PaperFormat;
                 float w = 1.0f;
                 float h = 1.0f;
                 GetPixelSize(_scanner.PaperFormat, ref w, ref h);

@@ -137,8 +137,7 @@ namespace Scan2Docx
         {
             int count = 0;
             Exception error = null;
-            ProgressWindow win = null;
-            win = new ProgressWindow(imageItems.Count);
+            ProgressWindow win = new ProgressWindow(imageItems.Count);
             win.TopLevel = true;
 
             List<string> _ImageExtensions = new List<string> { ".jpg", ".jpeg", ".png", ".bmp" };
