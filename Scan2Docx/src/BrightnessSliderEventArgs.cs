@@ -12,9 +12,9 @@ namespace Scan2Docx
         }
 
         /// <summary>
-        /// Returns the brightness value passed in the constructor, despite the name.
+        /// Returns the brightness value passed in the constructor.
         /// </summary>
-        public int Contrast
+        public int Brightness
         {
             get { return brightness; }
         }

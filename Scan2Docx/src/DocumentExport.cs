@@ -23,12 +23,12 @@ namespace Scan2Docx{
 		/// <param name="parent">Parent control.</param>
 		/// <returns>DialogResult.</returns>
 		public static DialogResult SelectFolder(Control parent){
-			_dlg2 = new FolderBrowserDialog();
+			_folderDialog = new FolderBrowserDialog();
 			
-			_dlg2.Description = _saveInfo1;
-			_dlg2.SelectedPath = _rootFolder;
+			_folderDialog.Description = _folderDialogTitle;
+			_folderDialog.SelectedPath = _rootFolder;
 			
-			return _dlg2.ShowDialog(parent);
+			return _folderDialog.ShowDialog(parent);
 		}
 		
 		/// <summary>
@@ -36,7 +36,7 @@ namespace Scan2Docx{
 		/// </summary>
 		public static string SelectedPath{
 			// Valid only after SelectFolder has created the dialog.
-			get{ return _dlg2.SelectedPath; }
+			get{ return _folderDialog.SelectedPath; }
 		}
 		
 		/// <summary>
@@ -45,25 +45,25 @@ namespace Scan2Docx{
 		/// <param name="t">Save dialog type (default: IMAGE).</param>
 		/// <returns>DialogResult.</returns>
 		public static DialogResult SelectFilePath(eDocumentType t = eDocumentType.IMAGE){
-			_dlg1 = new SaveFileDialog();
+			_fileDialog = new SaveFileDialog();
 			
 			if(t == eDocumentType.IMAGE){
-				_dlg1.DefaultExt = "jpg";
-				_dlg1.Filter = "Jpeg (*.jpg)|*.jpg| Bmp (*.bmp)|*.bmp | Png (*.png)|*.png | Tiff (*.tiff)|*.tiff";
+				_fileDialog.DefaultExt = "jpg";
+				_fileDialog.Filter = "Jpeg (*.jpg)|*.jpg| Bmp (*.bmp)|*.bmp | Png (*.png)|*.png | Tiff (*.tiff)|*.tiff";
 			}
 			else if(t == eDocumentType.RTF){
-				_dlg1.DefaultExt = "rtf";
-				_dlg1.Filter = "rtf (*.rtf) |*.rtf";
+				_fileDialog.DefaultExt = "rtf";
+				_fileDialog.Filter = "rtf (*.rtf) |*.rtf";
 			}
 			else if(t == eDocumentType.PDF){
-				_dlg1.DefaultExt = "pdf";
-				_dlg1.Filter = "pdf (*.pdf)|*.pdf";
+				_fileDialog.DefaultExt = "pdf";
+				_fileDialog.Filter = "pdf (*.pdf)|*.pdf";
 			}
-			_dlg1.AddExtension = true;
-			_dlg1.RestoreDirectory = true;
-			_dlg1.Title = _saveInfo2;
-			_dlg1.InitialDirectory = @"C:/";
-			return _dlg1.ShowDialog();
+			_fileDialog.AddExtension = true;
+			_fileDialog.RestoreDirectory = true;
+			_fileDialog.Title = _fileDialogTitle;
+			_fileDialog.InitialDirectory = @"C:/";
+			return _fileDialog.ShowDialog();
 		}
 		
 		/// <summary>
@@ -71,7 +71,7 @@ namespace Scan2Docx{
 		/// </summary>
 		public static string FileName{
 			// Valid only after SelectFilePath has created the dialog.
-			get{ return _dlg1.FileName; }
+			get{ return _fileDialog.FileName; }
 		}
 
 		/// <summary>
@@ -264,12 +264,12 @@ namespace Scan2Docx{
 		/// </summary>
 		static string _rootFolder;
 		
-		static SaveFileDialog _dlg1;
+		static SaveFileDialog _fileDialog;
 		
-		static FolderBrowserDialog _dlg2;
+		static FolderBrowserDialog _folderDialog;
 		
-		private static string _saveInfo1 = LocalizationManager.GetString("Strings_SaveImageDirDialog");
-		private static string _saveInfo2 = LocalizationManager.GetString("Strings_SaveImageFileDialog");
+		private static string _folderDialogTitle = LocalizationManager.GetString("Strings_SaveImageDirDialog");
+		private static string _fileDialogTitle = LocalizationManager.GetString("Strings_SaveImageFileDialog");
 		private static string _saveError = LocalizationManager.GetString("PDFDocument_saveError");
 		
 		/// <summary>

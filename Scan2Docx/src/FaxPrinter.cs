@@ -184,12 +184,12 @@ namespace Scan2Docx
 
                         // Pixels divided by dpi, times 100, gives hundredths of an inch, the same
                         // unit as PaperSize. For example, 1700 px at 200 dpi is 850.
-                        float bmp_widthincm = bitmap.Width / bitmap.HorizontalResolution * 100.0f;
-                        float bmp_heightincm = bitmap.Height / bitmap.VerticalResolution * 100.0f;
+                        float bmp_width = bitmap.Width / bitmap.HorizontalResolution * 100.0f;
+                        float bmp_height = bitmap.Height / bitmap.VerticalResolution * 100.0f;
 
                         float res = bitmap.HorizontalResolution;
                         
-                        if (bmp_widthincm > width || bmp_heightincm > height)
+                        if (bmp_width > width || bmp_height > height)
                         {
                             // Choosing the larger of the two axis ratios makes both axes fit and
                             // keeps the aspect ratio. For example, 1700 px on an 827-wide page

@@ -1822,13 +1822,13 @@ namespace Scan2Docx
             {
                 _expCount = 1;
             }
-            string stringRed = string.Empty;
+            string dots = string.Empty;
             for (int i = 0; i < _expCount; i++)
             {
-                stringRed += ".";
+                dots += ".";
             }
 
-            this.Text = "Scan2Docx - " + _exportInfo + stringRed;
+            this.Text = "Scan2Docx - " + _exportInfo + dots;
             exportTimer.Enabled = _pdfSaveRunning;
         }
 
@@ -1865,17 +1865,17 @@ namespace Scan2Docx
 			ICScanner.ICScanner icscanner = (ICScanner.ICScanner)_scanner;
 			if (icscanner != null && icscanner.IsUSB3Cam)
 			{
-				IProperty prop3 = _scanner.FindProperty(IScanner.PropertyID.PaperFormat);
-				IListProperty prop26 = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.PaperFormat);
+				IProperty paperFormatProperty = _scanner.FindProperty(IScanner.PropertyID.PaperFormat);
+				IListProperty paperFormatList = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.PaperFormat);
 
 				// For USB3 cameras, the feed paper format's metadata names a scan area. It is
 				// applied only when the scan area list contains that name.
-				if (prop3.MetaData != string.Empty)
+				if (paperFormatProperty.MetaData != string.Empty)
 				{
-					string PaperFormatService = prop3.MetaData;
-                    if (prop26.Values.Contains(PaperFormatService))
+					string PaperFormatService = paperFormatProperty.MetaData;
+                    if (paperFormatList.Values.Contains(PaperFormatService))
                     {
-                        prop26.Value = PaperFormatService;
+                        paperFormatList.Value = PaperFormatService;
                     }
 				}
 			}
@@ -1909,7 +1909,7 @@ namespace Scan2Docx
             }
 		}
 
-		private void GetPixelSize(string p, ref float w, ref float h)
+		private void GetPixelSize(string paperFormat, ref float w, ref float h)
 		{
 			float height = 1169f; // A4
 			float width = 827f;
@@ -1940,7 +1940,7 @@ namespace Scan2Docx
                             {
                                 // The last matching entry wins. Without a match the A4 default
                                 // stays.
-                                if (pp.Attributes["name"].Value.ToString() == p)
+                                if (pp.Attributes["name"].Value.ToString() == paperFormat)
                                 {
                                     // Sizes must be integers. A parse error is logged, and the
                                     // defaults or the values read so far stay.

@@ -100,7 +100,7 @@ namespace Scan2Docx
                             return;
 
                         PrintDocument docToPrint = new PrintDocument();
-                        PrintDialog _pdfPrintDialog1 = new PrintDialog
+                        PrintDialog pdfPrintDialog = new PrintDialog
                         {
                             Document = docToPrint,
                             AllowSomePages = false,
@@ -108,7 +108,7 @@ namespace Scan2Docx
                             PrinterSettings = { FromPage = 1, ToPage = doc.Pages }
                         };
 
-                        DialogResult result = _pdfPrintDialog1.ShowDialog();
+                        DialogResult result = pdfPrintDialog.ShowDialog();
 
                         if (result == DialogResult.OK)
                             doc.Print(docToPrint);
@@ -140,7 +140,7 @@ namespace Scan2Docx
             ProgressWindow win = new ProgressWindow(imageItems.Count);
             win.TopLevel = true;
 
-            List<string> _ImageExtensions = new List<string> { ".jpg", ".jpeg", ".png", ".bmp" };
+            List<string> imageExtensions = new List<string> { ".jpg", ".jpeg", ".png", ".bmp" };
             new Thread(() =>
             {
                 // Missing files are skipped; count indexes the list of the files found.
@@ -156,7 +156,7 @@ namespace Scan2Docx
                     {
                         win.Info = item.Name;
                     }));
-                    int imageType = _ImageExtensions.FindIndex(item2 => item2 == item.Extension);
+                    int imageType = imageExtensions.FindIndex(item2 => item2 == item.Extension);
 
                     if (imageType >= 0)
                     {
