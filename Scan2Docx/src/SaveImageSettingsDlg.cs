@@ -50,9 +50,9 @@ namespace Scan2Docx
         }
         private void EnableQualityControls(bool imgSettingsEnable)
         {
-            // Index 1 is taken to be JPEG, following the enum order used to fill the list.
-            lblQuality.Visible = imgSettingsEnable && cboImageType.SelectedIndex == 1;
-            lblJPEGQuality.Visible = imgSettingsEnable && cboImageType.SelectedIndex == 1;
+            // The index is taken as the format, following the enum order used to fill the list.
+            lblQuality.Visible = imgSettingsEnable && cboImageType.SelectedIndex == (int)DocumentExport.eImageFormat.JPEG;
+            lblJPEGQuality.Visible = imgSettingsEnable && cboImageType.SelectedIndex == (int)DocumentExport.eImageFormat.JPEG;
         }
 
 
@@ -97,8 +97,8 @@ namespace Scan2Docx
 
         private void cboImageType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            sldQuality.Visible = cboImageType.SelectedIndex == 1;
-            EnableQualityControls(cboImageType.SelectedIndex == 1);
+            sldQuality.Visible = cboImageType.SelectedIndex == (int)DocumentExport.eImageFormat.JPEG;
+            EnableQualityControls(cboImageType.SelectedIndex == (int)DocumentExport.eImageFormat.JPEG);
         }
 
         private void chkCustomName_CheckedChanged(object sender, EventArgs e)
