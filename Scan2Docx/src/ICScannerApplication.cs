@@ -699,7 +699,7 @@ namespace Scan2Docx
                 {
                     ImageItem imageItem = dataView.SelectedItem;
                     string filename = System.IO.Path.Combine(TempPath, imageItem.Name + imageItem.Extension);
-                    System.Diagnostics.Process viewer = System.Diagnostics.Process.Start(filename);
+                    System.Diagnostics.Process.Start(filename);
                 }
                 catch (Exception ex)
                 {
@@ -954,8 +954,7 @@ namespace Scan2Docx
 		{
 			if(_scanner != null && _scanner.DeviceValid)
 			{
-				IntPtr Handle = settingsDlg.Handle;
-				_scanner.ShowPropertyDialog(Handle);
+				_scanner.ShowPropertyDialog(settingsDlg.Handle);
 
 				if(settingsDlg != null && settingsDlg.Visible)                           
 				{
@@ -1437,9 +1436,6 @@ namespace Scan2Docx
         private bool SetLanguage(ref string lang)
         {
             bool success = false;
-            System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
-            stopwatch.Start();
-
             try
             {
                 // A stored language that is neither en-US nor supported falls back to the system
@@ -1495,7 +1491,6 @@ namespace Scan2Docx
                 success = false;
             }
 
-            stopwatch.Stop();
             return success;
         }
 
@@ -1525,8 +1520,6 @@ namespace Scan2Docx
         {
             try
             {
-				bool? useProcessorIdleStates = Scan2Docx.Settings.ProcessorIdleStatesEnable;
-
                 //save globale config data
                 Util.XmlConfig iniFile = new Util.XmlConfig(System.IO.Path.Combine(_programPath, _configFilename));
                 iniFile.SetValue("common", "language", LocalizationManager.SelectedLanguage);
@@ -1829,13 +1822,13 @@ namespace Scan2Docx
             {
                 _expCount = 1;
             }
-            string stringRed = string.Empty;
+            string dots = string.Empty;
             for (int i = 0; i < _expCount; i++)
             {
-                stringRed += ".";
+                dots += ".";
             }
 
-            this.Text = "Scan2Docx - " + _exportInfo + stringRed;
+            this.Text = "Scan2Docx - " + _exportInfo + dots;
             exportTimer.Enabled = _pdfSaveRunning;
         }
 
@@ -1872,25 +1865,23 @@ namespace Scan2Docx
 			ICScanner.ICScanner icscanner = (ICScanner.ICScanner)_scanner;
 			if (icscanner != null && icscanner.IsUSB3Cam)
 			{
-				IProperty prop3 = _scanner.FindProperty(IScanner.PropertyID.PaperFormat);
-				IListProperty prop26 = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.PaperFormat);
+				IProperty paperFormatProperty = _scanner.FindProperty(IScanner.PropertyID.PaperFormat);
+				IListProperty paperFormatList = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.PaperFormat);
 
 				// For USB3 cameras, the feed paper format's metadata names a scan area. It is
 				// applied only when the scan area list contains that name.
-				if (prop3.MetaData != string.Empty)
+				if (paperFormatProperty.MetaData != string.Empty)
 				{
-					string PaperFormatService = prop3.MetaData;
-                    if (prop26.Values.Contains(PaperFormatService))
+					string PaperFormatService = paperFormatProperty.MetaData;
+                    if (paperFormatList.Values.Contains(PaperFormatService))
                     {
-                        prop26.Value = PaperFormatService;
+                        paperFormatList.Value = PaperFormatService;
                     }
 				}
 			}
             try
             {
                 scrollZoomWindow1.SnapSize = new Size(_scanner.Width, _scanner.Height);
-                RectangleF currentRect = scrollZoomWindow1.CropRectangle;
-                string paperFormat = _scanner.PaperFormat;
                 float w = 1.0f;
                 float h = 1.0f;
                 GetPixelSize(_scanner.PaperFormat, ref w, ref h);
@@ -1918,7 +1909,7 @@ namespace Scan2Docx
             }
 		}
 
-		private void GetPixelSize(string p, ref float w, ref float h)
+		private void GetPixelSize(string paperFormat, ref float w, ref float h)
 		{
 			float height = 1169f; // A4
 			float width = 827f;
@@ -1949,7 +1940,7 @@ namespace Scan2Docx
                             {
                                 // The last matching entry wins. Without a match the A4 default
                                 // stays.
-                                if (pp.Attributes["name"].Value.ToString() == p)
+                                if (pp.Attributes["name"].Value.ToString() == paperFormat)
                                 {
                                     // Sizes must be integers. A parse error is logged, and the
                                     // defaults or the values read so far stay.
