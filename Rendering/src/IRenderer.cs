@@ -153,9 +153,9 @@ namespace Rendering
         /// <param name="tex">Texture to draw.</param>
         /// <param name="x">Position of texture.</param>
         /// <param name="y">Position of texture.</param>
-        /// <param name="with">Width of drawn texture image.</param>
+        /// <param name="width">Width of drawn texture image.</param>
         /// <param name="height">Height of drawn texture image.</param>
-        void DrawTexture(ITexture tex, float x, float y, float with, float height);
+        void DrawTexture(ITexture tex, float x, float y, float width, float height);
 
         /// <summary>
         /// Draw a textured quad.

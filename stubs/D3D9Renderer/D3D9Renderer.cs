@@ -276,7 +276,7 @@ namespace Rendering
         public ITexture CreateTexture(int width, int height, bool automidhandle) { throw new NotSupportedException(); }
         public ITexture CreateTexture(Bitmap bmp, bool automidhandle) { throw new NotSupportedException(); }
         public void DrawTexture(ITexture tex, float x, float y, float rotation, float sx, float sy, PointF[] coords) { throw new NotSupportedException(); }
-        public void DrawTexture(ITexture tex, float x, float y, float with, float height) { throw new NotSupportedException(); }
+        public void DrawTexture(ITexture tex, float x, float y, float width, float height) { throw new NotSupportedException(); }
         public void DrawTexture(ITexture tex, float x, float y) { throw new NotSupportedException(); }
         public void DrawTextureExt(ITexture tex, float x, float y, float width, float height, PointF[] coords) { throw new NotSupportedException(); }
         public Bitmap BackBufferBitmap(int x, int y, int width, int height) { throw new NotSupportedException(); }
