@@ -1583,9 +1583,9 @@ namespace ScrollZoomWindow
         /// In control mode the cross cursor replaces c. Passing false forces c, as MouseLeave does
         /// to restore the default cursor.
         /// </summary>
-        void SetCursor(Cursor c, bool bla = true)
+        void SetCursor(Cursor c, bool allowCrossCursor = true)
         {
-            if (ControlEnable && bla)
+            if (ControlEnable && allowCrossCursor)
             {
                 Cursor.Current = Cursors.Cross;
             }
