@@ -237,8 +237,8 @@ namespace ScrollZoomWindow
 
         void control_ParentChanged(object sender, EventArgs e)
         {
-            MouseWheel -= new MouseEventHandler(parent_MouseWheel);
-            MouseWheel += new MouseEventHandler(parent_MouseWheel);
+            MouseWheel -= new MouseEventHandler(control_MouseWheel);
+            MouseWheel += new MouseEventHandler(control_MouseWheel);
         }
 
 
@@ -247,7 +247,7 @@ namespace ScrollZoomWindow
         /// first. After zooming, the mouse is moved to where that point now lands, so the same
         /// image spot stays under the pointer.
         /// </summary>
-        void parent_MouseWheel(object sender, MouseEventArgs e)
+        void control_MouseWheel(object sender, MouseEventArgs e)
         {
             Point p = e.Location;
             PointF pointBeforeZoom = _controller.DataPointFromWindowPoint(p.ToPointF());
