@@ -263,7 +263,7 @@ namespace ScrollZoomWindow
 
             Cursor.Position = this.PointToScreen(_controller.WindowPointFromDataPoint(pointBeforeZoom).Round());
 
-            UpdateZoomTexture();
+            ShowZoomInfo();
             Redraw(true);
         }
 
@@ -904,7 +904,7 @@ namespace ScrollZoomWindow
         {
             CreateRenderer();
             CreateImages();
-            UpdateZoomTexture();
+            ShowZoomInfo();
         }
 
         /// <summary>
@@ -1144,7 +1144,7 @@ namespace ScrollZoomWindow
             set
             {
                 _controller.ZoomFactor = value;
-                UpdateZoomTexture();
+                ShowZoomInfo();
                 Redraw(true);
             }
         }
@@ -1481,7 +1481,7 @@ namespace ScrollZoomWindow
         }
 
         /// <summary>
-        /// Runs every 32 ms. After UpdateZoomTexture sets alpha to 1, the label fades by 0.05 per
+        /// Runs every 32 ms. After ShowZoomInfo sets alpha to 1, the label fades by 0.05 per
         /// tick, gone after about 20 ticks or 0.64 s.
         /// </summary>
         void OnUpdateZoomInfo()
@@ -1545,7 +1545,7 @@ namespace ScrollZoomWindow
             _loadingInfo.Size = new Size(100, 100);
         }
 
-        void UpdateZoomTexture()
+        void ShowZoomInfo()
         {
             _lblZoomInfo.Alpha = 1;
         }
