@@ -826,22 +826,22 @@ namespace ScrollZoomWindow
             _renderer.DrawFilledRectangle(x - 5, y, 11, 1);
             _renderer.DrawRectangle(dataRect);
 
-            DrawRegionOval(x, y, 7);
-            DrawRegionOval(dataRect.Left, dataRect.Top, 7);
-            DrawRegionOval(dataRect.Right, dataRect.Top, 7);
-            DrawRegionOval(dataRect.Left, dataRect.Bottom, 7);
-            DrawRegionOval(dataRect.Right, dataRect.Bottom, 7);
-            DrawRegionOval(dataRect.Left + dataRect.Width / 2.0f, dataRect.Top, 7);
-            DrawRegionOval(dataRect.Left + dataRect.Width / 2.0f, dataRect.Bottom, 7);
-            DrawRegionOval(dataRect.Left, dataRect.Top + dataRect.Height / 2.0f, 7);
-            DrawRegionOval(dataRect.Right, dataRect.Top + dataRect.Height / 2.0f, 7);
+            DrawRegionHandle(x, y, 7);
+            DrawRegionHandle(dataRect.Left, dataRect.Top, 7);
+            DrawRegionHandle(dataRect.Right, dataRect.Top, 7);
+            DrawRegionHandle(dataRect.Left, dataRect.Bottom, 7);
+            DrawRegionHandle(dataRect.Right, dataRect.Bottom, 7);
+            DrawRegionHandle(dataRect.Left + dataRect.Width / 2.0f, dataRect.Top, 7);
+            DrawRegionHandle(dataRect.Left + dataRect.Width / 2.0f, dataRect.Bottom, 7);
+            DrawRegionHandle(dataRect.Left, dataRect.Top + dataRect.Height / 2.0f, 7);
+            DrawRegionHandle(dataRect.Right, dataRect.Top + dataRect.Height / 2.0f, 7);
         }
 
         /// <summary>
         /// Draws a square handle with a 1 px light border. With size 7, halfsize is 3, giving a 7x7
         /// outer square and a 5x5 inner one.
         /// </summary>
-        void DrawRegionOval(float x, float y, float size)
+        void DrawRegionHandle(float x, float y, float size)
         {
             int halfsize = (int)(size / 2);
             _renderer.Color = Color.FromArgb(225, 225, 225);
