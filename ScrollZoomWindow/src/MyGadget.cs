@@ -196,7 +196,7 @@ namespace ScrollZoomWindow
                 // anyway.
                 time = Math.Min(time, FadeInTime);
                 
-                Alpha = Math.Min(1, (float)time / (float)FadeInTime);
+                Alpha = Math.Min(1, (float)time / FadeInTime);
                
                 if (Alpha > 0)
                 {
@@ -217,7 +217,7 @@ namespace ScrollZoomWindow
                 time -= FadeDelay;
                 if (time > 0)
                 {
-                    Alpha = Math.Max(0, 1 - (float)time / (float)FadeOutTime);
+                    Alpha = Math.Max(0, 1 - (float)time / FadeOutTime);
 
 
                     if (Alpha == 0)

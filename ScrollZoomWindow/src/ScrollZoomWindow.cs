@@ -923,7 +923,7 @@ namespace ScrollZoomWindow
                 int x0 = 0;
                 int y0 = 0;
                 x0 = 16 * (d % 4);
-                y0 = 16 * (int)(d / 4);
+                y0 = 16 * (d / 4);
 
                 for (int h = 0; h < 16; h++) // Height
                 {
