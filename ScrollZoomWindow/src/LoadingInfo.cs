@@ -78,8 +78,6 @@ namespace ScrollZoomWindow
 
             renderer.Color = Color;
             renderer.Alpha = (Color.A / 255f) * Alpha;
-            float mx = 0;
-            float my = 0;
 
             int numParts = 12;
             
@@ -110,10 +108,10 @@ namespace ScrollZoomWindow
 
                 renderer.Color = Color.FromArgb(100, 100, 100);
                 // A grey outer oval, then a smaller brighter one inset by 1 px to form a rim.
-                renderer.DrawOval(mx + x - mr, my + y - mr, mrr, mrr);
+                renderer.DrawOval(x - mr, y - mr, mrr, mrr);
 
                 renderer.Color = Color.FromArgb(bright, bright, bright);
-                renderer.DrawOval(mx + x - (mr-1), my + y - (mr-1), mrr-2, mrr-2);
+                renderer.DrawOval(x - (mr-1), y - (mr-1), mrr-2, mrr-2);
 
                 LoadingAngle--;
                 if (LoadingAngle < 0)

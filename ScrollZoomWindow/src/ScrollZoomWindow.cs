@@ -1123,8 +1123,7 @@ namespace ScrollZoomWindow
         {
             get
             {
-                PointF origin = _controller.DrawingOrigin;
-                return new PointF(origin.X,_controller.DrawingOrigin.Y);
+                return _controller.DrawingOrigin;
             }
         }
 
@@ -1264,12 +1263,11 @@ namespace ScrollZoomWindow
         /// the control. DrawingOrigin is not added, so callers offset by it. Example: window
         /// 800x600, image 640x480, zoom 1, rect (0.5,0.5,0.25,0.25) gives (400,300,160,120).
         /// </summary>
-        public RectangleF RectRelativeToAbsolute(RectangleF r0)
+        public RectangleF RectRelativeToAbsolute(RectangleF rect)
         {
             float angle = Angle;
             float zoom = ZoomFactor;
 
-            RectangleF rect = r0;
             RectangleF windowRect = new RectangleF(0, 0, Size.Width, Size.Height);
 
 
@@ -1567,8 +1565,7 @@ namespace ScrollZoomWindow
             BitmapData dt_dstdata = dst.LockBits(new Rectangle(0, 0, width, height),
                                    ImageLockMode.WriteOnly, dst.PixelFormat);
 
-            IntPtr Iptr = dt_srcdata.Scan0;
-            byte* src_scan = (byte*)Iptr.ToPointer();
+            byte* src_scan = (byte*)dt_srcdata.Scan0.ToPointer();
             byte* dst_scan = (byte*)dt_dstdata.Scan0.ToPointer();
 
             // The count is in bytes, stride times rows.
