@@ -158,7 +158,7 @@ namespace ScrollZoomWindow
 
         public void Dispose() {
             Dispose(true);
-            // Forces a collection straight away, presumably so released texture wrappers are
+            // Forces a collection straight away, so released texture wrappers are
             // reclaimed promptly.
             GC.Collect();
             GC.SuppressFinalize(this);

@@ -27,7 +27,7 @@ namespace ScrollZoomWindow
             FadeInTime = 1000;
             FadeOutTime = 1000;
             FadeDelay = 1000;
-            // Every instance registers itself globally and is never removed in the code shown.
+            // Every instance registers itself globally and is never removed.
             MyGui.Gadgets.Add(this);
         }
 
