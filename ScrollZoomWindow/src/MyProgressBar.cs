@@ -136,11 +136,11 @@ namespace ScrollZoomWindow
            
             int fullbars = (int)((width - BorderWidth) / bar);
             // The fraction of the range from Minimum; an empty range (Maximum equals Minimum) is full.
-            int numbers = Maximum == Minimum ? fullbars : (int)(fullbars * ((percent - Minimum) / (float)(Maximum - Minimum)));
+            int filledBars = Maximum == Minimum ? fullbars : (int)(fullbars * ((percent - Minimum) / (float)(Maximum - Minimum)));
 
             renderer.Alpha = (Color.A / 255f) * Alpha;
             renderer.Color = Color;
-            for (int i = 0; i < numbers; i++)
+            for (int i = 0; i < filledBars; i++)
             {
                 // Each 5 px cell is drawn 3 px wide, leaving a 2 px gap between cells.
                 renderer.DrawFilledRectangle(2 + i * bar, 2, bar-2, height-4);
@@ -150,8 +150,8 @@ namespace ScrollZoomWindow
             // the right edge.
             if (percent == Maximum)
             {
-                int fullWidth = width - (2 + bar * numbers)-2;
-                renderer.DrawFilledRectangle(2 + numbers * bar, 2, fullWidth, height-4);
+                int fullWidth = width - (2 + bar * filledBars)-2;
+                renderer.DrawFilledRectangle(2 + filledBars * bar, 2, fullWidth, height-4);
             }
 
             renderer.DrawText(Text, Size.Width / 2 - _textSize.Width / 2, -_textSize.Height - 2, _internalFont);
