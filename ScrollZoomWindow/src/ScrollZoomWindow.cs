@@ -237,8 +237,8 @@ namespace ScrollZoomWindow
 
         void control_ParentChanged(object sender, EventArgs e)
         {
-            MouseWheel -= new MouseEventHandler(parent_MouseWheel);
-            MouseWheel += new MouseEventHandler(parent_MouseWheel);
+            MouseWheel -= new MouseEventHandler(control_MouseWheel);
+            MouseWheel += new MouseEventHandler(control_MouseWheel);
         }
 
 
@@ -247,7 +247,7 @@ namespace ScrollZoomWindow
         /// first. After zooming, the mouse is moved to where that point now lands, so the same
         /// image spot stays under the pointer.
         /// </summary>
-        void parent_MouseWheel(object sender, MouseEventArgs e)
+        void control_MouseWheel(object sender, MouseEventArgs e)
         {
             Point p = e.Location;
             PointF pointBeforeZoom = _controller.DataPointFromWindowPoint(p.ToPointF());
@@ -263,7 +263,7 @@ namespace ScrollZoomWindow
 
             Cursor.Position = this.PointToScreen(_controller.WindowPointFromDataPoint(pointBeforeZoom).Round());
 
-            UpdateZoomTexture();
+            ShowZoomInfo();
             Redraw(true);
         }
 
@@ -826,22 +826,22 @@ namespace ScrollZoomWindow
             _renderer.DrawFilledRectangle(x - 5, y, 11, 1);
             _renderer.DrawRectangle(dataRect);
 
-            DrawRegionOval(x, y, 7);
-            DrawRegionOval(dataRect.Left, dataRect.Top, 7);
-            DrawRegionOval(dataRect.Right, dataRect.Top, 7);
-            DrawRegionOval(dataRect.Left, dataRect.Bottom, 7);
-            DrawRegionOval(dataRect.Right, dataRect.Bottom, 7);
-            DrawRegionOval(dataRect.Left + dataRect.Width / 2.0f, dataRect.Top, 7);
-            DrawRegionOval(dataRect.Left + dataRect.Width / 2.0f, dataRect.Bottom, 7);
-            DrawRegionOval(dataRect.Left, dataRect.Top + dataRect.Height / 2.0f, 7);
-            DrawRegionOval(dataRect.Right, dataRect.Top + dataRect.Height / 2.0f, 7);
+            DrawRegionHandle(x, y, 7);
+            DrawRegionHandle(dataRect.Left, dataRect.Top, 7);
+            DrawRegionHandle(dataRect.Right, dataRect.Top, 7);
+            DrawRegionHandle(dataRect.Left, dataRect.Bottom, 7);
+            DrawRegionHandle(dataRect.Right, dataRect.Bottom, 7);
+            DrawRegionHandle(dataRect.Left + dataRect.Width / 2.0f, dataRect.Top, 7);
+            DrawRegionHandle(dataRect.Left + dataRect.Width / 2.0f, dataRect.Bottom, 7);
+            DrawRegionHandle(dataRect.Left, dataRect.Top + dataRect.Height / 2.0f, 7);
+            DrawRegionHandle(dataRect.Right, dataRect.Top + dataRect.Height / 2.0f, 7);
         }
 
         /// <summary>
         /// Draws a square handle with a 1 px light border. With size 7, halfsize is 3, giving a 7x7
         /// outer square and a 5x5 inner one.
         /// </summary>
-        void DrawRegionOval(float x, float y, float size)
+        void DrawRegionHandle(float x, float y, float size)
         {
             int halfsize = (int)(size / 2);
             _renderer.Color = Color.FromArgb(225, 225, 225);
@@ -904,7 +904,7 @@ namespace ScrollZoomWindow
         {
             CreateRenderer();
             CreateImages();
-            UpdateZoomTexture();
+            ShowZoomInfo();
         }
 
         /// <summary>
@@ -923,7 +923,7 @@ namespace ScrollZoomWindow
                 int x0 = 0;
                 int y0 = 0;
                 x0 = 16 * (d % 4);
-                y0 = 16 * (int)(d / 4);
+                y0 = 16 * (d / 4);
 
                 for (int h = 0; h < 16; h++) // Height
                 {
@@ -1123,8 +1123,7 @@ namespace ScrollZoomWindow
         {
             get
             {
-                PointF origin = _controller.DrawingOrigin;
-                return new PointF(origin.X,_controller.DrawingOrigin.Y);
+                return _controller.DrawingOrigin;
             }
         }
 
@@ -1144,7 +1143,7 @@ namespace ScrollZoomWindow
             set
             {
                 _controller.ZoomFactor = value;
-                UpdateZoomTexture();
+                ShowZoomInfo();
                 Redraw(true);
             }
         }
@@ -1264,12 +1263,11 @@ namespace ScrollZoomWindow
         /// the control. DrawingOrigin is not added, so callers offset by it. Example: window
         /// 800x600, image 640x480, zoom 1, rect (0.5,0.5,0.25,0.25) gives (400,300,160,120).
         /// </summary>
-        public RectangleF RectRelativeToAbsolute(RectangleF r0)
+        public RectangleF RectRelativeToAbsolute(RectangleF rect)
         {
             float angle = Angle;
             float zoom = ZoomFactor;
 
-            RectangleF rect = r0;
             RectangleF windowRect = new RectangleF(0, 0, Size.Width, Size.Height);
 
 
@@ -1481,7 +1479,7 @@ namespace ScrollZoomWindow
         }
 
         /// <summary>
-        /// Runs every 32 ms. After UpdateZoomTexture sets alpha to 1, the label fades by 0.05 per
+        /// Runs every 32 ms. After ShowZoomInfo sets alpha to 1, the label fades by 0.05 per
         /// tick, gone after about 20 ticks or 0.64 s.
         /// </summary>
         void OnUpdateZoomInfo()
@@ -1545,7 +1543,7 @@ namespace ScrollZoomWindow
             _loadingInfo.Size = new Size(100, 100);
         }
 
-        void UpdateZoomTexture()
+        void ShowZoomInfo()
         {
             _lblZoomInfo.Alpha = 1;
         }
@@ -1567,8 +1565,7 @@ namespace ScrollZoomWindow
             BitmapData dt_dstdata = dst.LockBits(new Rectangle(0, 0, width, height),
                                    ImageLockMode.WriteOnly, dst.PixelFormat);
 
-            IntPtr Iptr = dt_srcdata.Scan0;
-            byte* src_scan = (byte*)Iptr.ToPointer();
+            byte* src_scan = (byte*)dt_srcdata.Scan0.ToPointer();
             byte* dst_scan = (byte*)dt_dstdata.Scan0.ToPointer();
 
             // The count is in bytes, stride times rows.
@@ -1583,9 +1580,9 @@ namespace ScrollZoomWindow
         /// In control mode the cross cursor replaces c. Passing false forces c, as MouseLeave does
         /// to restore the default cursor.
         /// </summary>
-        void SetCursor(Cursor c, bool bla = true)
+        void SetCursor(Cursor c, bool allowCrossCursor = true)
         {
-            if (ControlEnable && bla)
+            if (ControlEnable && allowCrossCursor)
             {
                 Cursor.Current = Cursors.Cross;
             }
