@@ -37,7 +37,7 @@ namespace ICScanner
         /// Names containing these entries, compared case-insensitively, are skipped when driver
         /// info cannot be read.
         /// </summary>
-        private List<string> IngonreList = new List<string>()
+        private List<string> IgnoreList = new List<string>()
         {
             "mc4",
             "sv1"
@@ -59,16 +59,15 @@ namespace ICScanner
                     {
                         try
                         {
-                            IKSPropertySet KSPropertySet = device.GetInternalInterface<IKSPropertySet>();
-                            TISDriverInfoPropertySet TISDriverInfoPropertySet = new TISDriverInfoPropertySet(KSPropertySet);
-                            if (SupportedDevices.Contains(TISDriverInfoPropertySet.DeviceSubClass))
+                            TISDriverInfoPropertySet info = new TISDriverInfoPropertySet(device.GetInternalInterface<IKSPropertySet>());
+                            if (SupportedDevices.Contains(info.DeviceSubClass))
                                 all.Add((string)device);
                         }
                         catch (Exception)
                         {
                             // A device whose driver info cannot be read is still listed unless its
-                            // name contains an entry from IngonreList.
-                            if(!IngonreList.Any(s => device.Name.ToUpper().Contains(s.ToUpper())))
+                            // name contains an entry from IgnoreList.
+                            if(!IgnoreList.Any(s => device.Name.ToUpper().Contains(s.ToUpper())))
                                 all.Add((string)device);
                         }
                     }
