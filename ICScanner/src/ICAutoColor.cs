@@ -20,7 +20,7 @@ namespace ICScanner
         TIS.Imaging.ICImagingControl mIC;
         bool mDefault;
         bool mEnabled;
-        private UnsharpMaskFilter _filter;
+        private HistogramAdjustmentFilter _filter;
         private readonly IScanner.IScanner _scanner;
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace ICScanner
             _scanner = scanner;
 			// The filter is registered before the tables load, so a missing image file throws
 			// after the filter is already in the container.
-			_filter = new UnsharpMaskFilter();
+			_filter = new HistogramAdjustmentFilter();
 			// Assumes ic.Tag was set to a FrameFilterContainer beforehand; otherwise container is
 			// null and AddFilter throws.
 			var container = ic.Tag as FrameFilterContainer; container.AddFilter(_filter);
@@ -118,8 +118,8 @@ namespace ICScanner
         /// </summary>
         private short[] GetLutData(string filename)
         {
-            const int fileVerticalOffsetPerPatch = 16;
-            const int fileWidth = 4 * 16;                                        //4 patches per line in the file
+            const int patchSize = 16;
+            const int fileWidth = 4 * patchSize;                                        //4 patches per line in the file
 
             // Looks next to the executable first, then falls back to the ScannerProperties
             // subfolder.
@@ -143,23 +143,23 @@ namespace ICScanner
                     for (int i = 0; i < 16; i++)
                     {
                         //write one pixel line from file to buffer
-                        System.Drawing.Color temp2 = bitmap.GetPixel(filePixelOffsetHorizontal + i, filePixelOffsetVertical + pixelLine);
+                        System.Drawing.Color pixel = bitmap.GetPixel(filePixelOffsetHorizontal + i, filePixelOffsetVertical + pixelLine);
                         // Patch n fills entries n*1024 onward; pixel (i, row) of a patch lands at
                         // i*4 + row*64, for example patch 1, row 2, pixel 3 gives 1024 + 128 + 12
                         // = 1164.
-                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical] = temp2.B;
-                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 1] = temp2.G;
-                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 2] = temp2.R;
+                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical] = pixel.B;
+                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 1] = pixel.G;
+                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 2] = pixel.R;
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 3] = 255; ;
                     }
                 }
-                // Despite its name, this constant advances the horizontal offset; after four
-                // patches (64 pixels) it wraps to the next band 16 pixels down.
-                filePixelOffsetHorizontal += fileVerticalOffsetPerPatch;
+                // Advances the horizontal offset by one patch; after four patches (64 pixels) it
+                // wraps to the next band 16 pixels down.
+                filePixelOffsetHorizontal += patchSize;
                 if (filePixelOffsetHorizontal >= fileWidth)
                 {
                     filePixelOffsetHorizontal = 0;
-                    filePixelOffsetVertical += fileVerticalOffsetPerPatch;
+                    filePixelOffsetVertical += patchSize;
                 }
             }
             bitmap.Dispose();
@@ -170,7 +170,7 @@ namespace ICScanner
         /// <summary>
         /// Wraps the native histogramAdjustment call; frames are taken as 4 bytes per pixel.
         /// </summary>
-        private class UnsharpMaskFilter : IFilter
+        private class HistogramAdjustmentFilter : IFilter
         {
             private bool _enabled;
             short[] _hlsBuffer;
