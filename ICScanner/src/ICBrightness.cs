@@ -75,10 +75,10 @@ namespace ICScanner
             {
                 // Negative values map linearly onto 60..100: -50 gives 80, so gamma 0.8.
                 if (value < 0)
-                    _gammaFilter.Gamma = (float)Transform(value, 60, 100, -100, 0) / 100;
+                    _gammaFilter.Gamma = Transform(value, 60, 100, -100, 0) / 100;
                 // 50 gives 120, so gamma 1.2, and 100 gives gamma 1.4.
                 if (value > 0)
-                    _gammaFilter.Gamma = (float)Transform(value, 100, 140, 0, 100) / 100;
+                    _gammaFilter.Gamma = Transform(value, 100, 140, 0, 100) / 100;
                 if (value == 0)
                     _gammaFilter.Gamma = 1f; 
             }

@@ -62,8 +62,7 @@ namespace ICScanner
             {
                 // The filter keeps contrast as a fraction; 0.35 reads back as 35, and any extra
                 // fraction is truncated.
-                var value = (int) (_contrastFilter.Contrast*100);
-                return value;
+                return (int) (_contrastFilter.Contrast*100);
             }
             set
             {

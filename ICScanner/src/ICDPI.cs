@@ -108,7 +108,7 @@ namespace ICScanner
 
             catch (Exception ex)
             {
-                Log.WriteLine("Failed to load Paperformats." + ex.Message, new object[0]);
+                Log.WriteLine("Failed to load Paperformats." + ex.Message);
             }
             return fileFound;
         }
@@ -142,7 +142,7 @@ namespace ICScanner
                             if (mDPI == 0)
                             {
                                 mDPI = 221.71;
-                                Log.WriteLine("Invalid dpi = 0.0 in paperformats.xml for " + _IC.Device, new object[0]);
+                                Log.WriteLine("Invalid dpi = 0.0 in paperformats.xml for " + _IC.Device);
                             }
                             else
                             {
@@ -152,7 +152,7 @@ namespace ICScanner
                         catch
                         {
                             mDPI = 221.71;
-                            Log.WriteLine("Invalid dpi in paperformats.xml for " + _IC.Device, new object[0]);
+                            Log.WriteLine("Invalid dpi in paperformats.xml for " + _IC.Device);
                         }
                     }
                 }

@@ -107,13 +107,13 @@ namespace ICScanner
 			Point ttr = dest[1];
 			int tdx = ttl.X - ttr.X;
 			int tdy = ttl.Y - ttr.Y;
-			int maxX = Math.Max(1,(int)Math.Sqrt((double)(tdx * tdx + tdy * tdy)));
+			int maxX = Math.Max(1,(int)Math.Sqrt(tdx * tdx + tdy * tdy));
 			ttl = dest[1];
 			ttr = dest[2];
 
 			tdx = ttl.X - ttr.X;
 			tdy = ttl.Y - ttr.Y;
-			int maxY = Math.Max(1, (int)Math.Sqrt((double)(tdx * tdx + tdy * tdy)));
+			int maxY = Math.Max(1, (int)Math.Sqrt(tdx * tdx + tdy * tdy));
 			Bitmap dstImage = new Bitmap(maxX, maxY,image.PixelFormat);
 			// Both bitmaps are treated as 4 bytes per pixel, the stride passed to the native call,
 			// regardless of PixelFormat.

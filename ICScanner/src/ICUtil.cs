@@ -23,7 +23,7 @@ namespace ICScanner
             {
                 // The kernel-streaming property set comes from the device itself and may be null,
                 // in which case nothing is written.
-                COM.IKSPropertySet propSet = (COM.IKSPropertySet)ic.DeviceCurrent.GetInternalInterface<COM.IKSPropertySet>();
+                COM.IKSPropertySet propSet = ic.DeviceCurrent.GetInternalInterface<COM.IKSPropertySet>();
 
                 if (propSet != null)
                 {

@@ -86,7 +86,6 @@ namespace ICScanner
             {
                 get
                 {
-                    int bs = Marshal.SizeOf(this);
                     fixed (byte* p = _modelNameBuffer)
                     {
                         // Reads up to the first null character. A buffer with no terminator would

@@ -39,7 +39,7 @@ namespace ICScanner.ScannerProperties
                 byte* pIn = src.Ptr;
                 byte* pOut = dest.Ptr;
 
-               GammaFilter((void*)pOut, (void*)pIn, src.FrameType.Width, src.FrameType.Height, src.FrameType.Width * 4, 0);
+               GammaFilter(pOut, pIn, src.FrameType.Width, src.FrameType.Height, src.FrameType.Width * 4, 0);
             }
 
             #endregion
