@@ -31,7 +31,7 @@ namespace ICScanner
             _filter = new Filter();
             var container = ic.Tag as FrameFilterContainer; container.AddFilter(_filter);
             _filter.Enabled = Switch;
-            // Stays at 10 until a FRAME_RATE change event arrives.
+            // Stays at 10 until a Framerate change event arrives.
             _filter.Fps = 10; // initial setting
             // The frame rate list value is a string; it is parsed as a float and truncated, for
             // example "7.5" becomes 7.

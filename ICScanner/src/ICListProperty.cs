@@ -75,7 +75,7 @@ namespace ICScanner
             }
             set
             {
-                // The string should be one of Values; the shown code checks nothing before handing
+                // The string should be one of Values; nothing here checks it before handing
                 // it to the device.
                 mProperty.String = value;
             }

@@ -27,7 +27,7 @@ namespace ICScanner
 			: base(scanner, id, PropertyType.SwitchProperty)
 		{
 			mIC = ic;
-			// Captured once at construction and not read again in the code shown.
+			// Captured once at construction and not read again.
 			oldVideoformat = mIC.VideoFormat;
 		}
 
@@ -113,7 +113,7 @@ namespace ICScanner
 						
 					}
 					mIC.VideoFormat = newVideoFormat;
-					// The frame rates on offer depend on the format, so the FRAME_RATE property is
+					// The frame rates on offer depend on the format, so the Framerate property is
 					// refreshed.
 					ICPropertyFactory.Properties[mIC].Find(o => o.ID == PropertyID.Framerate).Update();
 					RaisePropertyUpdate();
