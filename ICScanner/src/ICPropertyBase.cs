@@ -17,7 +17,7 @@ namespace ICScanner
         public ICPropertyBase(IScanner.IScanner scanner, PropertyID id, PropertyType type) 
         {
             // Name is cached from the localized string keyed by the enum member's name, so it goes
-            // stale after a language switch until UpdateLocalizaion runs.
+            // stale after a language switch until UpdateLocalization runs.
             Name = LocalizationManager.GetString(id.ToString());
             ID = id;
             IsValid = true;
@@ -28,7 +28,7 @@ namespace ICScanner
         /// <summary>
         /// Call after the UI language changes to refresh the cached Name.
         /// </summary>
-        public void UpdateLocalizaion() {
+        public void UpdateLocalization() {
             Name = LocalizationManager.GetString(ID.ToString());
         }
 

@@ -235,7 +235,7 @@ namespace ICScanner
         {
             foreach (IProperty property in Properties)
             {
-                property.UpdateLocalizaion();
+                property.UpdateLocalization();
             }
         }
 

@@ -75,7 +75,7 @@ namespace IScanner
         /// <summary>
         /// Reloads the translated name after the UI language changes.
         /// </summary>
-        void UpdateLocalizaion();
+        void UpdateLocalization();
         void Reset();
         IScanner Scanner { get; }
         string Name { get; }
