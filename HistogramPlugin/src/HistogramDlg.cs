@@ -331,8 +331,7 @@ namespace HistogramPlugin
             // label of 1.1 ^ 39.5 = 43.
             if (useLog)
             {
-                int key = (int)Math.Pow(1.1, maximum / 2.0);
-                cnt = key.ToString();
+                cnt = ((int)Math.Pow(1.1, maximum / 2.0)).ToString();
             }
             else
             {

@@ -185,8 +185,7 @@ namespace HistogramPlugin
                 System.Drawing.Imaging.BitmapData srcData = img.LockBits(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, img.PixelFormat);
                 System.Drawing.Imaging.BitmapData destData = _tmpImg.LockBits(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, img.PixelFormat);
    
-                IntPtr sourcePtr = srcData.Scan0;
-                byte* srcPointer = (byte*)sourcePtr.ToPointer();
+                byte* srcPointer = (byte*)srcData.Scan0.ToPointer();
                 byte* destPointer = (byte*)destData.Scan0.ToPointer();
 
                 // Copies Stride * Height bytes in one block, padding included. For example, 640
