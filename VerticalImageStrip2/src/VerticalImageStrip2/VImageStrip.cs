@@ -339,10 +339,10 @@ namespace VerticalImageStrip2
 
                 if (this._listViewItemDict.ContainsKey(item))
                 {
-                    var lviIndex = this._listViewItemDict[item];
+                    var lsviewitem = this._listViewItemDict[item];
 
-                    this.imageList1.Images.RemoveByKey(lviIndex.ImageKey);
-                    this.listView1.Items.Remove(lviIndex);
+                    this.imageList1.Images.RemoveByKey(lsviewitem.ImageKey);
+                    this.listView1.Items.Remove(lsviewitem);
                     this._listViewItemDict.Remove(item);
                 }
             }
