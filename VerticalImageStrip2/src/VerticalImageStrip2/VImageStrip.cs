@@ -140,7 +140,7 @@ namespace VerticalImageStrip2
             {
                 // Copies the indices into a new list, so changes to the returned list never affect
                 // the selection.
-                return this.listView1.SelectedIndices.OfType<int>().Select(i => i).ToList();
+                return this.listView1.SelectedIndices.OfType<int>().ToList();
             }
         }
 
