@@ -84,7 +84,7 @@ namespace VerticalImageStrip2
             // The picture check looks at the extension of path, lowercased. In the second
             // constructor that is the icon path, not the item's own file. A picture that cannot
             // be read gets the file icon, as other files do.
-            if (_ImageExtensions.FindIndex(item2 => { return item2 == Path.GetExtension(path).ToLower(); }) >= 0)
+            if (_ImageExtensions.FindIndex(ext => { return ext == Path.GetExtension(path).ToLower(); }) >= 0)
             {
                 try
                 {
