@@ -18,7 +18,7 @@ namespace VerticalImageStrip2
         private string _filename = null;
         private string _name = null;
         private Image _icon = null;
-        private string _id = null;
+        private string _timestamp = null;
         public string Extension { get; internal set; }
 
 
@@ -174,8 +174,8 @@ namespace VerticalImageStrip2
 
         public string Timestamp
         {
-            get { return _id; }
-            set { _id = value; }
+            get { return _timestamp; }
+            set { _timestamp = value; }
         }
 
         public string Name
