@@ -26,12 +26,7 @@ namespace VerticalImageStrip2
         {
             if (ItemAdded != null)
             {
-                var item1 = new ItemCollectionEventArgs
-                {
-                    Item = item
-                };
-
-                ItemAdded(this, item1);
+                ItemAdded(this, new ItemCollectionEventArgs { Item = item });
             }
         }
         public event EventHandler<ItemsCollectionEventArgs> ItemsAdded;
@@ -39,12 +34,7 @@ namespace VerticalImageStrip2
         {
             if (ItemsAdded != null)
             {
-                var args1 = new ItemsCollectionEventArgs
-                {
-                    Items = items
-                };
-
-                ItemsAdded(this, args1);
+                ItemsAdded(this, new ItemsCollectionEventArgs { Items = items });
             }
         }
         public event EventHandler<ItemCollectionEventArgs> ItemRemoved;
@@ -52,12 +42,7 @@ namespace VerticalImageStrip2
         {
             if (ItemRemoved != null)
             {
-                var args1 = new ItemCollectionEventArgs
-                {
-                    Item = item
-                };
-
-                ItemRemoved(this, args1);
+                ItemRemoved(this, new ItemCollectionEventArgs { Item = item });
             }
         }
         public event EventHandler<ItemsCollectionEventArgs> ItemsRemoved;
@@ -65,12 +50,7 @@ namespace VerticalImageStrip2
         {
             if (ItemsRemoved != null)
             {
-                var args1 = new ItemsCollectionEventArgs
-                {
-                    Items = items
-                };
-
-                ItemsRemoved(this, args1);
+                ItemsRemoved(this, new ItemsCollectionEventArgs { Items = items });
             }
         }
         #endregion
