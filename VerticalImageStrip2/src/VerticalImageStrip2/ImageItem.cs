@@ -18,7 +18,7 @@ namespace VerticalImageStrip2
         private string _filename = null;
         private string _name = null;
         private Image _icon = null;
-        private string _id = null;
+        private string _timestamp = null;
         public string Extension { get; internal set; }
 
 
@@ -84,7 +84,7 @@ namespace VerticalImageStrip2
             // The picture check looks at the extension of path, lowercased. In the second
             // constructor that is the icon path, not the item's own file. A picture that cannot
             // be read gets the file icon, as other files do.
-            if (_ImageExtensions.FindIndex(item2 => { return item2 == Path.GetExtension(path).ToLower(); }) >= 0)
+            if (_ImageExtensions.FindIndex(ext => { return ext == Path.GetExtension(path).ToLower(); }) >= 0)
             {
                 try
                 {
@@ -174,8 +174,8 @@ namespace VerticalImageStrip2
 
         public string Timestamp
         {
-            get { return _id; }
-            set { _id = value; }
+            get { return _timestamp; }
+            set { _timestamp = value; }
         }
 
         public string Name

@@ -140,7 +140,7 @@ namespace VerticalImageStrip2
             {
                 // Copies the indices into a new list, so changes to the returned list never affect
                 // the selection.
-                return this.listView1.SelectedIndices.OfType<int>().Select(i => i).ToList();
+                return this.listView1.SelectedIndices.OfType<int>().ToList();
             }
         }
 
@@ -339,10 +339,10 @@ namespace VerticalImageStrip2
 
                 if (this._listViewItemDict.ContainsKey(item))
                 {
-                    var lviIndex = this._listViewItemDict[item];
+                    var lsviewitem = this._listViewItemDict[item];
 
-                    this.imageList1.Images.RemoveByKey(lviIndex.ImageKey);
-                    this.listView1.Items.Remove(lviIndex);
+                    this.imageList1.Images.RemoveByKey(lsviewitem.ImageKey);
+                    this.listView1.Items.Remove(lsviewitem);
                     this._listViewItemDict.Remove(item);
                 }
             }
