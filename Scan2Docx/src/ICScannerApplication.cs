@@ -727,7 +727,7 @@ namespace Scan2Docx
         private void dataView_ItemNameChanged(object sender, VImageStrip.ItemNameChangedEventArgs e)
         {
             // Mono's label editor keeps the line break of the Enter key that ends the edit.
-            string newName = e.Newname.TrimEnd('\r', '\n');
+            string newName = e.NewName.TrimEnd('\r', '\n');
             string filename = Path.Combine(_tempPath, newName + e.Item.Extension);
             if (filename == e.Item.Filename)
             {

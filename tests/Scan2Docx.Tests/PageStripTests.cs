@@ -182,7 +182,7 @@ namespace Scan2Docx.Tests
             {
                 f.Add("a.pdf");
                 int drags = 0;
-                f.Strip.ItemDraged += (s, e) => drags++;
+                f.Strip.ItemDragged += (s, e) => drags++;
                 Action<string, MouseButtons> mouse = (name, button) => typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(f.Strip.ListView, new object[] { new MouseEventArgs(button, 1, 20, 20, 0) });
 

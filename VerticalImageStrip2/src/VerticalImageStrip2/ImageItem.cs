@@ -12,7 +12,7 @@ namespace VerticalImageStrip2
     public class ImageItem:IDisposable
     {
 
-        private static System.Drawing.Bitmap _cachedEmtyIcon = null;
+        private static System.Drawing.Bitmap _cachedEmptyIcon = null;
 
         private VImageStrip _owner = null;
         private string _filename = null;
@@ -112,19 +112,19 @@ namespace VerticalImageStrip2
                     Util.Log.WriteException(ex);
 
                     //return dummy
-                    if(_cachedEmtyIcon == null)
+                    if(_cachedEmptyIcon == null)
                     {
-                        _cachedEmtyIcon = new Bitmap(256, 256);
-                        using (var gfx = Graphics.FromImage(_cachedEmtyIcon))
+                        _cachedEmptyIcon = new Bitmap(256, 256);
+                        using (var gfx = Graphics.FromImage(_cachedEmptyIcon))
                         {
                             gfx.Clear(Color.Gray);
                         }
                     }
-                    icon = _cachedEmtyIcon;
+                    icon = _cachedEmptyIcon;
                 }
             }
             // A refresh releases the icon it replaces; the shared placeholder stays.
-            if (item.Icon != null && item.Icon != _cachedEmtyIcon)
+            if (item.Icon != null && item.Icon != _cachedEmptyIcon)
             {
                 item.Icon.Dispose();
             }
@@ -226,7 +226,7 @@ namespace VerticalImageStrip2
                     // The gray placeholder is one static bitmap shared by every item that failed
                     // to get an icon, so it is never disposed here; disposing it would break the
                     // icons of the other items.
-                    if (_icon != _cachedEmtyIcon)
+                    if (_icon != _cachedEmptyIcon)
                         _icon.Dispose();
                     _icon = null;
                 }

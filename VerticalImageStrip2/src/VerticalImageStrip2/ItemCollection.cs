@@ -38,7 +38,7 @@ namespace VerticalImageStrip2
             }
         }
         public event EventHandler<ItemCollectionEventArgs> ItemRemoved;
-        private void FireItemRomevedEvent(ImageItem item)
+        private void FireItemRemovedEvent(ImageItem item)
         {
             if (ItemRemoved != null)
             {
@@ -128,7 +128,7 @@ namespace VerticalImageStrip2
             if(this.Contains(value))
             {
                 base.Remove(value);
-                FireItemRomevedEvent(value);
+                FireItemRemovedEvent(value);
                 AlertChanged();
             }
         }

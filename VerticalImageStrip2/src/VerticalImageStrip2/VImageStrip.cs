@@ -79,7 +79,7 @@ namespace VerticalImageStrip2
             this.SizeChanged += new EventHandler(VImageStrip_SizeChanged);
         }
 
-        #region Pubulic Events
+        #region Public Events
 
         public event EventHandler ImageStripUpdated;
 
@@ -96,7 +96,7 @@ namespace VerticalImageStrip2
                 internal set;
             }
 
-            public string Newname
+            public string NewName
             {
                 get;
                 internal set;
@@ -111,13 +111,13 @@ namespace VerticalImageStrip2
 
         public event EventHandler<VImageStripEventArgs> ItemDoubleClicked;
 
-        public event EventHandler<VImageStripEventArgs> ItemDraged;
+        public event EventHandler<VImageStripEventArgs> ItemDragged;
 
         public event EventHandler<ItemNameChangedEventArgs> ItemNameChanged;
 
         public event EventHandler<MouseEventArgs> ImageStripClicked;
 
-        #endregion Pubulic Events
+        #endregion Public Events
         #region Helper Methods
 
         private void FireUpdateEvent()
@@ -377,7 +377,7 @@ namespace VerticalImageStrip2
             var item = this.listView1.Items[e.Item].Tag as ImageItem;
             if (ItemNameChanged != null)
             {
-                ItemNameChanged(this, new ItemNameChangedEventArgs { Newname = e.Label, OldName = item.Name, Item = item });
+                ItemNameChanged(this, new ItemNameChangedEventArgs { NewName = e.Label, OldName = item.Name, Item = item });
             }
         }
 
@@ -417,11 +417,11 @@ namespace VerticalImageStrip2
             }
             if (_itemDragStart)
             {
-                if (ItemDraged != null)
+                if (ItemDragged != null)
                 {
                     // Item is always null here. The dragged item is reported elsewhere, and this
                     // event only signals that a drag is under way.
-                    ItemDraged(this, new VImageStripEventArgs() { Item = null }); //要拖出的Item其实已经在DragStart的时候就传出去了。这里Item是用来把拖动目标告诉外部终点
+                    ItemDragged(this, new VImageStripEventArgs() { Item = null }); //要拖出的Item其实已经在DragStart的时候就传出去了。这里Item是用来把拖动目标告诉外部终点
                 }
             }
             // Raised on every move while a button is held.
