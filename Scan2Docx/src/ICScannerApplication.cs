@@ -1237,35 +1237,35 @@ namespace Scan2Docx
                     }
                     else
                     {
-                        Rectangle windows = new Rectangle(Top, Left, Width, Height);
+                        Rectangle bounds = new Rectangle(Top, Left, Width, Height);
 
-                        windows.Y = iniFile.GetValueInt("//config/window/top", Top);
-                        windows.X = iniFile.GetValueInt("//config/window/left", Left);
+                        bounds.Y = iniFile.GetValueInt("//config/window/top", Top);
+                        bounds.X = iniFile.GetValueInt("//config/window/left", Left);
                         // The key names "widht" and "heigth" must match the ones written in
                         // SaveConfiguration, or stored sizes are never found.
-                        windows.Width = iniFile.GetValueInt("//config/window/widht", Width);
-                        windows.Height = iniFile.GetValueInt("//config/window/heigth", Height);
+                        bounds.Width = iniFile.GetValueInt("//config/window/widht", Width);
+                        bounds.Height = iniFile.GetValueInt("//config/window/heigth", Height);
 
                         // A stored position is used only when it is non-negative and lies at least
                         // 20 px inside the primary working area's right or bottom edge. Example:
                         // with a right edge of 1920, left 1899 is used but 1900 is not.
-                        if (windows.X >= 0)
-                            if (windows.X < Screen.PrimaryScreen.WorkingArea.Right - 20)
-                                Left = windows.X;
+                        if (bounds.X >= 0)
+                            if (bounds.X < Screen.PrimaryScreen.WorkingArea.Right - 20)
+                                Left = bounds.X;
 
-                        if (windows.Y >= 0)
-                            if (windows.Y < Screen.PrimaryScreen.WorkingArea.Bottom - 20)
-                                Top = windows.Y;
+                        if (bounds.Y >= 0)
+                            if (bounds.Y < Screen.PrimaryScreen.WorkingArea.Bottom - 20)
+                                Top = bounds.Y;
 
                         // A stored size is used only when the whole window would end inside the
                         // working area. Otherwise the current size stays.
-                        if (windows.Right >= 0)
-                            if (windows.Right < Screen.PrimaryScreen.WorkingArea.Right)
-                                Width = windows.Width;
+                        if (bounds.Right >= 0)
+                            if (bounds.Right < Screen.PrimaryScreen.WorkingArea.Right)
+                                Width = bounds.Width;
 
-                        if (windows.Bottom >= 0)
-                            if (windows.Bottom < Screen.PrimaryScreen.WorkingArea.Bottom)
-                                Height = windows.Height;
+                        if (bounds.Bottom >= 0)
+                            if (bounds.Bottom < Screen.PrimaryScreen.WorkingArea.Bottom)
+                                Height = bounds.Height;
                     }
 
                     // set scanner size
@@ -2081,9 +2081,6 @@ namespace Scan2Docx
                 || i.Extension == ".bmp"
                 || i.Extension == ".tiff");
 
-            bool allowSinge = items.Any(i => i.Extension == ".pdf"
-                || i.Extension == ".rtf");
-
             DocumentExport.TempPath = _tempPath;
 
             SaveImageSettingsDlg dlg = new SaveImageSettingsDlg(_imageSettings, allowMultiple);
@@ -2292,26 +2289,26 @@ namespace Scan2Docx
         /// </summary>
         private static string UpdateFilename(string filename)
         {
-            string removeLastExtensionname = Path.GetFileNameWithoutExtension(filename);
+            string name = Path.GetFileNameWithoutExtension(filename);
             string filenameExtension = Path.GetExtension(filename);
 
             // Example: "Page 001.pdf" while "Page 001.jpg" exists yields "<temp>\Page 001
             // (1).pdf". If "Page 001 (1)" is also taken, the result uses " (2)".
-            if (FileExists(removeLastExtensionname))
+            if (FileExists(name))
             {
                 int count = 1;
-                while (FileExists(removeLastExtensionname + " (" + count + ")"))
+                while (FileExists(name + " (" + count + ")"))
                 {
                     count++;
                 }
-                removeLastExtensionname = Path.Combine(_tempPath, removeLastExtensionname + " (" + count + ")" + filenameExtension);
+                name = Path.Combine(_tempPath, name + " (" + count + ")" + filenameExtension);
             }
             else
             {
-                removeLastExtensionname = filename;
+                name = filename;
             }
 
-            return removeLastExtensionname;
+            return name;
         }
 
         #endregion

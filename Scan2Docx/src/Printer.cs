@@ -241,21 +241,21 @@ namespace Scan2Docx
                         // same object, so the space below is computed with zero margins.
                         _printDocument1.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
                         int availableWidth = pageSettings.PaperSize.Width - (pageSettings.Margins.Right + pageSettings.Margins.Left);
-                        int availablHeight = pageSettings.PaperSize.Height - (pageSettings.Margins.Bottom + pageSettings.Margins.Top);
+                        int availableHeight = pageSettings.PaperSize.Height - (pageSettings.Margins.Bottom + pageSettings.Margins.Top);
 
                         // Size in hundredths of an inch, the unit of the page size: a 1700 px wide
                         // image at 200 dpi is 850.
                         float imageWidth = (image.Width / image.HorizontalResolution) * 100;
-                        float imagehHeight = (image.Height / image.VerticalResolution) * 100;
+                        float imageHeight = (image.Height / image.VerticalResolution) * 100;
 
                         float resolution = image.HorizontalResolution;
 
-                        if (imageWidth > availableWidth || imagehHeight > availablHeight)
+                        if (imageWidth > availableWidth || imageHeight > availableHeight)
                         {
                             // Raising the resolution shrinks the drawn size to fit: 1700 px into
                             // 800 gives 212.5 dpi; the larger of the two ratios keeps the whole
                             // image on the page.
-                            resolution = Math.Max((image.Width / (float)availableWidth) * 100, (image.Height / (float)availablHeight) * 100);
+                            resolution = Math.Max((image.Width / (float)availableWidth) * 100, (image.Height / (float)availableHeight) * 100);
                         }
 
                         image.SetResolution(resolution, resolution);
