@@ -249,12 +249,12 @@ namespace ICScanner
                 {
                     try
                     {
-                        string[] res = val.Split('/');
-                        string res1 = res[0];
-                        string info = res[1];
+                        string[] parts = val.Split('/');
+                        string name = parts[0];
+                        string info = parts[1];
 
                         if (info != string.Empty)
-                            _metaInfos[res1] = info;
+                            _metaInfos[name] = info;
                         
                         val = val.Remove(val.IndexOf('/'));
                     }
