@@ -2149,7 +2149,7 @@ namespace Scan2Docx
                                 List<string> imageFormats = new List<string>() { ".jpg", ".jpeg", ".png", ".bmp" };
                                 // Raster images, recognized by extension, are added as pictures.
                                 // Every other type is added as a document.
-                                int sel = imageFormats.FindIndex(item2 => item2 == item.Extension);
+                                int sel = imageFormats.FindIndex(ext => ext == item.Extension);
                                 if (sel >= 0)
                                 {
                                     using (System.Drawing.Bitmap image = new Bitmap(item.Filename))

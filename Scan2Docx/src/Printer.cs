@@ -156,7 +156,7 @@ namespace Scan2Docx
                     {
                         win.Info = item.Name;
                     }));
-                    int imageType = imageExtensions.FindIndex(item2 => item2 == item.Extension);
+                    int imageType = imageExtensions.FindIndex(ext => ext == item.Extension);
 
                     if (imageType >= 0)
                     {
