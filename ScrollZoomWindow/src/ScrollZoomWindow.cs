@@ -121,14 +121,11 @@ namespace ScrollZoomWindow
         };
 
         eCropLock _lockCropRect = eCropLock.None;
-        Dictionary<eCropLock, System.Windows.Forms.Cursor> dict = new Dictionary<eCropLock,System.Windows.Forms.Cursor>();
         /// <summary>
         /// Relative 0..1 coordinates in displayed, rotated image space. The default covers the
         /// whole image.
         /// </summary>
         RectangleF mCropRectangle = new RectangleF(0, 0, 1, 1);
-
-        System.Windows.Forms.Cursor _selectedCursor = Cursors.Arrow;
 
         Timer _timer;
         Timer _timerRoiInfo;
