@@ -1484,7 +1484,7 @@ namespace ScrollZoomWindow
             _lblZoomInfo.Alpha = Math.Max(0, _lblZoomInfo.Alpha - 0.05f);
             if (_lblZoomInfo.Alpha > 0)
             {
-                _lblZoomInfo.Text = string.Format((int)(ZoomFactor * 100) + "%", PixelRegion.X, PixelRegion.Y, PixelRegion.Width, PixelRegion.Height);
+                _lblZoomInfo.Text = (int)(ZoomFactor * 100) + "%";
                 SizeF textsize = _lblZoomInfo.TextSize;
                 // Centred in the control with 21 px of padding left and right and 6 px top and
                 // bottom, matching the +42 and +12 in the size.
