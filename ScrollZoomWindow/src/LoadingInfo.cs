@@ -101,17 +101,17 @@ namespace ScrollZoomWindow
                 // darkens its fill.
                 float perc = 1 - j / (float)numParts;
 
-                float mrr = 12 * (0.5f + 0.5f * perc);
-                float mr = mrr * 0.5f + 0.5f;
+                float diameter = 12 * (0.5f + 0.5f * perc);
+                float radius = diameter * 0.5f + 0.5f;
 
                 int bright = (int)(100 + perc * 155);
 
                 renderer.Color = Color.FromArgb(100, 100, 100);
                 // A grey outer oval, then a smaller brighter one inset by 1 px to form a rim.
-                renderer.DrawOval(x - mr, y - mr, mrr, mrr);
+                renderer.DrawOval(x - radius, y - radius, diameter, diameter);
 
                 renderer.Color = Color.FromArgb(bright, bright, bright);
-                renderer.DrawOval(x - (mr-1), y - (mr-1), mrr-2, mrr-2);
+                renderer.DrawOval(x - (radius-1), y - (radius-1), diameter-2, diameter-2);
 
                 LoadingAngle--;
                 if (LoadingAngle < 0)
