@@ -106,7 +106,7 @@ namespace ScrollZoomWindow
 
                 // A negative stride means bottom-up rows; Scan0 is moved to the lowest row in
                 // memory so that advancing by a positive stride stays valid.
-                int scanWidth = data.Stride < 0 ? Math.Abs(data.Stride) : data.Stride;
+                int scanWidth = Math.Abs(data.Stride);
                 IntPtr pointer = data.Scan0 + (data.Stride < 0 ? data.Stride * (data.Height - 1) : 0);
 
                 for (int i = 0; i < _mapHeight; i++)
