@@ -917,10 +917,8 @@ namespace ScrollZoomWindow
             int pitch = 4 * 16;
             for (int d = 0; d < 16; d++) //Depth
             {
-                int x0 = 0;
-                int y0 = 0;
-                x0 = 16 * (d % 4);
-                y0 = 16 * (d / 4);
+                int x0 = 16 * (d % 4);
+                int y0 = 16 * (d / 4);
 
                 for (int h = 0; h < 16; h++) // Height
                 {
