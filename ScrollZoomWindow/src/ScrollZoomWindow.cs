@@ -121,14 +121,11 @@ namespace ScrollZoomWindow
         };
 
         eCropLock _lockCropRect = eCropLock.None;
-        Dictionary<eCropLock, System.Windows.Forms.Cursor> dict = new Dictionary<eCropLock,System.Windows.Forms.Cursor>();
         /// <summary>
         /// Relative 0..1 coordinates in displayed, rotated image space. The default covers the
         /// whole image.
         /// </summary>
         RectangleF mCropRectangle = new RectangleF(0, 0, 1, 1);
-
-        System.Windows.Forms.Cursor _selectedCursor = Cursors.Arrow;
 
         Timer _timer;
         Timer _timerRoiInfo;
@@ -920,10 +917,8 @@ namespace ScrollZoomWindow
             int pitch = 4 * 16;
             for (int d = 0; d < 16; d++) //Depth
             {
-                int x0 = 0;
-                int y0 = 0;
-                x0 = 16 * (d % 4);
-                y0 = 16 * (d / 4);
+                int x0 = 16 * (d % 4);
+                int y0 = 16 * (d / 4);
 
                 for (int h = 0; h < 16; h++) // Height
                 {
@@ -1487,7 +1482,7 @@ namespace ScrollZoomWindow
             _lblZoomInfo.Alpha = Math.Max(0, _lblZoomInfo.Alpha - 0.05f);
             if (_lblZoomInfo.Alpha > 0)
             {
-                _lblZoomInfo.Text = string.Format((int)(ZoomFactor * 100) + "%", PixelRegion.X, PixelRegion.Y, PixelRegion.Width, PixelRegion.Height);
+                _lblZoomInfo.Text = (int)(ZoomFactor * 100) + "%";
                 SizeF textsize = _lblZoomInfo.TextSize;
                 // Centred in the control with 21 px of padding left and right and 6 px top and
                 // bottom, matching the +42 and +12 in the size.
