@@ -12,7 +12,7 @@ namespace dwmGlassBar
     public class glassBar : UserControl
     {
         private Form _frmParent;
-        private bool _CompositionEnabled;
+        private bool _compositionEnabled;
         private DwmMargins _frmMargins;
         private GlassBarRenderer _renderer;
         private glassBarItemCollection _items;
@@ -232,10 +232,10 @@ namespace dwmGlassBar
         }
         #endregion
 
-        private void UpdateMainItem(bool value)
+        private void UpdateMainItem(bool create)
         {
             // Creates the main item once. Later calls and a false argument leave it unchanged.
-            if ( value && this._mainItem == null)
+            if ( create && this._mainItem == null)
             {
                 this._mainItem = new glassBarItem(GlassBarItemType.Main,GlassBarRenderer.GetImage("MainItemHover.png"));
                 this._mainItem.Owner = this;
@@ -254,7 +254,7 @@ namespace dwmGlassBar
             if (this._frmParent != null)
             {
                 // Update the glass properties on the parent.
-                this._CompositionEnabled = Dwm.Glass[this._frmParent].Enabled;
+                this._compositionEnabled = Dwm.Glass[this._frmParent].Enabled;
                 // Starts from the parent's current margins, so only the docked side changes. That
                 // side takes the bar's client height or width at the time of the call.
                 this._frmMargins = Dwm.Glass[this._frmParent].Margins;
@@ -286,7 +286,7 @@ namespace dwmGlassBar
                 Dwm.Glass[this._frmParent].Margins = this._frmMargins;
               
                 // Change rendering metrics of the control if needed.
-                if (this._CompositionEnabled)
+                if (this._compositionEnabled)
                 {
                     // While composition is on, black is drawn as glass on the extended frame.
                     this.BackColor = Color.Black;
@@ -410,15 +410,15 @@ namespace dwmGlassBar
 
             // The right strip starts at the center part's right edge and reuses the left strip's
             // width, so both sides stay symmetric.
-            Rectangle rightbarpos = new Rectangle(barLeft+mainButtonLeft +partCenter.Width, barTop, mainButtonLeft - partLeft.Width, partThumb.Height);
-            _renderer.DrawBarPart(g, rightbarpos, BarPart.Thumb);
+            Rectangle rightBarPosition = new Rectangle(barLeft+mainButtonLeft +partCenter.Width, barTop, mainButtonLeft - partLeft.Width, partThumb.Height);
+            _renderer.DrawBarPart(g, rightBarPosition, BarPart.Thumb);
 
-            Rectangle barPosition = new Rectangle(barLeft, barTop, partLeft.Width, partLeft.Height);
-            _renderer.DrawBarPart(g, barPosition, BarPart.Left);
+            Rectangle leftCapPosition = new Rectangle(barLeft, barTop, partLeft.Width, partLeft.Height);
+            _renderer.DrawBarPart(g, leftCapPosition, BarPart.Left);
 
             // The right cap is pulled in by one pixel from the bar's right end.
-            Rectangle barRightpos = new Rectangle(barLeft + actualSize.Width - partRight.Width - 1, barTop, partRight.Width, partRight.Height);
-            _renderer.DrawBarPart(g, barRightpos, BarPart.Right);
+            Rectangle rightCapPosition = new Rectangle(barLeft + actualSize.Width - partRight.Width - 1, barTop, partRight.Width, partRight.Height);
+            _renderer.DrawBarPart(g, rightCapPosition, BarPart.Right);
 
             // Item locations are assigned only here, on every paint. Items are drawn after the bar
             // parts so they appear on top of them.
