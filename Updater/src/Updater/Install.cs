@@ -312,8 +312,7 @@ namespace Updater
 			var bm = new BitsManager();
 			bm.EnumJobs(JobOwner.CurrentUser);
 			_downloadUpdateJob = bm.CreateJob(string.Format("TISUpdate{0}", _product), JobType.Download);
-			var fileUrl = _info.DownloadURL;
-			_downloadUpdateJob.AddFile(fileUrl, _savePath);
+			_downloadUpdateJob.AddFile(_info.DownloadURL, _savePath);
 			_downloadUpdateJob.NotificationFlags = NotificationFlags.JobModified | NotificationFlags.JobTransferred | NotificationFlags.JobError;
 			_downloadUpdateJob.OnJobModified += downloadUpdateJob_OnJobModified;
 			_downloadUpdateJob.OnJobTransferred += downloadUpdateJob_OnJobTransferred;
