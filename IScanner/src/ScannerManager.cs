@@ -107,8 +107,7 @@ using Util;
 			// Names are matched exactly, case included; an unknown name throws.
 			if(_factoryDict.ContainsKey(name))
 			{
-				IScannerFactory fac = _factoryDict[name];
-				return fac.CreateScanner(name);
+				return _factoryDict[name].CreateScanner(name);
 			}					
 			throw new Exception("Device does not Exist.");
 		}
