@@ -105,18 +105,18 @@ namespace IScanner
         private PropertyID _id;
         private PropertyType _type;
         private object _value;
-        public PropertyUpdateEventArgs(PropertyID i, PropertyType t)
+        public PropertyUpdateEventArgs(PropertyID id, PropertyType type)
         {
-            _id = i;
-            _type = t;
+            _id = id;
+            _type = type;
             _value = null;
         }
 
-        public PropertyUpdateEventArgs(PropertyID i, PropertyType t, object v)
+        public PropertyUpdateEventArgs(PropertyID id, PropertyType type, object value)
         {
-            _id = i;
-            _type = t;
-            _value = v;
+            _id = id;
+            _type = type;
+            _value = value;
         }
 
         public PropertyID ID { get { return _id; } }
