@@ -387,7 +387,7 @@ namespace HistogramPlugin
                     smooth[i] = 0;
                 }
 
-                int hlf = step/2;
+                int half = step/2;
 
                 // The window data[i..i+39] is stored at its centre i+20. Since i runs from 1 to
                 // 214, only smooth[21..234] get values and both ends stay 0.
@@ -401,7 +401,7 @@ namespace HistogramPlugin
                         ++nofPoints;
                     }
 
-                    smooth[i + hlf] = sum / nofPoints;
+                    smooth[i + half] = sum / nofPoints;
                 }
 
                 List<PointF> smoothed = smooth.Select((value, index) => new PointF(x + 10 + (float)index / 256 * width, y + 10 - 1 - (float)value / maximum * height)).ToList();
@@ -630,7 +630,7 @@ namespace HistogramPlugin
         /// steps. It records the midpoint between the end of the rise and the start of the fall,
         /// then jumps past the fall, so each valley yields one index.
         /// </summary>
-        static int LocMin(out int MinDown, out int MinUp, int[] hist, List<int> Thres)
+        static int LocMin(out int MinDown, out int MinUp, int[] hist, List<int> thresholds)
         {
             MinDown = 2;
             MinUp = 2;
@@ -651,7 +651,7 @@ namespace HistogramPlugin
                             {
                                 // For example, a rise from 30 to 36 (U=6) and a fall found at j=50
                                 // record 36 + (50-36)/2 = 43.
-                                Thres.Add(i + U + (j - i - U) / 2);
+                                thresholds.Add(i + U + (j - i - U) / 2);
                                 i = j + D;
                                 break;
                             }
@@ -664,11 +664,11 @@ namespace HistogramPlugin
             catch (Exception ex)
             {
                 // Any exception ends the search and is logged; the thresholds added before it stay
-                // in Thres.
+                // in thresholds.
                 Log.WriteLine(ex.ToString());
             }
 
-            return Thres.Count;
+            return thresholds.Count;
         }
 
         #endregion ATR
