@@ -104,17 +104,17 @@ namespace PluginInterface
         private static IPluginFactory CreateFactory(string file)
         {
             IPluginFactory factory = null;
-            var DllAssembly = Assembly.LoadFile(file);
-            if (DllAssembly != null)
+            var assembly = Assembly.LoadFile(file);
+            if (assembly != null)
             {
-                var typeNames = FindDerivedTypesFromAssembly(DllAssembly, typeof(IPluginFactory), true);
+                var typeNames = FindDerivedTypesFromAssembly(assembly, typeof(IPluginFactory), true);
                 if (typeNames != null)
                 {
                     foreach (var typeName in typeNames)
                     {
-                        var tname = new FileInfo(file).Name;
-                        string fileName = tname.Substring(0, tname.IndexOf("."));
-                        var type = DllAssembly.GetType(fileName + "." + typeName);
+                        var name = new FileInfo(file).Name;
+                        string fileName = name.Substring(0, name.IndexOf("."));
+                        var type = assembly.GetType(fileName + "." + typeName);
                         if (type != null)
                         {
                             factory = (IPluginFactory)Activator.CreateInstance(type);
@@ -210,7 +210,7 @@ namespace PluginInterface
         {
             _lang = lang;
             PluginFactories.ToList()
-                .ForEach(p => p.SelectLanguage(lang)); ;
+                .ForEach(p => p.SelectLanguage(lang));
         }
 
     }
