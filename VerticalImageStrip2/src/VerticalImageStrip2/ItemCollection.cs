@@ -46,7 +46,7 @@ namespace VerticalImageStrip2
             }
         }
         public event EventHandler<ItemsCollectionEventArgs> ItemsRemoved;
-        private void FireItemsRomevedEvent(List<ImageItem> items)
+        private void FireItemsRemovedEvent(List<ImageItem> items)
         {
             if (ItemsRemoved != null)
             {
@@ -103,7 +103,7 @@ namespace VerticalImageStrip2
         {
             var items = this.ToList(); // ToList: Copy 
             base.Clear();
-            FireItemsRomevedEvent(items);
+            FireItemsRemovedEvent(items);
             AlertChanged();
         }
         /// <summary>
@@ -117,7 +117,7 @@ namespace VerticalImageStrip2
                 base.Remove(item.Node);
             }
 
-            FireItemsRomevedEvent(items);
+            FireItemsRemovedEvent(items);
 
             AlertChanged();
         }
