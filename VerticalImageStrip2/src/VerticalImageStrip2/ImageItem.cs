@@ -32,7 +32,7 @@ namespace VerticalImageStrip2
         public LinkedListNode<ImageItem> Node { get; internal set; }
 
 
-        private List<string> _ImageExtensions = new List<string>() { ".jpg", ".jpeg", ".png", ".bmp" };
+        private List<string> _imageExtensions = new List<string>() { ".jpg", ".jpeg", ".png", ".bmp" };
         public ImageItem(Control ctrl, string filename)
         {
             _filename = filename;
@@ -71,8 +71,8 @@ namespace VerticalImageStrip2
                 iconManager.AddEx(".doc", OSIcon.IconReader.IconSize.Jumbo);
                 iconManager.AddEx(".rtf", OSIcon.IconReader.IconSize.Jumbo);
             }
-            var icon_index = iconManager.GetIconIndex(ext, OSIcon.IconReader.IconSize.Jumbo);
-            return iconManager.IImageList[OSIcon.IconReader.IconSize.Jumbo].Images[icon_index];
+            var iconIndex = iconManager.GetIconIndex(ext, OSIcon.IconReader.IconSize.Jumbo);
+            return iconManager.IImageList[OSIcon.IconReader.IconSize.Jumbo].Images[iconIndex];
         }
 
         static Dictionary<string, Image> IconDict = new Dictionary<string, Image>();
@@ -84,7 +84,7 @@ namespace VerticalImageStrip2
             // The picture check looks at the extension of path, lowercased. In the second
             // constructor that is the icon path, not the item's own file. A picture that cannot
             // be read gets the file icon, as other files do.
-            if (_ImageExtensions.FindIndex(ext => { return ext == Path.GetExtension(path).ToLower(); }) >= 0)
+            if (_imageExtensions.FindIndex(ext => { return ext == Path.GetExtension(path).ToLower(); }) >= 0)
             {
                 try
                 {
