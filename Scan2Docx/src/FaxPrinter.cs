@@ -1,5 +1,3 @@
-using DWORD = System.UInt32;
-using Int32 = System.Int32;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

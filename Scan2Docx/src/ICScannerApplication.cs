@@ -205,12 +205,12 @@ namespace Scan2Docx
                         {
                             try
                             {
-                                SetDevice(_scannerManager.Devices[i] as string);
+                                SetDevice(_scannerManager.Devices[i]);
                                 break;
                             }
                             catch
                             {
-                                Util.Log.WriteLine("failed to init device: " + _scannerManager.Devices[i].ToString());
+                                Util.Log.WriteLine("failed to init device: " + _scannerManager.Devices[i]);
                             }
                         }
 
@@ -228,8 +228,7 @@ namespace Scan2Docx
                 else
                 {
                     // could not obtain
-                    string exinfo = LocalizationManager.GetString("String_FailedToInit");
-                    MessageBox.Show(exinfo, "Scan2Docx");
+                    MessageBox.Show(LocalizationManager.GetString("String_FailedToInit"), "Scan2Docx");
                     // Without a scanner manager nothing can run, so the form closes.
                     Close();
                 }
@@ -776,8 +775,7 @@ namespace Scan2Docx
 
                 if (_scanner != null)
                 {
-                    string exinfo = LocalizationManager.GetString("String_DeviceLost");
-                    MessageBox.Show(exinfo + " " + _scanner.Name, "Scan2Docx");
+                    MessageBox.Show(LocalizationManager.GetString("String_DeviceLost") + " " + _scanner.Name, "Scan2Docx");
                     // Cleared so later handlers see no device. The settings dialog then lets the
                     // user pick another.
                     _scanner = null;
@@ -1328,8 +1326,7 @@ namespace Scan2Docx
             }
             catch (Exception)
             {
-                string exinfo = LocalizationManager.GetString("String_LiveVideoFailed");
-                MessageBox.Show(exinfo, "Scan2Docx");
+                MessageBox.Show(LocalizationManager.GetString("String_LiveVideoFailed"), "Scan2Docx");
                 scrollZoomWindow1.State = ViewState.WAITING_FOR_IMAGE;
 
                 _scanner.Close();
@@ -1940,7 +1937,7 @@ namespace Scan2Docx
                             {
                                 // The last matching entry wins. Without a match the A4 default
                                 // stays.
-                                if (pp.Attributes["name"].Value.ToString() == paperFormat)
+                                if (pp.Attributes["name"].Value == paperFormat)
                                 {
                                     // Sizes must be integers. A parse error is logged, and the
                                     // defaults or the values read so far stay.
@@ -2019,7 +2016,7 @@ namespace Scan2Docx
             {
                 try
                 {
-                    System.IO.File.Delete(files[i].ToString());
+                    System.IO.File.Delete(files[i]);
                 }
                 catch (Exception ex)
                 {
@@ -2253,7 +2250,6 @@ namespace Scan2Docx
 				}
 
 				// test invalid charachters
-				System.IO.Path.GetInvalidFileNameChars();
 				if ((System.IO.Path.GetInvalidFileNameChars()).Any(c => filename.Contains(c.ToString())))
 				{
 					return false;
@@ -2423,21 +2419,20 @@ namespace Scan2Docx
                         // The copy gets a free name in the temp folder, with the extension in lower
                         // case as the program compares it. The original file is not touched.
                         string filepath = CreateTempTargetFileName(Path.Combine(_tempPath, Path.GetFileNameWithoutExtension(file) + Path.GetExtension(file).ToLower()));
-                        string src = file.ToString();
-                        if (File.Exists(src))
+                        if (File.Exists(file))
                         {
-                            if (!SupportedFiles.Any(ext => ext == Path.GetExtension(src).ToLower()))
+                            if (!SupportedFiles.Any(ext => ext == Path.GetExtension(file).ToLower()))
                             {
                                 // not supported file
                                 if (cnt == maxCnt)
                                 {
                                     // message and end import
-                                    MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + src, LocalizationManager.GetString("Strings_importimages"));
+                                    MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + file, LocalizationManager.GetString("Strings_importimages"));
                                     // Throwing makes StartOperation skip this file and continue.
                                     // For the last file, that simply ends the import.
                                     throw new Exception();
                                 }
-                                else if (MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + src + "\n " + LocalizationManager.GetString("Strings_Proceed"), LocalizationManager.GetString("Strings_importimages"), MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                else if (MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + file + "\n " + LocalizationManager.GetString("Strings_Proceed"), LocalizationManager.GetString("Strings_importimages"), MessageBoxButtons.YesNo) == DialogResult.Yes)
                                 {
                                     // Yes means "proceed": the file is skipped through the same
                                     // exception path.
@@ -2452,7 +2447,7 @@ namespace Scan2Docx
                         }
                         // A source that does not exist makes File.Copy throw, so it is skipped as
                         // well.
-                        File.Copy(file.ToString(), filepath);
+                        File.Copy(file, filepath);
 
                         ImageItem item = new ImageItem(this, filepath);
                         item.Timestamp = new FileInfo(GetFileName(item)).LastWriteTime.ToString();
@@ -2482,7 +2477,7 @@ namespace Scan2Docx
                 string str;
                 try
                 {
-                    str = Files[index].ToString();
+                    str = Files[index];
                     ImageItem item = new ImageItem(this, str);
                     item.Timestamp = new FileInfo(GetFileName(item)).LastWriteTime.ToString();
                     this.Invoke((MethodInvoker)(() =>

@@ -25,7 +25,6 @@ namespace Scan2Docx
             if (ex != null)
             {
                 Log.WriteException(ex);
-                String msg = String.Format("Unhandled Exception: {0}\r\nSee log file for details", ex.Message);
             }
             else
                 Log.WriteLine("Unhandled Exception. Unfortunately, no further info is available");
