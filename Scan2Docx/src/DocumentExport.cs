@@ -92,7 +92,7 @@ namespace Scan2Docx{
 			new Thread(delegate() {
 				// While true, every existing target prompts the user. Ignore sets it false, and
 				// later existing files are overwritten without asking.
-				bool ignoreAllFiles = true;
+				bool askBeforeOverwrite = true;
 				bool overWriteAll = false;
 				int count = 0;
 				
@@ -122,7 +122,7 @@ namespace Scan2Docx{
 							// call.
 							_rootFolder = Path.GetDirectoryName(newFile);
 							
-							if( ignoreAllFiles && File.Exists(newFile) ){
+							if( askBeforeOverwrite && File.Exists(newFile) ){
 								SaveWarning warningDlg = new SaveWarning(path,newFile);
 								parent.Invoke(new Action(delegate() {
 								                         	warningDlg.ShowDialog(parent);
@@ -131,7 +131,7 @@ namespace Scan2Docx{
 								// bitmap. No keeps the existing file and saves nothing for this
 								// item; count and imgIndex still advance, as for a saved item.
 								if(warningDlg.Result == DialogResult.Cancel) break;
-								else if(warningDlg.Result == DialogResult.Ignore) ignoreAllFiles = false;
+								else if(warningDlg.Result == DialogResult.Ignore) askBeforeOverwrite = false;
 								else if(warningDlg.Result == DialogResult.No) newFile = null;
 							}
 							

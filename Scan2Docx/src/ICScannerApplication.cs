@@ -1346,7 +1346,7 @@ namespace Scan2Docx
             // new thread outside it.
             lock(_scanLock)
             {
-                ThreadStart op_ScanNow = () =>
+                ThreadStart scanNow = () =>
                 {
                     List<Bitmap> myLastScannedImages = ScanImage();
                     if(myLastScannedImages != null && myLastScannedImages.Count > 0)
@@ -1397,7 +1397,7 @@ namespace Scan2Docx
                     }
                 };
 
-                Thread t = new Thread(op_ScanNow);
+                Thread t = new Thread(scanNow);
                 t.Name = "Scan Thread";
                 t.Start();
             }
@@ -1586,11 +1586,11 @@ namespace Scan2Docx
 					else
 					{
 						// mirroring vertical 
-						bool virtFlip = scrollZoomWindow1.VFlip;
+						bool vFlip = scrollZoomWindow1.VFlip;
 						bool hFlip = scrollZoomWindow1.HFlip;
 						// Rotation uses the current Angle, so the stored page has the preview's
 						// orientation.
-						Bitmap transformed = Util.ImageUtil.TransformBitmap(image, Angle, virtFlip, hFlip); // virtual flip is stored in scrollzoomwindow
+						Bitmap transformed = Util.ImageUtil.TransformBitmap(image, Angle, vFlip, hFlip); // the flips are stored in scrollzoomwindow
 						image.Dispose();
 						image = transformed;
 
@@ -1666,13 +1666,13 @@ namespace Scan2Docx
         public string AddItemToImageStrip(string tmp_filename)
         {
             _scanCount++;
-            string str_extension = Path.GetExtension(tmp_filename);
+            string extension = Path.GetExtension(tmp_filename);
             string cntStr = _scanCount.ToString();
 
             cntStr = cntStr.PadLeft(3, '0');
 
             string name = _newPageName + " " + cntStr;
-            string filepath = Path.Combine(_tempPath, name + str_extension);
+            string filepath = Path.Combine(_tempPath, name + extension);
             // UpdateFilename returns a full path in both of its branches.
             name = UpdateFilename(filepath);
 
@@ -1869,10 +1869,10 @@ namespace Scan2Docx
 				// applied only when the scan area list contains that name.
 				if (paperFormatProperty.MetaData != string.Empty)
 				{
-					string PaperFormatService = paperFormatProperty.MetaData;
-                    if (paperFormatList.Values.Contains(PaperFormatService))
+					string scanArea = paperFormatProperty.MetaData;
+                    if (paperFormatList.Values.Contains(scanArea))
                     {
-                        paperFormatList.Value = PaperFormatService;
+                        paperFormatList.Value = scanArea;
                     }
 				}
 			}

@@ -12,9 +12,9 @@ namespace Scan2Docx.pluginInterfaces
         /// </summary>
         private ScrollZoomWindow.ScrollZoomWindow _scrollAndZoomWindow;
 
-        public PluginApi_GraphicsImpl(ScrollZoomWindow.ScrollZoomWindow ScrollAndZoomWindow)
+        public PluginApi_GraphicsImpl(ScrollZoomWindow.ScrollZoomWindow scrollAndZoomWindow)
         {
-            this._scrollAndZoomWindow = ScrollAndZoomWindow;
+            this._scrollAndZoomWindow = scrollAndZoomWindow;
         }
 
         /// <summary>
