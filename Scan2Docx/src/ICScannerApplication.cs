@@ -2541,7 +2541,7 @@ namespace Scan2Docx
         private System.Windows.Forms.MenuItem menuItem3;
         private System.Windows.Forms.MenuItem menuItem11;
         private System.Windows.Forms.MenuItem menuItemClearList;
-        private System.Windows.Forms.MenuItem menuItemSeperator;
+        private System.Windows.Forms.MenuItem menuItemSeparator;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.MenuItem menuItemLoadImages;
         private System.Windows.Forms.MenuItem menuItem7;
@@ -2584,7 +2584,7 @@ namespace Scan2Docx
             this.mainMenu1 = new System.Windows.Forms.MainMenu(this.components);
             this.menuItem1 = new System.Windows.Forms.MenuItem();
             this.menuItem_Scan = new System.Windows.Forms.MenuItem();
-            this.menuItemSeperator = new System.Windows.Forms.MenuItem();
+            this.menuItemSeparator = new System.Windows.Forms.MenuItem();
             this.menuItemClearList = new System.Windows.Forms.MenuItem();
             this.menuItem4 = new System.Windows.Forms.MenuItem();
             this.menuItem_Export = new System.Windows.Forms.MenuItem();
@@ -2758,7 +2758,7 @@ namespace Scan2Docx
             this.menuItem1.Index = 0;
             this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuItem_Scan,
-            this.menuItemSeperator,
+            this.menuItemSeparator,
             this.menuItemClearList,
             this.menuItem4,
             this.menuItem_Export,
@@ -2782,10 +2782,10 @@ namespace Scan2Docx
             this.menuItem_Scan.Text = "Scan";
             this.menuItem_Scan.Click += new System.EventHandler(this.menuItem_Scan_Click);
             // 
-            // menuItemSeperator
+            // menuItemSeparator
             // 
-            this.menuItemSeperator.Index = 1;
-            this.menuItemSeperator.Text = "-";
+            this.menuItemSeparator.Index = 1;
+            this.menuItemSeparator.Text = "-";
             // 
             // menuItemClearList
             // 
