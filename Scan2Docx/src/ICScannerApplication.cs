@@ -2410,7 +2410,7 @@ namespace Scan2Docx
 
                     int cnt = 0;
                     int maxCnt = dlg.FileNames.Count();
-                    string[] Files = dlg.FileNames.ToArray();
+                    string[] Files = dlg.FileNames;
 
                     StartOperation(true, maxCnt, index =>
                     {
@@ -2474,11 +2474,9 @@ namespace Scan2Docx
             }
             StartOperation(true, Files.Length, index =>
             {
-                string str;
                 try
                 {
-                    str = Files[index];
-                    ImageItem item = new ImageItem(this, str);
+                    ImageItem item = new ImageItem(this, Files[index]);
                     item.Timestamp = new FileInfo(GetFileName(item)).LastWriteTime.ToString();
                     this.Invoke((MethodInvoker)(() =>
                     {
