@@ -205,12 +205,12 @@ namespace Scan2Docx
                         {
                             try
                             {
-                                SetDevice(_scannerManager.Devices[i] as string);
+                                SetDevice(_scannerManager.Devices[i]);
                                 break;
                             }
                             catch
                             {
-                                Util.Log.WriteLine("failed to init device: " + _scannerManager.Devices[i].ToString());
+                                Util.Log.WriteLine("failed to init device: " + _scannerManager.Devices[i]);
                             }
                         }
 
@@ -228,8 +228,7 @@ namespace Scan2Docx
                 else
                 {
                     // could not obtain
-                    string exinfo = LocalizationManager.GetString("String_FailedToInit");
-                    MessageBox.Show(exinfo, "Scan2Docx");
+                    MessageBox.Show(LocalizationManager.GetString("String_FailedToInit"), "Scan2Docx");
                     // Without a scanner manager nothing can run, so the form closes.
                     Close();
                 }
@@ -776,8 +775,7 @@ namespace Scan2Docx
 
                 if (_scanner != null)
                 {
-                    string exinfo = LocalizationManager.GetString("String_DeviceLost");
-                    MessageBox.Show(exinfo + " " + _scanner.Name, "Scan2Docx");
+                    MessageBox.Show(LocalizationManager.GetString("String_DeviceLost") + " " + _scanner.Name, "Scan2Docx");
                     // Cleared so later handlers see no device. The settings dialog then lets the
                     // user pick another.
                     _scanner = null;
@@ -1328,8 +1326,7 @@ namespace Scan2Docx
             }
             catch (Exception)
             {
-                string exinfo = LocalizationManager.GetString("String_LiveVideoFailed");
-                MessageBox.Show(exinfo, "Scan2Docx");
+                MessageBox.Show(LocalizationManager.GetString("String_LiveVideoFailed"), "Scan2Docx");
                 scrollZoomWindow1.State = ViewState.WAITING_FOR_IMAGE;
 
                 _scanner.Close();
@@ -1349,7 +1346,7 @@ namespace Scan2Docx
             // new thread outside it.
             lock(_scanLock)
             {
-                ThreadStart op_ScanNow = () =>
+                ThreadStart scanNow = () =>
                 {
                     List<Bitmap> myLastScannedImages = ScanImage();
                     if(myLastScannedImages != null && myLastScannedImages.Count > 0)
@@ -1400,7 +1397,7 @@ namespace Scan2Docx
                     }
                 };
 
-                Thread t = new Thread(op_ScanNow);
+                Thread t = new Thread(scanNow);
                 t.Name = "Scan Thread";
                 t.Start();
             }
@@ -1589,11 +1586,11 @@ namespace Scan2Docx
 					else
 					{
 						// mirroring vertical 
-						bool virtFlip = scrollZoomWindow1.VFlip;
+						bool vFlip = scrollZoomWindow1.VFlip;
 						bool hFlip = scrollZoomWindow1.HFlip;
 						// Rotation uses the current Angle, so the stored page has the preview's
 						// orientation.
-						Bitmap transformed = Util.ImageUtil.TransformBitmap(image, Angle, virtFlip, hFlip); // virtual flip is stored in scrollzoomwindow
+						Bitmap transformed = Util.ImageUtil.TransformBitmap(image, Angle, vFlip, hFlip); // the flips are stored in scrollzoomwindow
 						image.Dispose();
 						image = transformed;
 
@@ -1669,13 +1666,13 @@ namespace Scan2Docx
         public string AddItemToImageStrip(string tmp_filename)
         {
             _scanCount++;
-            string str_extension = Path.GetExtension(tmp_filename);
+            string extension = Path.GetExtension(tmp_filename);
             string cntStr = _scanCount.ToString();
 
             cntStr = cntStr.PadLeft(3, '0');
 
             string name = _newPageName + " " + cntStr;
-            string filepath = Path.Combine(_tempPath, name + str_extension);
+            string filepath = Path.Combine(_tempPath, name + extension);
             // UpdateFilename returns a full path in both of its branches.
             name = UpdateFilename(filepath);
 
@@ -1872,10 +1869,10 @@ namespace Scan2Docx
 				// applied only when the scan area list contains that name.
 				if (paperFormatProperty.MetaData != string.Empty)
 				{
-					string PaperFormatService = paperFormatProperty.MetaData;
-                    if (paperFormatList.Values.Contains(PaperFormatService))
+					string scanArea = paperFormatProperty.MetaData;
+                    if (paperFormatList.Values.Contains(scanArea))
                     {
-                        paperFormatList.Value = PaperFormatService;
+                        paperFormatList.Value = scanArea;
                     }
 				}
 			}
@@ -1940,7 +1937,7 @@ namespace Scan2Docx
                             {
                                 // The last matching entry wins. Without a match the A4 default
                                 // stays.
-                                if (pp.Attributes["name"].Value.ToString() == paperFormat)
+                                if (pp.Attributes["name"].Value == paperFormat)
                                 {
                                     // Sizes must be integers. A parse error is logged, and the
                                     // defaults or the values read so far stay.
@@ -2019,7 +2016,7 @@ namespace Scan2Docx
             {
                 try
                 {
-                    System.IO.File.Delete(files[i].ToString());
+                    System.IO.File.Delete(files[i]);
                 }
                 catch (Exception ex)
                 {
@@ -2253,7 +2250,6 @@ namespace Scan2Docx
 				}
 
 				// test invalid charachters
-				System.IO.Path.GetInvalidFileNameChars();
 				if ((System.IO.Path.GetInvalidFileNameChars()).Any(c => filename.Contains(c.ToString())))
 				{
 					return false;
@@ -2414,7 +2410,7 @@ namespace Scan2Docx
 
                     int cnt = 0;
                     int maxCnt = dlg.FileNames.Count();
-                    string[] Files = dlg.FileNames.ToArray();
+                    string[] Files = dlg.FileNames;
 
                     StartOperation(true, maxCnt, index =>
                     {
@@ -2423,21 +2419,20 @@ namespace Scan2Docx
                         // The copy gets a free name in the temp folder, with the extension in lower
                         // case as the program compares it. The original file is not touched.
                         string filepath = CreateTempTargetFileName(Path.Combine(_tempPath, Path.GetFileNameWithoutExtension(file) + Path.GetExtension(file).ToLower()));
-                        string src = file.ToString();
-                        if (File.Exists(src))
+                        if (File.Exists(file))
                         {
-                            if (!SupportedFiles.Any(ext => ext == Path.GetExtension(src).ToLower()))
+                            if (!SupportedFiles.Any(ext => ext == Path.GetExtension(file).ToLower()))
                             {
                                 // not supported file
                                 if (cnt == maxCnt)
                                 {
                                     // message and end import
-                                    MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + src, LocalizationManager.GetString("Strings_importimages"));
+                                    MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + file, LocalizationManager.GetString("Strings_importimages"));
                                     // Throwing makes StartOperation skip this file and continue.
                                     // For the last file, that simply ends the import.
                                     throw new Exception();
                                 }
-                                else if (MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + src + "\n " + LocalizationManager.GetString("Strings_Proceed"), LocalizationManager.GetString("Strings_importimages"), MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                else if (MessageBox.Show(LocalizationManager.GetString("Strings_FileTypeNotSupported") + ": " + file + "\n " + LocalizationManager.GetString("Strings_Proceed"), LocalizationManager.GetString("Strings_importimages"), MessageBoxButtons.YesNo) == DialogResult.Yes)
                                 {
                                     // Yes means "proceed": the file is skipped through the same
                                     // exception path.
@@ -2452,7 +2447,7 @@ namespace Scan2Docx
                         }
                         // A source that does not exist makes File.Copy throw, so it is skipped as
                         // well.
-                        File.Copy(file.ToString(), filepath);
+                        File.Copy(file, filepath);
 
                         ImageItem item = new ImageItem(this, filepath);
                         item.Timestamp = new FileInfo(GetFileName(item)).LastWriteTime.ToString();
@@ -2479,11 +2474,9 @@ namespace Scan2Docx
             }
             StartOperation(true, Files.Length, index =>
             {
-                string str;
                 try
                 {
-                    str = Files[index].ToString();
-                    ImageItem item = new ImageItem(this, str);
+                    ImageItem item = new ImageItem(this, Files[index]);
                     item.Timestamp = new FileInfo(GetFileName(item)).LastWriteTime.ToString();
                     this.Invoke((MethodInvoker)(() =>
                     {
@@ -2546,7 +2539,7 @@ namespace Scan2Docx
         private System.Windows.Forms.MenuItem menuItem3;
         private System.Windows.Forms.MenuItem menuItem11;
         private System.Windows.Forms.MenuItem menuItemClearList;
-        private System.Windows.Forms.MenuItem menuItemSeperator;
+        private System.Windows.Forms.MenuItem menuItemSeparator;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.MenuItem menuItemLoadImages;
         private System.Windows.Forms.MenuItem menuItem7;
@@ -2589,7 +2582,7 @@ namespace Scan2Docx
             this.mainMenu1 = new System.Windows.Forms.MainMenu(this.components);
             this.menuItem1 = new System.Windows.Forms.MenuItem();
             this.menuItem_Scan = new System.Windows.Forms.MenuItem();
-            this.menuItemSeperator = new System.Windows.Forms.MenuItem();
+            this.menuItemSeparator = new System.Windows.Forms.MenuItem();
             this.menuItemClearList = new System.Windows.Forms.MenuItem();
             this.menuItem4 = new System.Windows.Forms.MenuItem();
             this.menuItem_Export = new System.Windows.Forms.MenuItem();
@@ -2763,7 +2756,7 @@ namespace Scan2Docx
             this.menuItem1.Index = 0;
             this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuItem_Scan,
-            this.menuItemSeperator,
+            this.menuItemSeparator,
             this.menuItemClearList,
             this.menuItem4,
             this.menuItem_Export,
@@ -2787,10 +2780,10 @@ namespace Scan2Docx
             this.menuItem_Scan.Text = "Scan";
             this.menuItem_Scan.Click += new System.EventHandler(this.menuItem_Scan_Click);
             // 
-            // menuItemSeperator
+            // menuItemSeparator
             // 
-            this.menuItemSeperator.Index = 1;
-            this.menuItemSeperator.Text = "-";
+            this.menuItemSeparator.Index = 1;
+            this.menuItemSeparator.Text = "-";
             // 
             // menuItemClearList
             // 
