@@ -98,7 +98,7 @@ namespace ICScanner
                 {
                     _filter.Enabled = mEnabled;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     mEnabled = false;
                     throw new Exception();

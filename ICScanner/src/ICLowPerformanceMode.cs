@@ -123,7 +123,7 @@ namespace ICScanner
 						mIC.LiveStart();
 					}
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 					mEnabled = false;
 					// Live video stays stopped if the exception comes before the restart.

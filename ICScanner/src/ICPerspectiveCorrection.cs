@@ -84,7 +84,7 @@ namespace ICScanner
 					if (_filter != null)
 						_filter.Enabled = mEnabled;
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 					mEnabled = false;
 					throw new Exception();
