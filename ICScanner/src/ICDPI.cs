@@ -131,12 +131,12 @@ namespace ICScanner
                 // the last valid one wins.
                 foreach (XmlNode node in ScannerList)
                 {
-                    if (node.Attributes["name"] != null && node.Attributes["name"].Value.ToString() == (_IC.Device) &&
+                    if (node.Attributes["name"] != null && node.Attributes["name"].Value == _IC.Device &&
                         node.Attributes["dpi"] != null)
                     {                        
                         try
                         {
-                            mDPI = Convert.ToDouble(node.Attributes["dpi"].Value.ToString(), numberFormatInfo);
+                            mDPI = Convert.ToDouble(node.Attributes["dpi"].Value, numberFormatInfo);
                             // Zero is treated as invalid and reset to the fallback. A negative
                             // value is still accepted.
                             if (mDPI == 0)

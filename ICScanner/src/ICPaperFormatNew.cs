@@ -206,7 +206,7 @@ namespace ICScanner
                         XmlNodeList languages = Cam.SelectNodes("language");
                         foreach (XmlNode node in languages)
                         {
-                            if (node.Attributes["lang"] != null && node.Attributes["lang"].Value.ToString() == Scan2Docx.LocalizationManager.SelectedLanguage)
+                            if (node.Attributes["lang"] != null && node.Attributes["lang"].Value == Scan2Docx.LocalizationManager.SelectedLanguage)
                             {
                                 result = GetPaperFormatsFromXML(node.SelectNodes("format"));
                                 // Only the first language node matching the selected language is
@@ -241,7 +241,7 @@ namespace ICScanner
 
             foreach (XmlNode Format in Formats)
             {
-                string val = Format.InnerText.ToString();
+                string val = Format.InnerText;
 
                 // An entry "name/info" is stored as format "name" with metadata "info"; e.g.
                 // "A4/scan" lists "A4".
@@ -262,13 +262,13 @@ namespace ICScanner
                 }
 
                 mPaperFormats.Add(val);
-                if (Format.Attributes["default"] != null && Format.Attributes["default"].Value.ToString() == "1")
+                if (Format.Attributes["default"] != null && Format.Attributes["default"].Value == "1")
                 {
                     // If several entries carry default="1", the last one wins; the same holds for
                     // value="1".
                     mDefault = val;
                 }
-                if (Format.Attributes["value"] != null && Format.Attributes["value"].Value.ToString() == "1")
+                if (Format.Attributes["value"] != null && Format.Attributes["value"].Value == "1")
                 {
                     mValue = val;
                 }
