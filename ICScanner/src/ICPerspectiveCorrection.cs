@@ -102,14 +102,14 @@ namespace ICScanner
 		{
 			int width = image.Width;
 			int height = image.Height;
-			Point[] dest = _filter.Corners;
-			Point ttl = dest[0];
-			Point ttr = dest[1];
+			Point[] corners = _filter.Corners;
+			Point ttl = corners[0];
+			Point ttr = corners[1];
 			int tdx = ttl.X - ttr.X;
 			int tdy = ttl.Y - ttr.Y;
 			int maxX = Math.Max(1,(int)Math.Sqrt(tdx * tdx + tdy * tdy));
-			ttl = dest[1];
-			ttr = dest[2];
+			ttl = corners[1];
+			ttr = corners[2];
 
 			tdx = ttl.X - ttr.X;
 			tdy = ttl.Y - ttr.Y;
@@ -119,12 +119,12 @@ namespace ICScanner
 			// regardless of PixelFormat.
 			var bmpData = image.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, image.PixelFormat);
 			var dstBitmapData = dstImage.LockBits(new Rectangle(0, 0, maxX, maxY), ImageLockMode.ReadWrite, dstImage.PixelFormat);
-			byte* yPtr, dstPtr;
-			yPtr = (byte*)bmpData.Scan0.ToPointer();
+			byte* srcPtr, dstPtr;
+			srcPtr = (byte*)bmpData.Scan0.ToPointer();
 			dstPtr = (byte*)dstBitmapData.Scan0.ToPointer();
 			// Corners were found on a live frame and are used as-is in image coordinates, so the
 			// image should match the frame size.
-			WarpPerspective(yPtr, width, height, width * 4, dstPtr, maxX, maxY, maxX * 4, dest[0].X, dest[0].Y, dest[1].X, dest[1].Y, dest[2].X, dest[2].Y, dest[3].X, dest[3].Y);
+			WarpPerspective(srcPtr, width, height, width * 4, dstPtr, maxX, maxY, maxX * 4, corners[0].X, corners[0].Y, corners[1].X, corners[1].Y, corners[2].X, corners[2].Y, corners[3].X, corners[3].Y);
 			image.UnlockBits(bmpData);
 			dstImage.UnlockBits(dstBitmapData);
 			return dstImage;
