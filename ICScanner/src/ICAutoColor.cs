@@ -138,9 +138,9 @@ namespace ICScanner
 
             for (int lineIndex = 0; lineIndex < 16 ; lineIndex++)
             {
-                for (int pixelLine = 0; pixelLine < 16; pixelLine++)
+                for (int pixelLine = 0; pixelLine < patchSize; pixelLine++)
                 {
-                    for (int i = 0; i < 16; i++)
+                    for (int i = 0; i < patchSize; i++)
                     {
                         //write one pixel line from file to buffer
                         System.Drawing.Color pixel = bitmap.GetPixel(filePixelOffsetHorizontal + i, filePixelOffsetVertical + pixelLine);
