@@ -150,7 +150,7 @@ namespace ICScanner
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical] = pixel.B;
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 1] = pixel.G;
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 2] = pixel.R;
-                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 3] = 255; ;
+                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 3] = 255;
                     }
                 }
                 // Advances the horizontal offset by one patch; after four patches (64 pixels) it
