@@ -98,7 +98,7 @@ namespace ICScanner
                 {
                     _filter.Enabled = mEnabled;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     mEnabled = false;
                     throw new Exception();
@@ -138,9 +138,9 @@ namespace ICScanner
 
             for (int lineIndex = 0; lineIndex < 16 ; lineIndex++)
             {
-                for (int pixelLine = 0; pixelLine < 16; pixelLine++)
+                for (int pixelLine = 0; pixelLine < patchSize; pixelLine++)
                 {
-                    for (int i = 0; i < 16; i++)
+                    for (int i = 0; i < patchSize; i++)
                     {
                         //write one pixel line from file to buffer
                         System.Drawing.Color pixel = bitmap.GetPixel(filePixelOffsetHorizontal + i, filePixelOffsetVertical + pixelLine);
@@ -150,7 +150,7 @@ namespace ICScanner
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical] = pixel.B;
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 1] = pixel.G;
                         data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 2] = pixel.R;
-                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 3] = 255; ;
+                        data[i * 4 + pixelLine * tableDestStrideHorizontal + lineIndex * tableDestStrideVertical + 3] = 255;
                     }
                 }
                 // Advances the horizontal offset by one patch; after four patches (64 pixels) it
