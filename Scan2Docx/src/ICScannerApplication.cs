@@ -1862,14 +1862,13 @@ namespace Scan2Docx
 			ICScanner.ICScanner icscanner = (ICScanner.ICScanner)_scanner;
 			if (icscanner != null && icscanner.IsUSB3Cam)
 			{
-				IProperty paperFormatProperty = _scanner.FindProperty(IScanner.PropertyID.PaperFormat);
 				IListProperty paperFormatList = (IListProperty)_scanner.FindProperty(IScanner.PropertyID.PaperFormat);
 
 				// For USB3 cameras, the feed paper format's metadata names a scan area. It is
 				// applied only when the scan area list contains that name.
-				if (paperFormatProperty.MetaData != string.Empty)
+				if (paperFormatList.MetaData != string.Empty)
 				{
-					string scanArea = paperFormatProperty.MetaData;
+					string scanArea = paperFormatList.MetaData;
                     if (paperFormatList.Values.Contains(scanArea))
                     {
                         paperFormatList.Value = scanArea;
